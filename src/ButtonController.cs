@@ -1,0 +1,93 @@
+using SourceGrid.Cells;
+using SourceGrid.Cells.Controllers;
+using SourceGrid.Cells.Editors;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace QualaTra.ValmeDex
+{
+    /// <summary>
+    /// Column 2 holds the UrlStep in its Tag and shows the field count. Column 6 holds the combo
+    /// box for choosing the symbol field.
+    /// </summary>
+    public class ButtonController : SourceGrid.Cells.Controllers.Button
+    {
+        SourceGrid.Grid grid;
+        Form parentForm;
+        UrlStep urlStep;
+        int row;
+
+        CustomEvents symbolEvents;
+        public ButtonController(SourceGrid.Grid grid, Form parentForm)
+        {
+            this.grid = grid;
+            this.parentForm = parentForm;
+            symbolEvents = new CustomEvents();
+            symbolEvents.EditEnded += new EventHandler(OnSymbolEditEnded);
+        }
+
+        void OnSymbolEditEnded(object o, EventArgs e)
+        {
+            // Row 0 is treated as the header, so only rows 1 and above are written back.
+            if (grid.Selection.ActivePosition.Row >= 1)
+            {
+                if (grid[grid.Selection.ActivePosition.Row, 2].Tag is UrlStep)
+                {
+                    (grid[grid.Selection.ActivePosition.Row, 2].Tag as UrlStep).SymbolField = grid[grid.Selection.ActivePosition.Row,6].DisplayText;
+                }
+            }
+        }
+
+        public override void OnExecuted(SourceGrid.CellContext sender, EventArgs e)
+        {
+            base.OnExecuted(sender, e);
+            // Only cells tagged with a UrlStep open the editor. Any other cell clears urlStep, so
+            // a later editor close does nothing.
+            if (grid[sender.Position.Row, sender.Position.Column].Tag is UrlStep)
+            {
+                // The row is stored because OnEditorDisposed needs it after the click has
+                // finished.
+                row = sender.Position.Row;
+                urlStep = grid[sender.Position.Row, sender.Position.Column].Tag as UrlStep;
+
+                DetectPostFieldsEditor f2 = new DetectPostFieldsEditor(urlStep,parentForm);
+                f2.StartPosition = FormStartPosition.Manual;
+                f2.Location = Cursor.Position;
+                f2.Show();
+                // Handling Disposed means the grid is updated only once the editor is fully
+                // closed.
+                f2.Disposed += OnEditorDisposed;
+            }
+            else
+            {
+                urlStep = null;
+            }
+        }
+
+        void OnEditorDisposed(object sender, EventArgs e)
+        {
+            if (urlStep != null)
+            {
+                DetectPostFieldsEditor f3 = sender as DetectPostFieldsEditor;
+                urlStep.UrlFields.Clear();
+                // urlStep is replaced by the editor's result. The stored row keeps pointing at the
+                // grid line that was clicked.
+                urlStep = f3.GetUrlStep();
+
+                grid[row, 2].Value = urlStep.UrlFields.Count.ToString() + " field(s)";
+
+                //Symbol
+                List<string> symbolFields = urlStep.SymbolFields;
+                // The column 6 cell is rebuilt each time so the combo box lists the current
+                // SymbolFields. Its controller has to be added again on the new cell.
+                grid[row, 6] = new SourceGrid.Cells.Cell(urlStep.SymbolField,
+                new SourceGrid.Cells.Editors.ComboBox(typeof(string), symbolFields, false));
+                grid[row, 6].AddController(symbolEvents);
+
+                grid.Invalidate();
+
+            }
+        }
+    }
+}

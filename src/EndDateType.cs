@@ -1,0 +1,11 @@
+namespace QualaTra.ValmeDex
+{
+	/// <summary>
+	/// TodayMinus means the end date is computed relative to today instead of fixed.
+	/// </summary>
+	public enum EndDateType
+	{
+		Custom,
+		TodayMinus
+	}
+}

@@ -1,0 +1,12 @@
+namespace QualaTra.ValmeDex
+{
+	/// <summary>
+	/// Retry repeats the failed page; Stop ends the whole run.
+	/// </summary>
+	public enum ErrowBrowsingResponse
+	{
+		Continue,
+		Stop,
+		Retry
+	}
+}

@@ -1,0 +1,7 @@
+namespace QualaTra.ValmeDex
+{
+	/// <summary>
+	/// Signals that a run has stopped.
+	/// </summary>
+	public delegate void Stopped();
+}
