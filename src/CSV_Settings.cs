@@ -127,7 +127,7 @@ public class CSV_Settings : Form
       foreach (UrlParamInfo urlField in this.urlStep.UrlFields)
       {
         args.Add(urlField.Valeur);
-        if (urlField.Type == UrlParamInfoType.TickerTradeStation)
+        if (urlField.Type == UrlParamInfoType.Symbol)
         {
           this.currentSymbol = urlField.Valeur;
           bool useSymbolField = false;
@@ -201,8 +201,8 @@ public class CSV_Settings : Form
         }
       }
       else
-        startPath = this.urlStep.aml();
-      startPath.aia = lineItemDownload.URLPath.aia;
+        startPath = this.urlStep.GetDefaultDate();
+      startPath.behavior = lineItemDownload.URLPath.behavior;
       int stepIndex = -1;
       // The step is found by reference in the item's list. It stays -1 when absent, in which case
       // no earlier steps are replayed.
@@ -223,15 +223,15 @@ public class CSV_Settings : Form
         for (int i = 0; i < stepIndex; ++i)
         {
           URLPath previousUrl = this.downloadItem.UrlSteps[i].GetCompleteUrl(this.downloadItem.Settings, this.downloadItem.Settings.StartDate, this.downloadItem.Settings.EndDate);
-          URLPath stepPath = this.downloadItem.UrlSteps[i].aml(previousUrl);
-          if (stepPath.aic().Count > 0)
-            previousPage = stepPath.aic()[stepPath.aic().Count - 1].URL;
-          this.worker.pb(this.downloadItem.UrlSteps[i], previousPage, (object) null, stepPath, this.currentSymbol, new DateTime(), false, true, false);
+          URLPath stepPath = this.downloadItem.UrlSteps[i].PrepareURLPath(previousUrl);
+          if (stepPath.Paths.Count > 0)
+            previousPage = stepPath.Paths[stepPath.Paths.Count - 1].URL;
+          this.worker.GetContent(this.downloadItem.UrlSteps[i], previousPage, (object) null, stepPath, this.currentSymbol, new DateTime(), false, true, false);
         }
       }
       URLPath currentUrl = this.urlStep.GetCompleteUrl(this.downloadItem.Settings, startPath, this.downloadItem.Settings.StartDate, this.downloadItem.Settings.EndDate);
-      URLPath currentPath = this.urlStep.aml(currentUrl);
-      this.worker.pb(this.urlStep, previousPage, (object) null, currentPath, this.currentSymbol, new DateTime(), false, true, false);
+      URLPath currentPath = this.urlStep.PrepareURLPath(currentUrl);
+      this.worker.GetContent(this.urlStep, previousPage, (object) null, currentPath, this.currentSymbol, new DateTime(), false, true, false);
     }
 
     private void OnPreviewPageShown(object sender, EventArgs e)
@@ -309,7 +309,7 @@ public class CSV_Settings : Form
       base.OnClosing(e);
       if (this.worker == null)
         return;
-      this.worker.aoi();
+      this.worker._StopDownload();
     }
 
     private void OnSendEnd()
@@ -319,7 +319,7 @@ public class CSV_Settings : Form
         // After disposal the worker is stopped instead of touching controls.
         if (this.IsDisposed)
         {
-          this.worker.aoi();
+          this.worker._StopDownload();
         }
         else
         {
@@ -358,7 +358,7 @@ public class CSV_Settings : Form
           return;
         if (this.IsDisposed)
         {
-          this.worker.aoi();
+          this.worker._StopDownload();
         }
         else
         {
@@ -388,7 +388,7 @@ public class CSV_Settings : Form
       {
         if (this.IsDisposed)
         {
-          this.worker.aoi();
+          this.worker._StopDownload();
         }
         else
         {
@@ -413,7 +413,7 @@ public class CSV_Settings : Form
         string value = urlField.Valeur;
         // For ticker, date and custom parameters, the status lists the resolved Valeur2 rather
         // than the raw entry.
-        if (urlField.Type == UrlParamInfoType.TickerTradeStation || urlField.Type == UrlParamInfoType.Date || urlField.Type == UrlParamInfoType.Custom)
+        if (urlField.Type == UrlParamInfoType.Symbol || urlField.Type == UrlParamInfoType.Date || urlField.Type == UrlParamInfoType.Custom)
           value = urlField.Valeur2;
         // A parameter with a blank field name is listed as its value alone.
         if (urlField.Field.Trim().Length > 0)
@@ -428,7 +428,7 @@ public class CSV_Settings : Form
     {
       if (this.IsDisposed)
       {
-        this.worker.aoi();
+        this.worker._StopDownload();
       }
       else
       {
@@ -444,7 +444,7 @@ public class CSV_Settings : Form
             return;
           if (this.InvokeRequired)
             this.Invoke(new MethodInvoker(() => this.SetOutput()));
-          this.worker.aoi();
+          this.worker._StopDownload();
         }
         catch (InvalidOperationException ex)
         {
@@ -458,7 +458,7 @@ public class CSV_Settings : Form
       {
         if (this.IsDisposed)
         {
-          this.worker.aoi();
+          this.worker._StopDownload();
           this.labelStatus.Text = "Error while fetching : " + url;
           return ErrowBrowsingResponse.Stop;
         }

@@ -126,9 +126,9 @@ namespace QualaTra.ValmeDex
             string src = string.Empty;
             if (currentUrlStep >= 1)
             {
-                if (currentUrlStep < urls.Items.Count)
+                if (currentUrlStep < urls.Paths.Count)
                 {
-                    src = urls.Items[currentUrlStep].URL;
+                    src = urls.Paths[currentUrlStep].URL;
                     currentUrlStep++;
                 }
                 else
@@ -150,11 +150,11 @@ namespace QualaTra.ValmeDex
                 urls = urlStep.GetCompleteUrl(downloadItem.Settings, downloadItem.Settings.StartDate, downloadItem.Settings.EndDate);
 
                 // An empty expansion stops replay here and does not go on to the next step.
-                if (urls.Items.Count == 0)
+                if (urls.Paths.Count == 0)
                     return;
                
-                src = urls.Items[0].URL;
-                if (urls.Items.Count > 1)
+                src = urls.Paths[0].URL;
+                if (urls.Paths.Count > 1)
                     currentUrlStep = 1;
                 else
                     currentUrlIndex++;

@@ -26,13 +26,6 @@ namespace QualaTra.ValmeDex
     /// <summary>
     /// Set of events used to return information about the download progress
     /// </summary>
-    public delegate void BrowsingPageInfo(UrlStep urlStep, string message, Object tag);
-    public delegate void BrowsingPageComplete(UrlStep urlStep, string content, string completeUrl, string currentTicker, DateTime currentDate, double progress, string progressMessage, bool isLastURL, Object tag);
-    public delegate ErrowBrowsingResponse ErrorBrowsingPage(UrlStep urlStep, string message, string completeUrl, Object tag, bool uncheck);
-    public delegate void BrowsingPageStarted(UrlStep urlStep, string url, bool isRetry, Object tag);
-    public delegate void Stopped();
-    public delegate void SendError(string fileName, string message);
-    public delegate void SendEnd();
 
     public partial class DownloadContentWorker
     {
@@ -758,7 +751,7 @@ namespace QualaTra.ValmeDex
                 List<GetContentContainer> lstContainer = new List<GetContentContainer>();
                 // Paths with custom POST fields go through a hidden browser created on the main
                 // form's UI thread, because the browser control must live on that thread.
-                if (urlPathStep.MainURL.GetCustomPostFields().Count > 0)
+                if (urlPathStep.behavior.bFunctions.Count > 0)
                 {
                     HiddenBrowser browser = null;
                     try
@@ -769,8 +762,7 @@ namespace QualaTra.ValmeDex
                             form.Invoke(new MethodInvoker(
                                 () =>
                                 {
-                                    browser = new HiddenBrowser(urlPathStep.URL, urlPathStep.CustomPostFields);
-                                    browser.Complete += new QualaTra.ValmeDex.HiddenBrowser.DownloadComplete(browser_Complete);
+                                    browser = new HiddenBrowser(urlPathStep.behavior, this, urlStep, tag);
                                     browser.Show();
                                 }
                                 ));
@@ -816,13 +808,13 @@ namespace QualaTra.ValmeDex
                 {
                     string prevUrl = string.Empty;
 
-                    for (int i = 0; i < urlPathStep.Urls.Count; i++)
+                    for (int i = 0; i < urlPathStep.Paths.Count; i++)
                     {
                         // Check if we need to squit the downloading thread
                         if (_isToClose)
                             return false;
 
-                        string s1 = urlPathStep.Urls[i].URL;
+                        string s1 = urlPathStep.Paths[i].URL;
                         // Only the containers of the last URL survive the loop; earlier URLs are
                         // requested for their side effects, such as cookies, and as referers.
                         lstContainer.Clear();
@@ -834,12 +826,12 @@ namespace QualaTra.ValmeDex
                         if (string.IsNullOrEmpty(refererURL))
                             refererUrl = prevUrl;
 
-                        if (!string.IsNullOrEmpty(urlPathStep.Urls[i].RefererURL))
-                            refererUrl = urlPathStep.Urls[i].RefererURL;
+                        if (!string.IsNullOrEmpty(urlPathStep.Paths[i].RefererURL))
+                            refererUrl = urlPathStep.Paths[i].RefererURL;
 
                         prevUrl = s1;
 
-                        lstContainer.AddRange(GetContent(s1, urlPathStep.Urls[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Urls[i].ProgressMessage, tag));
+                        lstContainer.AddRange(GetContent(s1, urlPathStep.Paths[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Paths[i].ProgressMessage, tag));
                     }
                 }
 
@@ -898,7 +890,7 @@ namespace QualaTra.ValmeDex
                     // The handler's answer decides the result: Continue counts as success, Retry
                     // recurses with isRetry set, and Stop or any other answer fails. Each retry
                     // adds a stack frame.
-                    ErrowBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Urls[0].URL, tag, tryAgain);
+                    ErrowBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
                     {
                         if (r == ErrowBrowsingResponse.Continue)
                             return true;
@@ -913,7 +905,7 @@ namespace QualaTra.ValmeDex
                 {
                     General.WriteLine(LogType.Always, LogLevel.Error, c.ToString());
 
-                    ErrowBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Urls[0].URL, tag, false);
+                    ErrowBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
                     if (r1 == ErrowBrowsingResponse.Continue)
                         return true;
                     if (r1 == ErrowBrowsingResponse.Stop)
@@ -1566,7 +1558,7 @@ namespace QualaTra.ValmeDex
                 {
                     // With a single entry, the container keeps the download's name instead of the
                     // entry name.
-                    using (ZipFile zipfile = ZipFile.Read(buffer))
+                    using (Ionic.Zip.ZipFile zipfile = Ionic.Zip.ZipFile.Read(new MemoryStream(buffer)))
                     {
                         foreach (ZipEntry zipfileentry in zipfile)
                         {

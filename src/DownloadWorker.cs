@@ -58,12 +58,12 @@ namespace QualaTra.ValmeDex
 
             this.m_DownloadWorkerForm = new DownloadContentWorker();
             
-            this.m_DownloadWorkerForm.BrowsingPageInfo      += new BrowsingPageInfo    (oScript_BrowsingPageInfo);
-            this.m_DownloadWorkerForm.BrowsingPageStarted   += new BrowsingPageStarted (oScript_BrowsingPageStarted);
-            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageComplete);
+            this.m_DownloadWorkerForm.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
+            this.m_DownloadWorkerForm.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageComplete(url, string.Empty);
+            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageStarted);
             this.m_DownloadWorkerForm.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
             this.m_DownloadWorkerForm.SendEnd               += new SendEnd              (Result_SendEnd);
-            this.m_DownloadWorkerForm.SendError             += new SendError            (oScript_SendError);
+            this.m_DownloadWorkerForm.SendError             += (url, error) => oScript_SendError(null, url, false, null);
             this.m_DownloadWorkerForm.Stopped               += new Stopped              (Result_SendStopped);
             
             this.m_DownloadWorkerForm.Init(item, null);
@@ -85,7 +85,7 @@ namespace QualaTra.ValmeDex
 		public void Stop()
 		{
             if (this.m_DownloadWorkerForm != null)
-                this.m_DownloadWorkerForm.Clear();
+                this.m_DownloadWorkerForm._StopDownload();
 		}
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace QualaTra.ValmeDex
             bool addCsvExcelFilter;
             bool hosts;
 
-            Dictionary<string, List<string>> lists = FieldsControl.AzGetHosts(item, out hosts);
+            Dictionary<string, List<string>> lists = FieldsControl.GetFields(item, out hosts);
             setCsvFilter = item.HasCsvFile();
 
             foreach (string connectedSymbol in lists.Keys)

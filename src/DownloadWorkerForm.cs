@@ -58,13 +58,11 @@ namespace QualaTra.ValmeDex
 
             this.m_DownloadWorker = new DownloadContentWorker();
             
-            this.m_DownloadWorker.BrowsingPageStarted += new BrowsingPageStarted(DownloadWorkerForm_SendPageInfo);
-            // BrowsingPageComplete goes to the handler named BrowsingPageStarted, and
-            // BrowsingPageStarted goes to SendPageInfo.
-            this.m_DownloadWorker.BrowsingPageComplete += new BrowsingPageComplete(DownloadWorkerForm_BrowsingPageStarted);
+            this.m_DownloadWorker.BrowsingPageStarted += (urlStep, url, isRetry, tag) => DownloadWorkerForm_BrowsingPageStarted(url, string.Empty);
+            this.m_DownloadWorker.BrowsingPageComplete += new BrowsingPageComplete(DownloadWorkerForm_SendPageInfo);
             this.m_DownloadWorker.ErrorBrowsingPage += new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage);
             this.m_DownloadWorker.Stopped += new Stopped(DownloadWorkerForm_Stopped);
-            this.m_DownloadWorker.SendError += new SendError(DownloadWorkerForm_SendError);
+            this.m_DownloadWorker.SendError += (url, error) => DownloadWorkerForm_SendError(null, url, false, null);
             this.m_DownloadWorker.SendEnd += new SendEnd(DownloadWorkerForm_SendEnd);
             
             this.m_DownloadWorker.Init(this.m_DownloadItem, null);
@@ -91,7 +89,7 @@ namespace QualaTra.ValmeDex
             // touched. Calls from another thread are sent back to the UI thread through Invoke.
             if (this.IsDisposed)
             {
-                this.m_DownloadWorker.Clear();
+                this.m_DownloadWorker._StopDownload();
             }
             else
             {
@@ -119,7 +117,7 @@ namespace QualaTra.ValmeDex
         {
             if (this.IsDisposed)
             {
-                this.m_DownloadWorker.Clear();
+                this.m_DownloadWorker._StopDownload();
             }
             else
             {
@@ -172,7 +170,7 @@ namespace QualaTra.ValmeDex
         {
             if (this.IsDisposed)
             {
-                this.m_DownloadWorker.Clear();
+                this.m_DownloadWorker._StopDownload();
             }
             else
             {
@@ -180,7 +178,7 @@ namespace QualaTra.ValmeDex
                 {
                     if (this.InvokeRequired == true)
                     {
-                        this.Invoke(new BrowsingPageStarted(DownloadWorkerForm_SendPageInfo), new object[] { urlStep, downUrl, completeUrl, symbol, currentDate, percentage, additionalError, allRetryHaveFailed, tag });
+                        this.Invoke(new BrowsingPageComplete(DownloadWorkerForm_SendPageInfo), new object[] { urlStep, downUrl, completeUrl, symbol, currentDate, percentage, additionalError, allRetryHaveFailed, tag });
                     }
                 }
                 catch (InvalidOperationException)
@@ -202,7 +200,7 @@ namespace QualaTra.ValmeDex
             {
                 if (this.IsDisposed == true)
                 {
-                    this.m_DownloadWorker.Clear();
+                    this.m_DownloadWorker._StopDownload();
                     return ErrowBrowsingResponse.Stop;
                 }
                 else

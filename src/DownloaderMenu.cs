@@ -275,11 +275,10 @@ namespace QualaTra.ValmeDex
                     FilterItem filter = new FilterItemCustomList(true, new List<string>(obj.Value));
                     foreach (UrlStep step in downloader.UrlSteps)
                     {
-                        if (step.ContentType != UrlContentTypes.Additional_Data)
                         {
                             foreach (UrlParamInfo urlInfo in step.UrlFields)
                             {
-                                if (urlInfo.Type == UrlParamType.IDENTIFIER)
+                                if (urlInfo.Type == UrlParamInfoType.Symbol)
                                 {
                                     //Set symbol
                                     urlInfo.Data = new List<FilterItem>(new FilterItem[] { filter });
@@ -372,7 +371,7 @@ namespace QualaTra.ValmeDex
             bool categoryIsSymbol = false;
 
             List<string> codeControls = new List<string>();
-            Dictionary<string, List<string>> dicFieldValues = FieldsControl.GetFieldValues(item, out bool newVersion);
+            Dictionary<string, List<string>> dicFieldValues = FieldsControl.GetFields(item, out bool newVersion);
             //Any symbols in the URL
             bool symbolsInUrl = false;
 
@@ -398,7 +397,7 @@ namespace QualaTra.ValmeDex
                 {
                     // Only the first IDENTIFIER field of a step counts. The start/end-date flag
                     // needs that step's Settings.TimeFrame to be present.
-                    if (info.Type == UrlParamType.IDENTIFIER)
+                    if (info.Type == UrlParamInfoType.Symbol)
                     {
                         //Check if symbol is in URL
                         symbolsInUrl = true;

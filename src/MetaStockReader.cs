@@ -331,7 +331,7 @@ namespace QualaTra.ValmeDex
                 // and that count includes the header itself.
                 br.ReadUInt16();
                 UInt16 recordCount = br.ReadUInt16();
-                int flags = e.fields.flags();
+                int flags = e.fields.getOffsetValue();
                 // Each record is flags × 4 bytes long. The 4 header bytes already read are
                 // subtracted, so flags 5 skips 16 more bytes and the first data record starts
                 // aligned.

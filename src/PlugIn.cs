@@ -110,7 +110,7 @@ namespace QualaTra.ValmeDex
 
                 MainScriptVariables.AddMainScriptType(Tr._(0x6c688a1b), Tr._(0x6c68416f), typeof(QSDownloader), false);
                 MainScriptVariables.AddReferencedType(typeof(QSDownloader), false);
-                DownloadContentWorker.Init();
+                DownloadContentWorker.UnlockwithoutSchemeRegistry();
                 downaderMenu = new DownloaderMenu(host);
                 downaderMenu.Init();
             }
@@ -160,7 +160,7 @@ namespace QualaTra.ValmeDex
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetDownloaderMenuSpec(header.DatabaseName);
+                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -220,7 +220,7 @@ namespace QualaTra.ValmeDex
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetDownloaderMenuSpec(isIntradayDownloader);
+                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -265,7 +265,7 @@ namespace QualaTra.ValmeDex
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetDownloaderMenuSpec(header.DatabaseName);
+                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
                 // The menu downloader is used only when it downloads by symbol; a list-only
                 // downloader cannot take the symbol list, so the user is asked instead.
                 if (spec != null && spec.IsBySymbol)
@@ -311,7 +311,7 @@ namespace QualaTra.ValmeDex
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetDownloaderMenuSpec(isIntradayDownloader);
+                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null && spec.IsBySymbol)
                 {
                     DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
@@ -341,7 +341,7 @@ namespace QualaTra.ValmeDex
 
         public List<ToolStripItem> GetSymbolsDownloadMenu(List<string> symbols, bool useManager, WaitCallback completed, object state)
         {
-            return downaderMenu.GetSymbolsDownloadMenu(symbols, useManager);
+            return downaderMenu.GetDownloaderMenu(symbols, useManager);
         }
 
         /// <summary>
@@ -815,7 +815,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloadersBy(onhistorical, true);
+                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, true);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -844,7 +844,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloadersBy(onhistorical, false);
+                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, false);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -1266,6 +1266,14 @@ namespace QualaTra.ValmeDex
                 ShowDownloaderForm();
                 return null;
             }
+        }
+
+        internal static void AddDataWindow(string[] categories)
+        {
+        }
+
+        internal static void DownloadItemsWithDefaultSettings(ListItemsItem item)
+        {
         }
 
         private System.Timers.Timer m_Chronometre;

@@ -101,7 +101,7 @@ namespace QualaTra.ValmeDex
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		{
 		UrlStep urlStep = (UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag;
-		if (urlStep.ContentType != ContentType.None)
+		if (urlStep.ContentType != ContentType.Nothing)
 		{
 		CSV_Settings settings = new CSV_Settings(DownloadItemController.Item, urlStep); 
 		try
@@ -147,7 +147,7 @@ namespace QualaTra.ValmeDex
 		if (urlStep.ContentType != ct1)
 		{
 		urlStep.ContentType = ct1;
-		if (urlStep.ContentType == ContentType.None)
+		if (urlStep.ContentType == ContentType.Nothing)
 		{
 		// With no content type, the Settings are dropped and column 4 becomes an empty cell, so
 		// the Selection button disappears with them.
@@ -367,7 +367,7 @@ namespace QualaTra.ValmeDex
 		grdUrls[j, 3].AddController(contentTypeController);
 		grdUrls[j, 3].View = editableView;
 
-		if (urlStep.ContentType != ContentType.None)
+		if (urlStep.ContentType != ContentType.Nothing)
 		{
 		grdUrls[j, 4] = new SrcCell.Button(StringTable.Selection);
 		grdUrls[j, 4].AddController(contentSettingsController);
@@ -444,7 +444,7 @@ namespace QualaTra.ValmeDex
 		grdUrls[i, 3] = new SrcCell.Cell(urlStep.ContentType.ToString(), new SourceGrid.Cells.Editors.ComboBox(typeof(System.String), Enum.GetNames(typeof(ContentType)), true));
 		grdUrls[i, 3].AddController(contentTypeController);
 		grdUrls[i, 3].View = editableView;
-		if (urlStep.ContentType != ContentType.None)
+		if (urlStep.ContentType != ContentType.Nothing)
 		{
 		grdUrls[i, 4] = new SrcCell.Button(StringTable.Selection);
 		grdUrls[i, 4].AddController(contentSettingsController);
