@@ -383,8 +383,8 @@ namespace QualaTra.ValmeDex
             tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 55F));
             tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 20F));
             tableLayoutPanel2.Controls.Add(btnClose, 3, 0);
-            tableLayoutPanel2.Controls.Add(btnGo, 0, 0);
-            tableLayoutPanel2.Controls.Add(btnAdd, 1, 0);
+            tableLayoutPanel2.Controls.Add(btnGo, 1, 0);
+            tableLayoutPanel2.Controls.Add(btnAdd, 2, 0);
             tableLayoutPanel2.Controls.Add(panel1, 0, 0);
             tableLayoutPanel2.Dock = DockStyle.Fill;
             tableLayoutPanel2.Location = new Point(3, 3);

@@ -749,7 +749,7 @@ namespace QualaTra.ValmeDex
             try
             {
                 List<GetContentContainer> lstContainer = new List<GetContentContainer>();
-                // Paths with custom POST fields go through a hidden browser created on the main
+                // Paths with browser actions go through a hidden browser created on the main
                 // form's UI thread, because the browser control must live on that thread.
                 if (urlPathStep.behavior.bFunctions.Count > 0)
                 {
@@ -764,6 +764,7 @@ namespace QualaTra.ValmeDex
                                 {
                                     browser = new HiddenBrowser(urlPathStep.behavior, this, urlStep, tag);
                                     browser.Show();
+                                    browser.NextAction();
                                 }
                                 ));
 
@@ -776,7 +777,7 @@ namespace QualaTra.ValmeDex
                                 t = t.Add(new TimeSpan(0, 0, 1));
                                 if (t.TotalSeconds > 120)
                                 {
-                                    browser.Close();
+                                    form.Invoke(new MethodInvoker(browser.Close));
                                     break;
                                 }
                             }

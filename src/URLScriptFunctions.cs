@@ -45,5 +45,11 @@ namespace QualaTra.ValmeDex
             m_line.URLPaths.Add(path);
             return path;
         }
+
+        [JScriptFieldDescription("Get the browser actions of a download path", new string[] { "Path" })]
+        public BrowserActions GetBrowserActions(URLPath path)
+        {
+            return path.behavior;
+        }
     }
 }

@@ -9,10 +9,4 @@ namespace QualaTra.ValmeDex
     }
 
     public class DownloadDataForm : System.Windows.Forms.Form { }
-
-    public class DetectPostFields : System.Windows.Forms.Form
-    {
-        public DetectPostFields(System.Collections.Generic.Dictionary<string, string> fields, string url, IDetectFieldInterface parent) { }
-        public string Headers { get; set; }
-    }
 }

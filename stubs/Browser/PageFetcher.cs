@@ -118,6 +118,11 @@ namespace csExWB
                         disposition = response.Headers["Content-Disposition"];
                         contentType = http != null ? (response.ContentType ?? string.Empty)
                             : (Regex.IsMatch(uri.AbsolutePath, @"\.html?$", RegexOptions.IgnoreCase) ? "text/html" : string.Empty);
+                        // Without a Content-Type the body is sniffed, as browsers do: markup is a page.
+                        if (contentType.Length == 0 && Encoding.UTF8.GetString(result.Body).TrimStart().StartsWith("<"))
+                        {
+                            contentType = "text/html";
+                        }
                     }
                 }
                 result.IsHtml = contentType.IndexOf("html", StringComparison.OrdinalIgnoreCase) >= 0
