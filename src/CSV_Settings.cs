@@ -114,8 +114,9 @@ public class CSV_Settings : Form
       this.worker.Init(this.downloadItem, this.urlStep);
       this.textStatus.Text = "Click on next to start the download... ";
       // The download runs on a pool thread so the form stays responsive. Its callbacks marshal
-      // back to the UI thread themselves.
-      ThreadPool.QueueUserWorkItem(new WaitCallback(this.StartDownload));
+      // back to the UI thread themselves. It is queued once the form's handle is complete: under
+      // Mono, Load comes before the form knows its thread, and InvokeRequired is false until then.
+      this.BeginInvoke(new MethodInvoker(() => ThreadPool.QueueUserWorkItem(new WaitCallback(this.StartDownload))));
     }
 
     private void StartDownload(object state)
@@ -194,7 +195,7 @@ public class CSV_Settings : Form
         try
         {
           if (this.InvokeRequired)
-            this.Invoke(new MethodInvoker(() => lineItemDownload.URLPaths.AddRange(this.urlStep.Url.URLPaths)));
+            this.Invoke(new MethodInvoker(() => { using (Settings.SelectURLSettings selectURLSettings = new Settings.SelectURLSettings(lineItemDownload.URLPaths)) { selectURLSettings.ShowDialog(this); startPath = selectURLSettings.SelectedPath; } }));
         }
         catch (InvalidOperationException ex)
         {
@@ -202,6 +203,8 @@ public class CSV_Settings : Form
       }
       else
         startPath = this.urlStep.GetDefaultDate();
+      if (startPath == null)
+        return;
       startPath.behavior = lineItemDownload.URLPath.behavior;
       int stepIndex = -1;
       // The step is found by reference in the item's list. It stays -1 when absent, in which case
@@ -305,7 +308,10 @@ public class CSV_Settings : Form
 
     protected override void OnClosing(CancelEventArgs e)
     {
-      // Closing the form stops the worker so callbacks stop arriving for it.
+      // Closing the form stops the worker so callbacks stop arriving for it. Finish keeps the
+      // edited settings on the step.
+      if (this.DialogResult == DialogResult.OK)
+        this.urlStep.Settings = this.csvImport.SaveData((string) null, new List<string>(), new List<string>());
       base.OnClosing(e);
       if (this.worker == null)
         return;
@@ -424,7 +430,7 @@ public class CSV_Settings : Form
       return stringBuilder.ToString();
     }
 
-    private void OnBrowsingPageComplete(UrlStep step, string url, string title, string text, DateTime date, double progress, string extra, bool silent, object state)
+    private void OnBrowsingPageComplete(UrlStep step, string text, string title, string ticker, DateTime date, double progress, string extra, bool silent, object state)
     {
       if (this.IsDisposed)
       {
@@ -443,7 +449,7 @@ public class CSV_Settings : Form
           if (step != this.urlStep)
             return;
           if (this.InvokeRequired)
-            this.Invoke(new MethodInvoker(() => this.SetOutput()));
+            this.Invoke(new MethodInvoker(() => { this.downloadedContent = text; this.SetOutput(); this.wizard.NextEnabled = true; }));
           this.worker._StopDownload();
         }
         catch (InvalidOperationException ex)
@@ -452,7 +458,7 @@ public class CSV_Settings : Form
       }
     }
 
-    private ErrowBrowsingResponse OnErrorBrowsingPage(UrlStep step, string url, string message, object state, bool lastTry)
+    private ErrowBrowsingResponse OnErrorBrowsingPage(UrlStep step, string message, string url, object state, bool lastTry)
     {
       try
       {
@@ -477,7 +483,7 @@ public class CSV_Settings : Form
         // When called off the UI thread, the handler calls itself again through Invoke so the
         // retry counter and label are only touched on the UI thread. The returned response comes
         // back through Invoke.
-        return (ErrowBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, url, message, state, lastTry);
+        return (ErrowBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, message, url, state, lastTry);
       }
       catch (ObjectDisposedException ex)
       {
