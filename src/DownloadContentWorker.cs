@@ -616,7 +616,7 @@ namespace QualaTra.ValmeDex
                     {
                         if (li.URLPaths.Count == 0)
                         {
-                            URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, li.URLPath, _item.Settings.StartDate, tickerDate);
+                            URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, li.URLPath, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                             if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, false, true, false))
                                 hasError = false;
                         }
@@ -629,7 +629,7 @@ namespace QualaTra.ValmeDex
                             bool isProgress = li.URLPaths.Count > 1;
                             foreach (URLPath urlPath1 in li.URLPaths)
                             {
-                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, urlPath1, _item.Settings.StartDate, tickerDate);
+                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, urlPath1, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                                 urlPath = li.UrlStep.PrepareURLPath(urlPath);
                                 if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, isProgress, (i == li.URLPaths.Count - 1), false))
                                     hasError = false;

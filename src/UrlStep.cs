@@ -134,9 +134,11 @@ namespace QualaTra.ValmeDex
         }
 
         /// <summary>
-        /// Puts the fields' current values and the dates into each URL of the path.
+        /// Puts the fields' values and the dates into each URL of the path. A line passes its own
+        /// copy of the fields (posted when the step posts), as the step's fields are shared by the
+        /// lines downloading at the same time; without it the step's current values are used.
         /// </summary>
-        public URLPath GetCompleteUrl(DownloadItemSettings settings, URLPath urlPath, DateTime startDate, DateTime endDate)
+        public URLPath GetCompleteUrl(DownloadItemSettings settings, URLPath urlPath, DateTime startDate, DateTime endDate, List<UrlParamInfo> fields = null)
         {
             if (settings != null && settings.IsToday)
                 startDate = DateTime.Today;
@@ -148,10 +150,10 @@ namespace QualaTra.ValmeDex
                 string url = ReplaceDates(item.URL ?? string.Empty, startDate, endDate);
                 if (EncodingTypeForPostMethod == null)
                 {
-                    foreach (UrlParamInfo field in UrlFields)
+                    foreach (UrlParamInfo field in fields ?? UrlFields)
                         url = SetParameter(url, field.Field, field.Valeur2 ?? string.Empty);
                 }
-                complete.AddURL(url, item.ProgressMessage, item.RefererURL, item.CustomPostFields);
+                complete.AddURL(url, item.ProgressMessage, item.RefererURL, item.CustomPostFields ?? (EncodingTypeForPostMethod == null ? null : fields));
             }
             return complete;
         }

@@ -94,10 +94,10 @@ namespace QualaTra.DataManipulation
         }
     }
 
-    /// <summary>The host's converter of spreadsheet files to CSV files.</summary>
+    /// <summary>The host's converter of spreadsheet files to CSV text.</summary>
     public static class ApplicationConversion
     {
-        /// <summary>Converts each sheet to a CSV file of the folder: (sheet name, file path).</summary>
+        /// <summary>Converts each sheet to CSV text: (sheet name, CSV text).</summary>
         public static List<KeyValuePair<string, string>> ConvertExcelToCSV(string file, string folder)
         {
             List<KeyValuePair<string, string>> result = new List<KeyValuePair<string, string>>();
@@ -106,8 +106,7 @@ namespace QualaTra.DataManipulation
             {
                 do
                 {
-                    string path = Path.Combine(folder, Path.GetFileNameWithoutExtension(file) + "_" + reader.Name + ".csv");
-                    using (StreamWriter writer = new StreamWriter(path))
+                    using (StringWriter writer = new StringWriter())
                     {
                         while (reader.Read())
                         {
@@ -116,8 +115,8 @@ namespace QualaTra.DataManipulation
                                 values[i] = Convert.ToString(reader.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
                             writer.WriteLine(string.Join(",", values));
                         }
+                        result.Add(new KeyValuePair<string, string>(reader.Name, writer.ToString()));
                     }
-                    result.Add(new KeyValuePair<string, string>(reader.Name, path));
                 } while (reader.NextResult());
             }
             return result;

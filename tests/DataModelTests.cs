@@ -34,6 +34,7 @@ namespace ValmeDex.Tests
             using (LocalServer server = new LocalServer())
             {
                 DownloadItem item = MakeItem(server.Url);
+                item.Settings.DefaultNbThreads = 4;
                 Assert.Equal(4, DownloadContentWorker.GetAllDownloadItems(item).Count);
 
                 ManualResetEvent done = new ManualResetEvent(false);
