@@ -67,6 +67,24 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
+        public void FieldsGivenToDownloadDataDirectlySetCustomValuesAndOtherFields()
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                DownloadItem item = Store(new UrlStep(server.Url + "p?s=&k=&t="));
+                item.UrlSteps[0].UrlFields.Add(new UrlParamInfo("k", string.Empty, UrlParamInfoType.Custom));
+                item.UrlSteps[0].UrlFields.Add(new UrlParamInfo("t", string.Empty, UrlParamInfoType.Nothing));
+                PlugIn.DownloadItemList.SaveItem(item);
+                ManualResetEvent done = new ManualResetEvent(false);
+
+                PluginCommands.Call(DownloadDataDirectly, item.Category, item.Name, new[] { "FDA" }, true, new WaitCallback(s => done.Set()), null, new[] { "k=u|v", "t=z" });
+
+                Assert.True(done.WaitOne(20000));
+                Assert.Equal(new[] { "/p?s=FDA&k=u&t=z", "/p?s=FDA&k=v&t=z" }, server.Requests);
+            }
+        }
+
+        [Fact]
         public void SymbolAnswered404IsReportedAndTheRunEnds()
         {
             using (LocalServer server = new LocalServer())
@@ -185,18 +203,22 @@ namespace ValmeDex.Tests
         {
             using (LocalServer server = new LocalServer())
             {
-                server.Add("/a?s=SPA", "login");
-                server.Add("/b?s=SPA", "2024-01-05,50");
+                foreach (string symbol in new[] { "SPA", "SPB" })
+                {
+                    server.Add("/a?s=" + symbol, "login");
+                    server.Add("/b?s=" + symbol, "2024-01-05," + symbol);
+                }
                 UrlStep step = new UrlStep(server.Url + "p?s=");
                 step.ScriptText = "var p = pathDownload.NewPath();\np.AddURL('a?s=' + pathDownload.Symbol, 'Login');\np.AddURL('b?s=' + pathDownload.Symbol, 'Prices');";
                 DownloadItem item = Store(step);
                 ManualResetEvent done = new ManualResetEvent(false);
 
-                PluginCommands.Call(DownloadDataDirectly, item.Category, item.Name, new[] { "SPA" }, true, new WaitCallback(s => done.Set()), null, null);
+                PluginCommands.Call(DownloadDataDirectly, item.Category, item.Name, new[] { "SPA", "SPB" }, true, new WaitCallback(s => done.Set()), null, null);
 
                 Assert.True(done.WaitOne(20000));
-                Assert.Equal(new[] { "/a?s=SPA", "/b?s=SPA" }, server.Requests);
-                Assert.Equal(new[] { "2024-01-05,50" }, ImportedRows("SPA"));
+                Assert.Equal(new[] { "/a?s=SPA", "/b?s=SPA", "/a?s=SPB", "/b?s=SPB" }, server.Requests);
+                Assert.Equal(new[] { "2024-01-05,SPA" }, ImportedRows("SPA"));
+                Assert.Equal(new[] { "2024-01-05,SPB" }, ImportedRows("SPB"));
             }
         }
 
