@@ -56,17 +56,18 @@ namespace QualaTra.ValmeDex
         }
 
         /// <summary>
-        /// The item's view was closed: its tab goes and the list is shown again.
+        /// The item's view was closed: the list is shown again and the view's tab goes (in this
+        /// order: the tab control fails when its selected tab is removed while it has the focus).
         /// </summary>
         public void SwitchView(ListItemsItem item)
         {
+            m_Tabs.SelectedTab = m_ListPage;
             TabPage page = GetPage(item);
             if (page != null)
             {
                 m_Tabs.TabPages.Remove(page);
                 page.Dispose();
             }
-            m_Tabs.SelectedTab = m_ListPage;
         }
 
         private TabPage GetPage(ListItemsItem item)
@@ -198,7 +199,6 @@ namespace QualaTra.ValmeDex
             this.m_List.Columns.Add("Last used", 120);
             this.m_List.Columns.Add("Days overdue", 85);
             this.m_List.ItemChecked += new ItemCheckedEventHandler(this.m_List_ItemChecked);
-            this.m_List.DoubleClick += new EventHandler(this.OnOpen);
             // 
             // m_ListPage
             // 

@@ -78,6 +78,7 @@ namespace ValmeDex.Tests
                 Assert.Equal(2, meta.GetItem<int>("QuantityOfSymbols"));
                 Assert.Equal(DateTime.Today, meta.GetItem<DateTime>("LastUsed").Date);
 
+                Find<Button>(view, "m_Close").Select();
                 Find<Button>(view, "m_Close").PerformClick();
                 Assert.True(view.IsDisposed);
                 Assert.Equal(1, Find<TabControl>(Manager(), "m_Tabs").TabCount);
