@@ -58,7 +58,7 @@ namespace QualaTra.ValmeDex
 				this.endDate.Enabled = true;
 			}
 
-			if( this.useLastDownloadDate.Checked )
+			if( this.useLastDownloadDate.Checked && this.item.Settings.LastDownloadDate > DateTime.MinValue )
 				this.endDate.Value = this.item.Settings.LastDownloadDate;
 		}
 

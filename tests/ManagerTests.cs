@@ -86,6 +86,15 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
+        public void LastDownloadDateOfANeverRunDownloaderCanBeChosen()
+        {
+            DownloadItem item = Store(null, "ND1");
+            PlugIn.OpenDownloader(item.GetListItem());
+            Find<CheckBox>(View(), "useLastDownloadDate").Checked = true;
+            Assert.False(Find<DateTimePicker>(View(), "endDate").Enabled);
+        }
+
+        [Fact]
         public void StopEndsALongRun()
         {
             using (LocalServer server = new LocalServer())
