@@ -124,6 +124,26 @@ namespace ValmeDex.Tests
             }
         }
 
+        [Fact]
+        public void StartDownloaderCommandFindsTheDownloaderOfADatabaseAndOfAPeriod()
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                DownloadItem byDatabase = Store(server, "HA1");
+                DatabaseHeader header = new DatabaseHeader();
+                header.AssociatedDownloadItem = byDatabase.Directory;
+                PluginCommands.Call(Tr._(0x6c6840b2), header);
+                Assert.Equal(byDatabase.Directory, View().ListItem.Directory);
+
+                DownloadItem byPeriod = Store(server, "PA1");
+                DataFile.SetData(Tr._(0x6c685c4d), byPeriod.Directory, true);
+                PluginCommands.Call(Tr._(0x6c6840b2), Tr._(0x6c6821cc));
+                DataFile.SetData(Tr._(0x6c685c4d), null, true);
+                Assert.Equal(byPeriod.Directory, View().ListItem.Directory);
+                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 2 && Find<Button>(View(), "m_Start").Enabled));
+            }
+        }
+
         /// <summary>
         /// Stores a downloader of a CSV of dates and closes for each symbol, up to today, that the
         /// server (when given) serves.
