@@ -15,7 +15,6 @@ namespace QualaTra.ValmeDex
             EndDate = DateTime.Today.AddYears(-1);
             IsToday = true;
             DefaultNbThreads = 1;
-            SendUpdatesEverySeconds = 5;
         }
 
         public DateTime StartDate { get; set; }
