@@ -70,10 +70,7 @@ namespace QualaTra.ValmeDex
             if (urlStep != null)
             {
                 DetectPostFieldsEditor f3 = sender as DetectPostFieldsEditor;
-                urlStep.UrlFields.Clear();
-                // urlStep is replaced by the editor's result. The stored row keeps pointing at the
-                // grid line that was clicked.
-                urlStep = f3.GetUrlStep();
+                urlStep.UrlFields = f3.GetUrlStep().UrlFields;
 
                 grid[row, 2].Value = urlStep.UrlFields.Count.ToString() + " field(s)";
 

@@ -8,6 +8,7 @@ namespace QualaTra.ValmeDex
 	using QualaTra.Sht.JScript;
 	using QualaTra.Structs;
 
+	[Serializable]
 	public class URLScript : ABListItems, IScriptClass
 	{
 		private string formula;

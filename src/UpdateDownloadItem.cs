@@ -333,12 +333,12 @@ namespace QualaTra.ValmeDex
 		grdUrls.Columns[7].Width = 40;
 		grdUrls.Columns[7].AutoSizeMode = SourceGrid.AutoSizeMode.None;
 
-		grdUrls[0, 8] = new SrcCell.ColumnHeader(StringTable.Down);
+		grdUrls[0, 8] = new SrcCell.ColumnHeader(StringTable.Copy);
 		grdUrls[0, 8].RemoveController(SourceGrid.Cells.Controllers.SortableHeader.Default);
 		grdUrls.Columns[8].Width = 40;
 		grdUrls.Columns[8].AutoSizeMode = SourceGrid.AutoSizeMode.None;
 
-		grdUrls[0, 9] = new SrcCell.ColumnHeader(StringTable.Copy);
+		grdUrls[0, 9] = new SrcCell.ColumnHeader(StringTable.Delete);
 		grdUrls[0, 9].RemoveController(SourceGrid.Cells.Controllers.SortableHeader.Default);
 		grdUrls.Columns[9].Width = 40;
 		grdUrls.Columns[9].AutoSizeMode = SourceGrid.AutoSizeMode.None;
@@ -389,11 +389,11 @@ namespace QualaTra.ValmeDex
 		grdUrls[j, 7].Editor.EditableMode = EditableMode.None;
 		grdUrls[j, 7].View = imageView;
 		grdUrls[j, 7].AddController(moveUpController);
-		grdUrls[j, 8] = new SrcCell.Image(AzResources.MoveDownImage);
+		grdUrls[j, 8] = new SrcCell.Image(AzResources.CopyImage);
 		grdUrls[j, 8].Editor.EditableMode = EditableMode.None;
 		grdUrls[j, 8].View = imageView;
 		grdUrls[j, 8].AddController(copyController);
-		grdUrls[j, 9] = new SrcCell.Image(AzResources.CheckmarkImage);
+		grdUrls[j, 9] = new SrcCell.Image(AzResources.DeleteImage);
 		grdUrls[j, 9].Editor.EditableMode = EditableMode.None;
 		grdUrls[j, 9].View = imageView;
 		grdUrls[j, 9].AddController(deleteController);
@@ -463,11 +463,11 @@ namespace QualaTra.ValmeDex
 		grdUrls[i, 7].Editor.EditableMode = EditableMode.None;
 		grdUrls[i, 7].View = imageView;
 		grdUrls[i, 7].AddController(moveUpController);
-		grdUrls[i, 8] = new SrcCell.Image(AzResources.MoveDownImage);
+		grdUrls[i, 8] = new SrcCell.Image(AzResources.CopyImage);
 		grdUrls[i, 8].Editor.EditableMode = EditableMode.None;
 		grdUrls[i, 8].View = imageView;
 		grdUrls[i, 8].AddController(copyController);
-		grdUrls[i, 9] = new SrcCell.Image(AzResources.CheckmarkImage);
+		grdUrls[i, 9] = new SrcCell.Image(AzResources.DeleteImage);
 		grdUrls[i, 9].Editor.EditableMode = EditableMode.None;
 		grdUrls[i, 9].View = imageView;
 		grdUrls[i, 9].AddController(deleteController);

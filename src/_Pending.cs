@@ -10,6 +10,11 @@ namespace QualaTra.ValmeDex
 
     public class DownloadDataForm : System.Windows.Forms.Form { }
 
+    public class CSV_Settings : System.Windows.Forms.Form
+    {
+        public CSV_Settings(DownloadItem item, UrlStep urlStepToLook) { }
+    }
+
     public class DetectPostFields : System.Windows.Forms.Form
     {
         public DetectPostFields(System.Collections.Generic.Dictionary<string, string> fields, string url, IDetectFieldInterface parent) { }

@@ -37,6 +37,16 @@ namespace AzGrid
             get { return Blank(); }
         }
 
+        public static Image CopyImage
+        {
+            get { return Blank(); }
+        }
+
+        public static Image DeleteImage
+        {
+            get { return Blank(); }
+        }
+
         static Image Blank()
         {
             return new Bitmap(16, 16);

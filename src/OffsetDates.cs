@@ -1,0 +1,73 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace QualaTra.ValmeDex
+{
+    /// <summary>
+    /// Sets the start date (the recent bound) and the end date (the older one) of a downloader as
+    /// a number of days before today. A start of 0 days is today.
+    /// </summary>
+    public class OffsetDates : Form
+    {
+        readonly DownloadItemSettings m_settings;
+        readonly NumericUpDown m_start = new NumericUpDown();
+        readonly NumericUpDown m_end = new NumericUpDown();
+
+        public OffsetDates(DownloadItemSettings settings)
+        {
+            m_settings = settings;
+            Text = "Offsets";
+            ClientSize = new Size(330, 100);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterParent;
+
+            AddOffset("Start date: days before today", 10, m_start, settings.IsToday ? DateTime.Today : settings.StartDate);
+            AddOffset("End date: days before today", 38, m_end, settings.EndDate);
+
+            Button ok = new Button();
+            ok.Text = "OK";
+            ok.SetBounds(164, 68, 75, 23);
+            ok.Click += OnOK;
+            Button cancel = new Button();
+            cancel.Text = "Cancel";
+            cancel.SetBounds(245, 68, 75, 23);
+            cancel.DialogResult = DialogResult.Cancel;
+            Controls.AddRange(new Control[] { ok, cancel });
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        void AddOffset(string text, int y, NumericUpDown days, DateTime date)
+        {
+            Label label = new Label();
+            label.Text = text;
+            label.SetBounds(8, y + 3, 220, 16);
+            days.SetBounds(240, y, 80, 20);
+            days.Maximum = 36500;
+            days.Value = Math.Min(days.Maximum, Math.Max(0, (DateTime.Today - date.Date).Days));
+            Controls.AddRange(new Control[] { label, days });
+        }
+
+        /// <summary>
+        /// Read from the text: under Mono a number typed in one box stays unparsed when the other
+        /// box is clicked next.
+        /// </summary>
+        static int Days(NumericUpDown days)
+        {
+            decimal value;
+            return decimal.TryParse(days.Text, out value) ? (int)value : (int)days.Value;
+        }
+
+        void OnOK(object sender, EventArgs e)
+        {
+            m_settings.StartDate = DateTime.Today.AddDays(-Days(m_start));
+            m_settings.EndDate = DateTime.Today.AddDays(-Days(m_end));
+            m_settings.IsToday = Days(m_start) == 0;
+            DialogResult = DialogResult.OK;
+        }
+    }
+}
