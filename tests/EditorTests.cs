@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
+using QualaTra.Structs;
+using QualaTra.ValmeDex;
+using SourceGrid;
+using Grid = SourceGrid.Grid;
+using Xunit;
+
+namespace ValmeDex.Tests
+{
+    /// <summary>
+    /// The downloader editor as a user drives it: its grid cells, buttons and dialogs.
+    /// </summary>
+    [Collection("Host")]
+    public class EditorTests
+    {
+        public EditorTests()
+        {
+            TestHost.Start();
+        }
+
+        [Fact]
+        public void GridEditsReachTheItem()
+        {
+            DownloadItem item = new DownloadItem();
+            Edit(item, (form, grid) =>
+            {
+                Press(form, "toolStripSignalAddUrl");
+                Press(form, "toolStripSignalAddUrl");
+                EditCell(grid, 1, 1, "http://127.0.0.1/a?s=X");
+                EditCell(grid, 1, 3, "CSV");
+                EditCell(grid, 1, 6, "_TICKERANDNAME_");
+                Click(grid, 1, 0);
+                Assert.IsType<SourceGrid.Cells.Button>(grid[1, 4]);
+                Press(form, "btnCancel");
+            });
+
+            Assert.Equal(2, item.UrlSteps.Count);
+            UrlStep step = item.UrlSteps[0];
+            Assert.Equal("http://127.0.0.1/a?s=X", step.Url);
+            Assert.Equal(ContentType.CSV, step.ContentType);
+            Assert.NotNull(step.Settings);
+            Assert.Equal("_TICKERANDNAME_", step.SymbolField);
+            Assert.True(step.IsSelected);
+        }
+
+        [Fact]
+        public void ActionColumnsDoWhatTheirHeadersSay()
+        {
+            DownloadItem item = new DownloadItem();
+            item.UrlSteps.Add(new UrlStep("a"));
+            item.UrlSteps.Add(new UrlStep("b"));
+            Edit(item, (form, grid) =>
+            {
+                Assert.Equal(new[] { "Up", "Copy", "Delete" }, new[] { grid[0, 7].DisplayText, grid[0, 8].DisplayText, grid[0, 9].DisplayText });
+                Click(grid, 2, 7);
+                Assert.Equal(new[] { "b", "a" }, Urls(item));
+                WhenDialog(StringTable.Attention, box => PressButton(box, "Yes"));
+                Click(grid, 1, 8);
+                Assert.Equal(new[] { "b", "b", "a" }, Urls(item));
+                Assert.NotSame(item.UrlSteps[0], item.UrlSteps[1]);
+                UrlStep copy = item.UrlSteps[0];
+                WhenDialog(StringTable.Attention, box => PressButton(box, "Yes"));
+                Click(grid, 1, 9);
+                Assert.Equal(new[] { "b", "a" }, Urls(item));
+                Assert.DoesNotContain(copy, item.UrlSteps);
+                Assert.Equal(3, grid.RowsCount);
+                Press(form, "btnCancel");
+            });
+        }
+
+        [Fact]
+        public void OkStoresTheNewDownloaderUnderTheNameAskedOnce()
+        {
+            string name = "editor-" + Guid.NewGuid().ToString("N");
+            DownloadItem item = new DownloadItem();
+            int asked = 0;
+            Edit(item, (form, grid) =>
+            {
+                Press(form, "toolStripSignalAddUrl");
+                EditCell(grid, 1, 1, "http://127.0.0.1/first");
+                WhenDialog("Save as", box => { asked++; Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
+                Press(form, "btnOK");
+            });
+            Timer second = WhenDialog("Save as", box => { asked++; PressButton(box, "OK"); });
+            Edit(item, (form, grid) => Press(form, "btnOK"));
+            second.Dispose();
+
+            Assert.Equal(1, asked);
+            Assert.Equal("http://127.0.0.1/first", PlugIn.DownloadItemList.GetItem("", name).UrlSteps[0].Url);
+        }
+
+        [Fact]
+        public void CancelLeavesTheStoredDownloaderAsItWas()
+        {
+            DownloadItem item = new DownloadItem();
+            item.Name = "editor-" + Guid.NewGuid().ToString("N");
+            item.Category = string.Empty;
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/kept"));
+            PlugIn.DownloadItemList.SaveItem(item);
+
+            Edit(PlugIn.DownloadItemList.GetItem("", item.Name), (form, grid) =>
+            {
+                EditCell(grid, 1, 1, "http://127.0.0.1/changed");
+                Press(form, "btnCancel");
+            });
+
+            Assert.Equal("http://127.0.0.1/kept", PlugIn.DownloadItemList.GetItem("", item.Name).UrlSteps[0].Url);
+        }
+
+        [Fact]
+        public void FieldEditorResultIsWrittenToTheStep()
+        {
+            DownloadItem item = new DownloadItem();
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/a"));
+            Edit(item, (form, grid) =>
+            {
+                Click(grid, 1, 2);
+                DetectPostFieldsEditor editor = OpenForm<DetectPostFieldsEditor>();
+                PressButton(editor, "Add");
+                Get<TextBox>(editor, "m_name").Text = "s";
+                Get<ComboBox>(editor, "m_type").SelectedItem = "Symbol";
+                Get<TextBox>(editor, "m_values").Text = "AAA\r\nBBB";
+                PressButton(editor, "Add");
+                Get<TextBox>(editor, "m_name").Text = "d";
+                Get<ComboBox>(editor, "m_type").SelectedItem = "Date";
+                PressButton(editor, "OK");
+                Assert.Equal("2 field(s)", grid[1, 2].DisplayText);
+                Press(form, "btnCancel");
+            });
+
+            List<UrlParamInfo> fields = item.UrlSteps[0].UrlFields;
+            Assert.Equal(new[] { "s", "d" }, fields.ConvertAll(f => f.Field));
+            Assert.Equal(new[] { "AAA", "BBB" }, fields[0].GetElements(item.UrlSteps[0]));
+            Assert.IsType<List<FilterItem>>(fields[0].Data);
+            Assert.Equal(UrlParamInfoType.Date, fields[1].Type);
+            Assert.IsType<CreateDatesSettings>(fields[1].Data);
+        }
+
+        [Fact]
+        public void FieldEditorCancelKeepsTheStepFields()
+        {
+            DownloadItem item = new DownloadItem();
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/a"));
+            item.UrlSteps[0].UrlFields.Add(new UrlParamInfo("s", "X", UrlParamInfoType.Nothing));
+            Edit(item, (form, grid) =>
+            {
+                Click(grid, 1, 2);
+                PressButton(OpenForm<DetectPostFieldsEditor>(), "Cancel");
+                Assert.Equal("1 field(s)", grid[1, 2].DisplayText);
+                Press(form, "btnCancel");
+            });
+
+            Assert.Equal("s", item.UrlSteps[0].UrlFields[0].Field);
+        }
+
+        [Fact]
+        public void UrlScriptIsCheckedAndSavedWithTheStep()
+        {
+            const string script = "var p = pathDownload.NewPath();\r\np.AddURL('http://127.0.0.1/one?s=' + pathDownload.Symbol, 'one');\r\np.AddURL('http://127.0.0.1/two?s=' + pathDownload.Symbol, 'two');";
+            DownloadItem item = new DownloadItem();
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/a"));
+            List<string> checks = new List<string>();
+            Edit(item, (form, grid) =>
+            {
+                WhenDialog("URL settings", settings =>
+                {
+                    WhenDialog("Download Path", scriptForm =>
+                    {
+                        ((URLScriptForm)scriptForm).ScriptText = script + "\r\np.AddURL(";
+                        CheckScript(scriptForm, checks);
+                        ((URLScriptForm)scriptForm).ScriptText = script;
+                        CheckScript(scriptForm, checks);
+                        PressButton(scriptForm, "OK");
+                    });
+                    PressButton(settings, "URL script...");
+                    PressButton(settings, "OK");
+                });
+                Click(grid, 1, 5);
+                Press(form, "btnCancel");
+            });
+
+            Assert.StartsWith("Parsing Fails", checks[0]);
+            Assert.Equal("Parse Succeeds", checks[1]);
+            UrlStep step = item.UrlSteps[0];
+            Assert.Equal(script, step.ScriptText);
+            Assert.True(step.URLScriptCompiled.IsParsed());
+        }
+
+        [Fact]
+        public void ScriptSavedAsANameIsLoadedBack()
+        {
+            string name = "script-" + Guid.NewGuid().ToString("N");
+            using (URLScriptForm form = new URLScriptForm("var a = 1;", null))
+            {
+                form.Shown += delegate
+                {
+                    WhenDialog("Save as", box => { Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
+                    PressButton(form, "Save Script As");
+                    form.ScriptText = "var b = 2;";
+                    WhenDialog("Load", box =>
+                    {
+                        ListBox list = Find<ListBox>(box);
+                        list.SelectedIndex = list.FindStringExact("\\" + name);
+                        PressButton(box, "OK");
+                    });
+                    PressButton(form, "Load Script");
+                    PressButton(form, "OK");
+                };
+                form.ShowDialog();
+                Assert.Equal("var a = 1;", form.ScriptText);
+            }
+        }
+
+        static void CheckScript(Form scriptForm, List<string> checks)
+        {
+            WhenDialog("Check", box => { checks.Add((string)Field(box, "msgbox_text")); PressButton(box, "OK"); });
+            PressButton(scriptForm, "Check");
+        }
+
+        static string[] Urls(DownloadItem item)
+        {
+            return item.UrlSteps.ConvertAll(s => s.Url).ToArray();
+        }
+
+        /// <summary>
+        /// Opens the editor as the manager does (modal) and runs the user's actions once it shows;
+        /// the actions end with OK or Cancel.
+        /// </summary>
+        static void Edit(DownloadItem item, Action<UpdateDownloadItem, Grid> actions)
+        {
+            Exception failure = null;
+            using (UpdateDownloadItem form = new UpdateDownloadItem(item))
+            {
+                form.Shown += delegate
+                {
+                    try
+                    {
+                        actions(form, Get<Grid>(form, "grdUrls"));
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                        Press(form, "btnCancel");
+                    }
+                };
+                form.ShowDialog();
+            }
+            if (failure != null)
+                throw new Exception(failure.Message, failure);
+        }
+
+        /// <summary>Answers the next window with this title once it shows.</summary>
+        static Timer WhenDialog(string title, Action<Form> answer)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in new List<Form>(OpenForms()))
+                {
+                    if (form.Text == title && form.Visible)
+                    {
+                        timer.Stop();
+                        answer(form);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        static IEnumerable<Form> OpenForms()
+        {
+            foreach (Form form in Application.OpenForms)
+                yield return form;
+        }
+
+        static T OpenForm<T>() where T : Form
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (form is T)
+                    return (T)form;
+            }
+            throw new InvalidOperationException(typeof(T).Name + " is not open");
+        }
+
+        static object Field(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        static T Get<T>(object owner, string name)
+        {
+            return (T)Field(owner, name);
+        }
+
+        static void Press(Form form, string name)
+        {
+            object control = Field(form, name);
+            if (control is ToolStripButton)
+                ((ToolStripButton)control).PerformClick();
+            else
+                ((Button)control).PerformClick();
+        }
+
+        static void PressButton(Control parent, string text)
+        {
+            foreach (Button button in FindAll<Button>(parent))
+            {
+                if (button.Text.Replace("&", string.Empty) == text)
+                {
+                    button.PerformClick();
+                    return;
+                }
+            }
+            throw new InvalidOperationException("no button " + text + " in " + parent.Text);
+        }
+
+        static T Find<T>(Control parent) where T : Control
+        {
+            return FindAll<T>(parent)[0];
+        }
+
+        static List<T> FindAll<T>(Control parent) where T : Control
+        {
+            List<T> found = new List<T>();
+            foreach (Control control in parent.Controls)
+            {
+                if (control is T)
+                    found.Add((T)control);
+                found.AddRange(FindAll<T>(control));
+            }
+            return found;
+        }
+
+        /// <summary>A click on a cell, as the grid handles a mouse click or the space bar.</summary>
+        static void Click(Grid grid, int row, int column)
+        {
+            typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(row, column), false });
+        }
+
+        /// <summary>Opens the cell's editor, types or picks the value and presses Enter.</summary>
+        static void EditCell(Grid grid, int row, int column, string value)
+        {
+            typeof(Grid).GetMethod("BeginEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(row, column), null });
+            Control editor = Get<Control>(grid, "editControl");
+            ComboBox combo = editor as ComboBox;
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                combo.SelectedItem = value;
+            else
+                editor.Text = value;
+            typeof(Grid).GetMethod("EndEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { true });
+        }
+    }
+}
