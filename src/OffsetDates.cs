@@ -50,6 +50,9 @@ namespace QualaTra.ValmeDex
             days.Maximum = 36500;
             days.Value = Math.Min(days.Maximum, Math.Max(0, (DateTime.Today - date.Date).Days));
             Controls.AddRange(new Control[] { label, days });
+            // Under Mono a click moves no focus from one number box to the other.
+            foreach (Control part in days.Controls)
+                part.MouseDown += delegate { days.Focus(); };
         }
 
         /// <summary>
