@@ -118,8 +118,7 @@ namespace QualaTra.ValmeDex
         /// </summary>
         private void EditDownloadItem(DownloadItem item)
         {
-            // UpdateDownloadItem is not yet in the build; enable this line when it joins:
-            // using (UpdateDownloadItem frm = new UpdateDownloadItem(item)) frm.ShowDialog(this);
+            using (UpdateDownloadItem frm = new UpdateDownloadItem(item)) frm.ShowDialog(this);
             FillList();
         }
 
