@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Windows.Forms;
 using QualaTra.DataManipulation;
 using QualaTra.ValmeDex;
 using QualaTra.ValmeDex.Settings;
+using SourceGrid;
+using Grid = SourceGrid.Grid;
 using Timer = System.Windows.Forms.Timer;
 using Xunit;
 
@@ -57,30 +60,45 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
-        public void FinishWritesTheEditedSettingsToTheStep()
+        public void EditorOpensTheWizardAndFinishWritesTheSettingsToTheStep()
         {
+            TestHost.Start();
+            DownloadItem item = new DownloadItem();
             using (LocalServer server = new LocalServer())
+            using (UpdateDownloadItem editor = new UpdateDownloadItem(item))
             {
-                DownloadItem item = new DownloadItem();
                 UrlStep step = CsvStep(server, item);
-                CSV_Settings wizard = new CSV_Settings(item, step);
-                wizard.Show();
-                Button next = Find(wizard, "Next >");
-                Assert.True(TestHost.WaitFor(() => next.Enabled));
-                next.PerformClick();
-                ComboBox separator = null;
-                foreach (Control c in Field<CsvImport>(wizard, "csvImport").Controls[0].Controls)
-                    separator = c as ComboBox ?? separator;
-                separator.SelectedItem = "Semicolon";
-                next.PerformClick();
-                ListView preview = (ListView)Field<CsvOutput>(wizard, "csvOutput").Controls[0];
-                Assert.Equal("10.5", preview.Items[1].SubItems[1].Text);
-                next.PerformClick();
-                Button showGrid = Field<Button>(wizard, "buttonShowGrid");
-                Assert.True(TestHost.WaitFor(() => showGrid.Visible));
-                Assert.Equal(3, ((PrimaryParserReport)showGrid.Tag).Rows.Count);
-                Find(wizard, "Finish").PerformClick();
-                Assert.True(wizard.IsDisposed);
+                string preview = null;
+                int page = 0, rows = 0;
+                Timer timer = new Timer();
+                timer.Interval = 50;
+                timer.Tick += (s, e) =>
+                {
+                    CSV_Settings wizard = (CSV_Settings)Application.OpenForms["CSV_Settings"];
+                    Button next = wizard == null ? null : Find(wizard, "Next >") ?? Find(wizard, "Finish");
+                    if (next == null || !next.Enabled || page == 3 && !Field<Button>(wizard, "buttonShowGrid").Visible)
+                        return;
+                    if (page == 1)
+                        foreach (Control c in Field<CsvImport>(wizard, "csvImport").Controls[0].Controls)
+                            if (c is ComboBox)
+                                ((ComboBox)c).SelectedItem = "Semicolon";
+                    if (page == 2)
+                        preview = ((ListView)Field<CsvOutput>(wizard, "csvOutput").Controls[0]).Items[1].SubItems[1].Text;
+                    if (page == 3)
+                    {
+                        rows = ((PrimaryParserReport)Field<Button>(wizard, "buttonShowGrid").Tag).Rows.Count;
+                        timer.Stop();
+                    }
+                    page++;
+                    next.PerformClick();
+                };
+                editor.Show();
+                timer.Start();
+                Grid grid = Field<Grid>(editor, "grdUrls");
+                typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(1, 4), false });
+                Assert.Equal(4, page);
+                Assert.Equal("10.5", preview);
+                Assert.Equal(3, rows);
                 Assert.Equal(ColumnSeparator.Semicolon, step.Settings.Separator);
             }
         }
