@@ -1265,6 +1265,8 @@ namespace QualaTra.ValmeDex
                         {
 
                             req.Method = "POST";
+                            // An empty body is announced, as servers may refuse a POST without a length.
+                            req.ContentLength = 0;
                             req.ContentType = "application/x-www-form-urlencoded";
                             RequestHeadersSetter(req, urlStep, Encoding.UTF8);
                         }

@@ -58,14 +58,15 @@ namespace QualaTra.ValmeDex
 
             this.m_DownloadWorker = new DownloadContentWorker();
             
-            this.m_DownloadWorker.BrowsingPageStarted += (urlStep, url, isRetry, tag) => DownloadWorkerForm_BrowsingPageStarted(url, string.Empty);
+            this.m_DownloadWorker.BrowsingPageStarted += new BrowsingPageStarted(DownloadWorkerForm_SendError);
             this.m_DownloadWorker.BrowsingPageComplete += new BrowsingPageComplete(DownloadWorkerForm_SendPageInfo);
             this.m_DownloadWorker.ErrorBrowsingPage += new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage);
             this.m_DownloadWorker.Stopped += new Stopped(DownloadWorkerForm_Stopped);
-            this.m_DownloadWorker.SendError += (url, error) => DownloadWorkerForm_SendError(null, url, false, null);
+            this.m_DownloadWorker.SendError += new SendError(DownloadWorkerForm_BrowsingPageStarted);
             this.m_DownloadWorker.SendEnd += new SendEnd(DownloadWorkerForm_SendEnd);
             
             this.m_DownloadWorker.Init(this.m_DownloadItem, null);
+            this.m_DownloadWorker.Start(DownloadContentWorker.GetAllDownloadItems(this.m_DownloadItem));
         }
 
         private void DownloadWorkerForm_SendEnd()

@@ -320,7 +320,6 @@ namespace QualaTra.ValmeDex
         {
             KeyValuePair<ToolStripMenuItem, string[]> obj = (KeyValuePair<ToolStripMenuItem, string[]>)sender;
             string[] categories = obj.Value;
-            obj.Key.Tag = true;
             PlugIn.AddDataWindow(categories);
         }
 

@@ -435,7 +435,7 @@ namespace QualaTra.ValmeDex
             {
                 CatalogEntry ce = new CatalogEntry();
 
-                ce.filename = String.Format("{0}\\F{1}.MWD", brMaster.ReadByte(), path);
+                ce.filename = String.Format("{0}\\F{1}.MWD", path, brMaster.ReadByte());
                 if (!File.Exists(ce.filename))
                 {
                     // The rest of the skipped record is 52 bytes, which keeps the reader aligned

@@ -1052,9 +1052,11 @@ namespace QualaTra.ValmeDex
             m_AutoDownloadItemList = new List<ListItemsItem>();
 
             // The read is delayed 30 seconds on a pool thread, so IsAutoDownload returns false for
-            // every item during that window after an account loads.
+            // every item during that window after an account loads. The marked downloaders then run
+            // on the main window's thread.
             System.Threading.ThreadPool.QueueUserWorkItem(delegate (object n) { System.Threading.Thread.Sleep(30000); // bugfix:fait planter le login si on le faisait tout de suite après le login, on attend 30s
                 _ReadAutoDownloads();
+                host.GetMainForm().BeginInvoke(new MethodInvoker(delegate { m_AutoDownloadItemList.ForEach(DownloadItemsWithDefaultSettings); }));
             });
             
         }
@@ -1268,12 +1270,21 @@ namespace QualaTra.ValmeDex
             }
         }
 
+        /// <summary>
+        /// Opens a chart for each downloaded symbol, so the user sees the data that came in.
+        /// </summary>
         internal static void AddDataWindow(string[] categories)
         {
+            foreach (string symbol in categories)
+                host.AddNewChart(symbol, "GR_", "tmpGraph");
         }
 
+        /// <summary>
+        /// Downloads with the downloader's stored settings and symbols, without opening it.
+        /// </summary>
         internal static void DownloadItemsWithDefaultSettings(ListItemsItem item)
         {
+            DownloadDataDirectly(item.Category, item.Name, null, false, null, null, null);
         }
 
         private System.Timers.Timer m_Chronometre;

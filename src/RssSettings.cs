@@ -69,8 +69,25 @@ namespace QualaTra.ValmeDex
 
         public RssSettings RssSettings
         {
-            get { return m_settings; }
-            set { m_settings = value; }
+            get
+            {
+                m_settings.multiplyVolumeBy = (int)multiplyVolumeUpDown.Value;
+                m_settings.removeOldData = removeOldDataCheckBox.Checked;
+                m_settings.addAutoSymbol = addAutoSymbolCheckBox.Checked;
+                m_settings.disableAssociateSymbolTo = disableAssociateCheckBox.Checked;
+                m_settings.replaceData = replaceDataCheckBox.Checked;
+                return m_settings;
+            }
+            set
+            {
+                m_settings = value;
+                multiplyVolumeUpDown.Value = m_settings.multiplyVolumeBy;
+                removeOldDataCheckBox.Checked = m_settings.removeOldData;
+                addAutoSymbolCheckBox.Checked = m_settings.addAutoSymbol;
+                disableAssociateCheckBox.Checked = m_settings.disableAssociateSymbolTo;
+                replaceDataCheckBox.Checked = m_settings.replaceData;
+                InitializeGrid();
+            }
         }
 
         void onDelete(object sender, EventArgs e)
@@ -144,8 +161,7 @@ namespace QualaTra.ValmeDex
             if (strTestType != strType)
             {
                 // Changing the type swaps the row for a fresh empty item of the other kind, so the
-                // old name and fields are lost, and the settings list is not updated with the new
-                // item.
+                // old name and fields are lost; the settings list takes the new item.
                 grid.Rows.Remove(rowToEdit);
                 // The chosen text is compared against the localized tags, so the type combo and
                 // this test must use the same tag numbers.
@@ -153,6 +169,7 @@ namespace QualaTra.ValmeDex
                     AddRow(rowToEdit, new RssNode(string.Empty));
                 else
                     AddRow(rowToEdit, new RssItem(string.Empty, string.Empty));
+                m_settings.List[rowToEdit - 1] = (AbRssItem)grid[rowToEdit, 0].Tag;
             }
 
         }
