@@ -1056,7 +1056,7 @@ namespace QualaTra.ValmeDex
             // on the main window's thread.
             System.Threading.ThreadPool.QueueUserWorkItem(delegate (object n) { System.Threading.Thread.Sleep(30000); // bugfix:fait planter le login si on le faisait tout de suite après le login, on attend 30s
                 _ReadAutoDownloads();
-                host.GetMainForm().BeginInvoke(new MethodInvoker(delegate { m_AutoDownloadItemList.ForEach(DownloadItemsWithDefaultSettings); }));
+                host.GetMainForm().BeginInvoke(new MethodInvoker(delegate { foreach (ListItemsItem item in m_AutoDownloadItemList) DownloadItemsWithDefaultSettings(item); }));
             });
             
         }
