@@ -149,24 +149,6 @@ namespace QualaTra.Structs
             SaveItem(item);
         }
 
-        public void DeleteItem(ListItemsItem item)
-        {
-            File.Delete(FileOf(item.Category, item.Name));
-            File.Delete(FileOf(item.Category, item.Name) + ".meta");
-            if (UpdatedItem != null)
-                UpdatedItem(item, ItemChange.Deleted);
-        }
-
-        public void RenameItem(ListItemsItem before, string name)
-        {
-            T item = GetItem(before);
-            File.Delete(FileOf(before.Category, before.Name));
-            item.Name = name;
-            Store.Write(FileOf(item.Category, item.Name), item);
-            if (RenamedItem != null)
-                RenamedItem(before, item.GetListItem());
-        }
-
         /// <summary>Asks for a name; false when the user cancels.</summary>
         public bool ShowDialogBoxSaveItemAs(T item)
         {

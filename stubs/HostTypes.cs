@@ -56,7 +56,7 @@ namespace QualaTra.Structs
     public enum LogLevel { Detail, Error, Fatal, Information, Normal, Programming }
     public enum DefinedParentMenuName { Tools }
     public enum WidgetItemState { Default }
-    public enum ItemChange { Added, Updated, Deleted }
+    public enum ItemChange { Added, Updated }
 
     public delegate void UpdatedItem(ListItemsItem item, ItemChange change);
     public delegate void RenamedItem(ListItemsItem before, ListItemsItem after);

@@ -27,16 +27,6 @@ namespace AzGrid
             get { return Blank(); }
         }
 
-        public static Image MoveDownImage
-        {
-            get { return Blank(); }
-        }
-
-        public static Image CheckmarkImage
-        {
-            get { return Blank(); }
-        }
-
         public static Image CopyImage
         {
             get { return Blank(); }
