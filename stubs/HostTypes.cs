@@ -248,8 +248,9 @@ namespace QualaTra.Structs
     }
 
     /// <summary>
-    /// The host as a plug-in sees it: its main window with a Tools menu and a toolbar, and its
-    /// charts, each a symbol with what was written on it and how often it was updated.
+    /// The host as a plug-in sees it: its main window with a Tools menu, a toolbar and a list of
+    /// its charts, each a symbol with what was written on it and how often it was updated.
+    /// Selecting a chart in the list tells the plug-ins, as selecting a chart window does.
     /// </summary>
     public partial class AbPluginHost
     {
@@ -261,6 +262,8 @@ namespace QualaTra.Structs
         }
 
         private readonly Form mainForm;
+        private readonly ListBox chartList = new ListBox();
+        private readonly List<AbPlugin> plugins = new List<AbPlugin>();
         public readonly ToolStripMenuItem ToolsMenu = new ToolStripMenuItem("Tools");
         public readonly ToolStrip ToolBar = new ToolStrip();
         public readonly Dictionary<long, Chart> Charts = new Dictionary<long, Chart>();
@@ -271,6 +274,9 @@ namespace QualaTra.Structs
             this.mainForm = mainForm;
             MenuStrip menu = new MenuStrip();
             menu.Items.Add(ToolsMenu);
+            chartList.Dock = DockStyle.Fill;
+            chartList.SelectedIndexChanged += (s, e) => SelectChart(chartList.SelectedIndex + 1);
+            mainForm.Controls.Add(chartList);
             mainForm.Controls.Add(ToolBar);
             mainForm.Controls.Add(menu);
             mainForm.MainMenuStrip = menu;
@@ -284,6 +290,8 @@ namespace QualaTra.Structs
 
         public void RegisterInMenu(AbPlugin plugin, int id, string text, DefinedParentMenuName parent, bool separator)
         {
+            if (!plugins.Contains(plugin))
+                plugins.Add(plugin);
             ToolsMenu.DropDownItems.Add(new ToolStripMenuItem(text, null, (s, e) => plugin.ShowWindow(text)));
         }
 
@@ -305,7 +313,35 @@ namespace QualaTra.Structs
             chart.Properties.isHistorical = isHistorical;
             chart.Properties.windowId = id;
             Charts.Add(id, chart);
+            chartList.Items.Add(string.Empty);
+            ShowChart(id);
             return id;
+        }
+
+        /// <summary>Makes a chart the selected one and tells the plug-ins.</summary>
+        public void SelectChart(long chartId)
+        {
+            Chart chart;
+            if (chartId == SelectedChartId || !Charts.TryGetValue(chartId, out chart))
+                return;
+            SelectedChartId = chartId;
+            TickerStruct ticker = TickerManagement.GetTicker(chart.Properties.tickerName) ?? new TickerStruct { Name = chart.Properties.tickerName };
+            foreach (AbPlugin plugin in plugins)
+                plugin.CallSelectedChartChanged(ticker, chartId, chart.Properties);
+        }
+
+        private void ShowChart(long chartId)
+        {
+            if (chartList.InvokeRequired)
+            {
+                chartList.BeginInvoke(new MethodInvoker(() => ShowChart(chartId)));
+                return;
+            }
+            Chart chart = Charts[chartId];
+            string text;
+            lock (chart.Texts)
+                text = chart.Texts.Count > 0 ? chart.Texts[chart.Texts.Count - 1] : string.Empty;
+            chartList.Items[(int)chartId - 1] = "Chart " + chartId + ": " + chart.Properties.tickerName + (chart.Properties.isHistorical ? " (daily)" : " (intraday)") + ", updated " + chart.Updates + " times  " + text.Replace(Environment.NewLine, " ");
         }
 
         public long[] GetAllChartsIds()
@@ -339,8 +375,11 @@ namespace QualaTra.Structs
         {
             Chart chart;
             if (Charts.TryGetValue(chartId, out chart))
+            {
                 lock (chart.Texts)
                     chart.Texts.Add(text);
+                ShowChart(chartId);
+            }
         }
 
         public void UpdateChart(long chartId, string symbol)
@@ -355,6 +394,7 @@ namespace QualaTra.Structs
             {
                 chart.Properties.tickerName = symbol;
                 chart.Updates++;
+                ShowChart(chartId);
             }
         }
 

@@ -105,13 +105,12 @@ namespace ValmeDex.Tests
                 DataFile.SetData(Tr._(0x6c685c4d), daily.Directory, true);
                 string symbol = "ACD" + Run;
                 long chart = host.AddChart(symbol, true);
-                host.SelectedChartId = chart;
                 ToolStripMenuItem check = ToolsItem(host, Tr._(0x6c684679));
                 Dialogs.CloseMessageBox();
                 check.PerformClick();
                 try
                 {
-                    PlugIn.Instance.CallSelectedChartChanged(new TickerStruct { Name = symbol }, chart, host.Charts[chart].Properties);
+                    host.SelectChart(chart);
 
                     Assert.True(TestHost.WaitFor(() => host.Charts[chart].Updates > 0));
                     Assert.Contains("/q?s=" + symbol, server.Requests);
