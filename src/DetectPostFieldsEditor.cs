@@ -31,12 +31,7 @@ namespace QualaTra.ValmeDex
             m_urlStep = urlStep;
             m_copy = (UrlStep)General.GetClone(urlStep);
             Owner = owner;
-            Text = "Fields";
-            ClientSize = new Size(690, 400);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
+            DialogLayout.SetFixedDialog(this, "Fields", new Size(690, 400));
 
             m_list.SetBounds(8, 8, 200, 340);
             m_list.View = View.Details;
@@ -47,16 +42,16 @@ namespace QualaTra.ValmeDex
             foreach (UrlParamInfo field in m_copy.UrlFields)
                 m_list.Items.Add(field.Field).Tag = field;
             m_list.SelectedIndexChanged += delegate { ShowField(m_list.SelectedItems.Count == 0 ? null : (UrlParamInfo)m_list.SelectedItems[0].Tag); };
-            AddButton("Add", 8, 356, OnAdd);
-            AddButton("Remove", 88, 356, OnRemove);
+            DialogLayout.AddButton(this, "Add", 8, 356, 75, OnAdd);
+            DialogLayout.AddButton(this, "Remove", 88, 356, 75, OnRemove);
 
-            AddLabel("Name", 220, 11);
+            DialogLayout.AddLabel(this, "Name", 220, 11, 75);
             m_name.SetBounds(300, 8, 200, 20);
             m_name.TextChanged += OnNameChanged;
-            AddLabel("Value", 220, 37);
+            DialogLayout.AddLabel(this, "Value", 220, 37, 75);
             m_value.SetBounds(300, 34, 200, 20);
             m_value.TextChanged += OnValueChanged;
-            AddLabel("Type", 220, 63);
+            DialogLayout.AddLabel(this, "Type", 220, 63, 75);
             m_type.SetBounds(300, 60, 120, 21);
             m_type.DropDownStyle = ComboBoxStyle.DropDownList;
             m_type.Items.AddRange(Enum.GetNames(typeof(UrlParamInfoType)));
@@ -74,8 +69,8 @@ namespace QualaTra.ValmeDex
             foreach (TextBox box in new TextBox[] { m_name, m_value, m_values })
                 box.MouseDown += delegate(object o, MouseEventArgs e) { ((Control)o).Focus(); };
 
-            AddButton("OK", 530, 368, OnOK);
-            AddButton("Cancel", 610, 368, delegate { Close(); });
+            DialogLayout.AddButton(this, "OK", 530, 368, 75, OnOK);
+            DialogLayout.AddButton(this, "Cancel", 610, 368, 75, delegate { Close(); });
             ShowField(null);
         }
 
@@ -83,23 +78,6 @@ namespace QualaTra.ValmeDex
         public UrlStep GetUrlStep()
         {
             return m_result ?? m_urlStep;
-        }
-
-        void AddButton(string text, int x, int y, EventHandler click)
-        {
-            Button button = new Button();
-            button.Text = text;
-            button.SetBounds(x, y, 75, 23);
-            button.Click += click;
-            Controls.Add(button);
-        }
-
-        void AddLabel(string text, int x, int y)
-        {
-            Label label = new Label();
-            label.Text = text;
-            label.SetBounds(x, y, 75, 16);
-            Controls.Add(label);
         }
 
         /// <summary>Puts a field in the edit boxes; the boxes write back once m_field is set.</summary>

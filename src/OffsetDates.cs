@@ -17,39 +17,25 @@ namespace QualaTra.ValmeDex
         public OffsetDates(DownloadItemSettings settings)
         {
             m_settings = settings;
-            Text = "Offsets";
-            ClientSize = new Size(330, 100);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
+            DialogLayout.SetFixedDialog(this, "Offsets", new Size(330, 100));
             StartPosition = FormStartPosition.CenterParent;
 
             AddOffset("Start date: days before today", 10, m_start, settings.IsToday ? DateTime.Today : settings.StartDate);
             AddOffset("End date: days before today", 38, m_end, settings.EndDate);
 
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.SetBounds(164, 68, 75, 23);
-            ok.Click += OnOK;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.SetBounds(245, 68, 75, 23);
+            AcceptButton = DialogLayout.AddButton(this, "OK", 164, 68, 75, OnOK);
+            Button cancel = DialogLayout.AddButton(this, "Cancel", 245, 68, 75, null);
             cancel.DialogResult = DialogResult.Cancel;
-            Controls.AddRange(new Control[] { ok, cancel });
-            AcceptButton = ok;
             CancelButton = cancel;
         }
 
         void AddOffset(string text, int y, NumericUpDown days, DateTime date)
         {
-            Label label = new Label();
-            label.Text = text;
-            label.SetBounds(8, y + 3, 220, 16);
+            DialogLayout.AddLabel(this, text, 8, y + 3, 220);
             days.SetBounds(240, y, 80, 20);
             days.Maximum = 36500;
             days.Value = Math.Min(days.Maximum, Math.Max(0, (DateTime.Today - date.Date).Days));
-            Controls.AddRange(new Control[] { label, days });
+            Controls.Add(days);
             // Under Mono a click moves no focus from one number box to the other.
             foreach (Control part in days.Controls)
                 part.MouseDown += delegate { days.Focus(); };

@@ -26,12 +26,7 @@ namespace QualaTra.ValmeDex
             m_urlStep = urlStep;
             m_scriptText = urlStep.ScriptText;
             m_scriptDlls = urlStep.ScriptDlls;
-            Text = "URL settings";
-            ClientSize = new Size(460, 400);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
+            DialogLayout.SetFixedDialog(this, "URL settings", new Size(460, 400));
             StartPosition = FormStartPosition.CenterParent;
 
             m_post.Text = "Post the fields with the encoding:";
@@ -39,7 +34,7 @@ namespace QualaTra.ValmeDex
             m_post.Checked = urlStep.EncodingTypeForPostMethod != null;
             m_encoding.SetBounds(330, 8, 120, 20);
             m_encoding.Text = urlStep.EncodingTypeForPostMethod ?? string.Empty;
-            AddLabel("Request headers (one \"Name: value\" a line):", 8, 38, 440);
+            DialogLayout.AddLabel(this, "Request headers (one \"Name: value\" a line):", 8, 38, 440);
             m_headers.SetBounds(8, 56, 442, 100);
             m_headers.Multiline = true;
             m_headers.ScrollBars = ScrollBars.Vertical;
@@ -47,33 +42,16 @@ namespace QualaTra.ValmeDex
             m_once.Text = "Execute this URL once (not once per field value)";
             m_once.SetBounds(8, 164, 440, 20);
             m_once.Checked = urlStep.ExecuteURLOnce;
-            AddLabel("Choices of the symbol field (one a line):", 8, 192, 440);
+            DialogLayout.AddLabel(this, "Choices of the symbol field (one a line):", 8, 192, 440);
             m_symbolFields.SetBounds(8, 210, 442, 110);
             m_symbolFields.Multiline = true;
             m_symbolFields.ScrollBars = ScrollBars.Vertical;
             m_symbolFields.Lines = urlStep.SymbolFields.ToArray();
             Controls.AddRange(new Control[] { m_post, m_encoding, m_headers, m_once, m_symbolFields });
 
-            AddButton("URL script...", 8, 330, 100, OnScript);
-            AddButton("OK", 294, 368, 75, OnOK);
-            AddButton("Cancel", 375, 368, 75, delegate { DialogResult = DialogResult.Cancel; });
-        }
-
-        void AddButton(string text, int x, int y, int width, EventHandler click)
-        {
-            Button button = new Button();
-            button.Text = text;
-            button.SetBounds(x, y, width, 23);
-            button.Click += click;
-            Controls.Add(button);
-        }
-
-        void AddLabel(string text, int x, int y, int width)
-        {
-            Label label = new Label();
-            label.Text = text;
-            label.SetBounds(x, y, width, 16);
-            Controls.Add(label);
+            DialogLayout.AddButton(this, "URL script...", 8, 330, 100, OnScript);
+            DialogLayout.AddButton(this, "OK", 294, 368, 75, OnOK);
+            DialogLayout.AddButton(this, "Cancel", 375, 368, 75, delegate { DialogResult = DialogResult.Cancel; });
         }
 
         void OnScript(object sender, EventArgs e)
