@@ -57,12 +57,12 @@ namespace ValmeDex.Tests
                 Assert.Equal(new[] { "Up", "Copy", "Delete" }, new[] { grid[0, 7].DisplayText, grid[0, 8].DisplayText, grid[0, 9].DisplayText });
                 Click(grid, 2, 7);
                 Assert.Equal(new[] { "b", "a" }, Urls(item));
-                WhenDialog(StringTable.Attention, box => PressButton(box, "Yes"));
+                Dialogs.When(f => f.Text == StringTable.Attention, box => PressButton(box, "Yes"));
                 Click(grid, 1, 8);
                 Assert.Equal(new[] { "b", "b", "a" }, Urls(item));
                 Assert.NotSame(item.UrlSteps[0], item.UrlSteps[1]);
                 UrlStep copy = item.UrlSteps[0];
-                WhenDialog(StringTable.Attention, box => PressButton(box, "Yes"));
+                Dialogs.When(f => f.Text == StringTable.Attention, box => PressButton(box, "Yes"));
                 Click(grid, 1, 9);
                 Assert.Equal(new[] { "b", "a" }, Urls(item));
                 Assert.DoesNotContain(copy, item.UrlSteps);
@@ -81,10 +81,10 @@ namespace ValmeDex.Tests
             {
                 Press(form, "toolStripSignalAddUrl");
                 EditCell(grid, 1, 1, "http://127.0.0.1/first");
-                WhenDialog("Save as", box => { asked++; Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
+                Dialogs.When(f => f.Text == "Save as", box => { asked++; Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
                 Press(form, "btnOK");
             });
-            Timer second = WhenDialog("Save as", box => { asked++; PressButton(box, "OK"); });
+            Timer second = Dialogs.When(f => f.Text == "Save as", box => { asked++; PressButton(box, "OK"); });
             Edit(item, (form, grid) => Press(form, "btnOK"));
             second.Dispose();
 
@@ -120,12 +120,12 @@ namespace ValmeDex.Tests
                 Click(grid, 1, 2);
                 DetectPostFieldsEditor editor = OpenForm<DetectPostFieldsEditor>();
                 PressButton(editor, "Add");
-                Get<TextBox>(editor, "m_name").Text = "s";
-                Get<ComboBox>(editor, "m_type").SelectedItem = "Symbol";
-                Get<TextBox>(editor, "m_values").Text = "AAA\r\nBBB";
+                Internals.Field<TextBox>(editor, "m_name").Text = "s";
+                Internals.Field<ComboBox>(editor, "m_type").SelectedItem = "Symbol";
+                Internals.Field<TextBox>(editor, "m_values").Text = "AAA\r\nBBB";
                 PressButton(editor, "Add");
-                Get<TextBox>(editor, "m_name").Text = "d";
-                Get<ComboBox>(editor, "m_type").SelectedItem = "Date";
+                Internals.Field<TextBox>(editor, "m_name").Text = "d";
+                Internals.Field<ComboBox>(editor, "m_type").SelectedItem = "Date";
                 PressButton(editor, "OK");
                 Assert.Equal("2 field(s)", grid[1, 2].DisplayText);
                 Press(form, "btnCancel");
@@ -165,9 +165,9 @@ namespace ValmeDex.Tests
             List<string> checks = new List<string>();
             Edit(item, (form, grid) =>
             {
-                WhenDialog("URL settings", settings =>
+                Dialogs.When(f => f.Text == "URL settings", settings =>
                 {
-                    WhenDialog("Download Path", scriptForm =>
+                    Dialogs.When(f => f.Text == "Download Path", scriptForm =>
                     {
                         ((URLScriptForm)scriptForm).ScriptText = script + "\r\np.AddURL(";
                         CheckScript(scriptForm, checks);
@@ -197,10 +197,10 @@ namespace ValmeDex.Tests
             {
                 form.Shown += delegate
                 {
-                    WhenDialog("Save as", box => { Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
+                    Dialogs.When(f => f.Text == "Save as", box => { Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
                     PressButton(form, "Save Script As");
                     form.ScriptText = "var b = 2;";
-                    WhenDialog("Load", box =>
+                    Dialogs.When(f => f.Text == "Load", box =>
                     {
                         ListBox list = Find<ListBox>(box);
                         list.SelectedIndex = list.FindStringExact("\\" + name);
@@ -216,7 +216,7 @@ namespace ValmeDex.Tests
 
         static void CheckScript(Form scriptForm, List<string> checks)
         {
-            WhenDialog("Check", box => { checks.Add((string)Field(box, "msgbox_text")); PressButton(box, "OK"); });
+            Dialogs.When(f => f.Text == "Check", box => { checks.Add(Internals.Field<string>(box, "msgbox_text")); PressButton(box, "OK"); });
             PressButton(scriptForm, "Check");
         }
 
@@ -238,7 +238,7 @@ namespace ValmeDex.Tests
                 {
                     try
                     {
-                        actions(form, Get<Grid>(form, "grdUrls"));
+                        actions(form, Internals.Field<Grid>(form, "grdUrls"));
                     }
                     catch (Exception e)
                     {
@@ -252,36 +252,9 @@ namespace ValmeDex.Tests
                 throw new Exception(failure.Message, failure);
         }
 
-        /// <summary>Answers the next window with this title once it shows.</summary>
-        static Timer WhenDialog(string title, Action<Form> answer)
-        {
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in new List<Form>(OpenForms()))
-                {
-                    if (form.Text == title && form.Visible)
-                    {
-                        timer.Stop();
-                        answer(form);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            return timer;
-        }
-
-        static IEnumerable<Form> OpenForms()
-        {
-            foreach (Form form in Application.OpenForms)
-                yield return form;
-        }
-
         static T OpenForm<T>() where T : Form
         {
-            foreach (Form form in OpenForms())
+            foreach (Form form in Dialogs.OpenForms())
             {
                 if (form is T)
                     return (T)form;
@@ -289,25 +262,9 @@ namespace ValmeDex.Tests
             throw new InvalidOperationException(typeof(T).Name + " is not open");
         }
 
-        static object Field(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        static T Get<T>(object owner, string name)
-        {
-            return (T)Field(owner, name);
-        }
-
         static void Press(Form form, string name)
         {
-            object control = Field(form, name);
+            object control = Internals.Field<object>(form, name);
             if (control is ToolStripButton)
                 ((ToolStripButton)control).PerformClick();
             else
@@ -354,7 +311,7 @@ namespace ValmeDex.Tests
         static void EditCell(Grid grid, int row, int column, string value)
         {
             typeof(Grid).GetMethod("BeginEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(row, column), null });
-            Control editor = Get<Control>(grid, "editControl");
+            Control editor = Internals.Field<Control>(grid, "editControl");
             ComboBox combo = editor as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
                 combo.SelectedItem = value;

@@ -52,7 +52,7 @@ namespace ValmeDex.Tests
             PlugIn.DownloadItemList.SetMeta(item.GetListItem(), meta);
 
             PlugIn.ShowDownloaderForm();
-            ListViewItem row = Find<ListView>(Manager(), "m_List").Items.Cast<ListViewItem>().Single(r => r.Text == item.Name);
+            ListViewItem row = Dialogs.Find<ListView>(Manager(), "m_List").Items.Cast<ListViewItem>().Single(r => r.Text == item.Name);
             Assert.Equal(new[] { item.Description, "12" }, new[] { row.SubItems[2].Text, row.SubItems[3].Text });
             Assert.Equal("3", row.SubItems[5].Text);
 
@@ -68,20 +68,20 @@ namespace ValmeDex.Tests
                 DownloadItem item = Store(server, "VA1", "VB1");
                 PlugIn.OpenDownloader(item.GetListItem());
                 DownloadDataForm view = View();
-                Assert.True(Find<StartEndDate>(view, "m_Dates").Visible);
+                Assert.True(Dialogs.Find<StartEndDate>(view, "m_Dates").Visible);
 
-                Find<Button>(view, "m_Start").PerformClick();
-                Assert.True(TestHost.WaitFor(() => Find<Button>(view, "m_Start").Enabled));
-                Assert.Equal("Download complete", Find<Label>(view, "m_Status").Text);
+                Dialogs.Find<Button>(view, "m_Start").PerformClick();
+                Assert.True(TestHost.WaitFor(() => Dialogs.Find<Button>(view, "m_Start").Enabled));
+                Assert.Equal("Download complete", Dialogs.Find<Label>(view, "m_Status").Text);
                 Assert.Equal(2, server.Requests.Count);
                 ListItemsItemMeta meta = PlugIn.DownloadItemList.GetMeta(item.GetListItem());
                 Assert.Equal(2, meta.GetItem<int>("QuantityOfSymbols"));
                 Assert.Equal(DateTime.Today, meta.GetItem<DateTime>("LastUsed").Date);
 
-                Find<Button>(view, "m_Close").Select();
-                Find<Button>(view, "m_Close").PerformClick();
+                Dialogs.Find<Button>(view, "m_Close").Select();
+                Dialogs.Find<Button>(view, "m_Close").PerformClick();
                 Assert.True(view.IsDisposed);
-                Assert.Equal(1, Find<TabControl>(Manager(), "m_Tabs").TabCount);
+                Assert.Equal(1, Dialogs.Find<TabControl>(Manager(), "m_Tabs").TabCount);
             }
         }
 
@@ -90,8 +90,8 @@ namespace ValmeDex.Tests
         {
             DownloadItem item = Store(null, "ND1");
             PlugIn.OpenDownloader(item.GetListItem());
-            Find<CheckBox>(View(), "useLastDownloadDate").Checked = true;
-            Assert.False(Find<DateTimePicker>(View(), "endDate").Enabled);
+            Dialogs.Find<CheckBox>(View(), "useLastDownloadDate").Checked = true;
+            Assert.False(Dialogs.Find<DateTimePicker>(View(), "endDate").Enabled);
         }
 
         [Fact]
@@ -102,11 +102,11 @@ namespace ValmeDex.Tests
                 DownloadItem item = Store(server, Enumerable.Range(0, 100).Select(i => "S" + i).ToArray());
                 PlugIn.OpenDownloader(item.GetListItem());
                 DownloadDataForm view = View();
-                Find<Button>(view, "m_Start").PerformClick();
+                Dialogs.Find<Button>(view, "m_Start").PerformClick();
                 Assert.True(TestHost.WaitFor(() => server.Requests.Count > 0));
 
-                Find<Button>(view, "m_Stop").PerformClick();
-                Assert.True(TestHost.WaitFor(() => Find<Button>(view, "m_Start").Enabled));
+                Dialogs.Find<Button>(view, "m_Stop").PerformClick();
+                Assert.True(TestHost.WaitFor(() => Dialogs.Find<Button>(view, "m_Start").Enabled));
                 Assert.True(server.Requests.Count < 100);
             }
         }
@@ -120,7 +120,7 @@ namespace ValmeDex.Tests
                 PluginCommands.Call(Tr._(0x6c6840b2), item);
 
                 Assert.Equal(item.Directory, View().ListItem.Directory);
-                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 1 && Find<Button>(View(), "m_Start").Enabled));
+                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 1 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
             }
         }
 
@@ -140,7 +140,7 @@ namespace ValmeDex.Tests
                 PluginCommands.Call(Tr._(0x6c6840b2), Tr._(0x6c6821cc));
                 DataFile.SetData(Tr._(0x6c685c4d), null, true);
                 Assert.Equal(byPeriod.Directory, View().ListItem.Directory);
-                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 2 && Find<Button>(View(), "m_Start").Enabled));
+                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 2 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
             }
         }
 
@@ -183,12 +183,7 @@ namespace ValmeDex.Tests
 
         private static DownloadDataForm View()
         {
-            return (DownloadDataForm)Find<TabControl>(Manager(), "m_Tabs").SelectedTab.Tag;
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
+            return (DownloadDataForm)Dialogs.Find<TabControl>(Manager(), "m_Tabs").SelectedTab.Tag;
         }
     }
 }

@@ -10,52 +10,6 @@ using Xunit;
 
 namespace ValmeDex.Tests
 {
-    /// <summary>Answers the windows a test opens, from a timer of the test's thread.</summary>
-    internal static class Dialogs
-    {
-        /// <summary>Runs the action once on the first shown form that matches, even inside a modal loop.</summary>
-        public static void When(Func<Form, bool> match, Action<Form> action)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 100;
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.Visible && match(form))
-                    {
-                        timer.Stop();
-                        timer.Dispose();
-                        action(form);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
-        public static void CloseMessageBox()
-        {
-            When(f => f.GetType().DeclaringType == typeof(MessageBox), f => f.Close());
-        }
-
-        public static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
-        }
-
-        public static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return condition();
-        }
-    }
-
     [Collection("Host")]
     public class PlugInTests
     {
@@ -198,18 +152,10 @@ namespace ValmeDex.Tests
 
                 List<MenuItemWidget> menu = type.OnRequestMenuItems(widget);
                 menu[0].Click(widget, EventArgs.Empty);
-                Assert.Contains(typeof(DownloadItemsManager), OpenFormTypes());
+                Assert.Contains(Dialogs.OpenForms(), f => f is DownloadItemsManager);
                 menu[2].Click(widget, EventArgs.Empty);
                 Assert.True(TestHost.WaitFor(() => server.Requests.Contains("/q?s=SCA" + Run)));
             }
-        }
-
-        private static List<Type> OpenFormTypes()
-        {
-            List<Type> types = new List<Type>();
-            foreach (Form form in Application.OpenForms)
-                types.Add(form.GetType());
-            return types;
         }
 
         [Fact]
@@ -226,7 +172,7 @@ namespace ValmeDex.Tests
                     PlugIn.Instance.AfterChangingAccount("test");
 
                     Assert.True(TestHost.WaitFor(() => SymbolsMenu("AUB").Exists(i => i.Text.StartsWith(item.Name))));
-                    Assert.True(Dialogs.WaitFor(() => server.Requests.Contains("/q?s=AUA" + Run), 45));
+                    Assert.True(TestHost.WaitFor(() => server.Requests.Contains("/q?s=AUA" + Run), 45));
                 }
                 finally
                 {

@@ -22,11 +22,6 @@ namespace ValmeDex.Tests
             }
         }
 
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
         private static IEnumerable<Control> All(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
@@ -35,8 +30,8 @@ namespace ValmeDex.Tests
         private static Detection OpenAt(Detection detection, string url)
         {
             detection.Show();
-            Find<TextBox>(detection, "txtURL").Text = url;
-            Find<Button>(detection, "btnGo").PerformClick();
+            Dialogs.Find<TextBox>(detection, "txtURL").Text = url;
+            Dialogs.Find<Button>(detection, "btnGo").PerformClick();
             return detection;
         }
 
@@ -51,9 +46,9 @@ namespace ValmeDex.Tests
                 using (Detection detection = OpenAt(new Detection(editor, item), server.Url + "quotes"))
                 {
                     Assert.True(TestHost.WaitFor(() => All(detection).Any(c => c.Text.Contains("Quotes"))));
-                    Assert.Equal(server.Url + "quotes", Find<SourceGrid.Grid>(detection, "grdSteps")[0, 0].DisplayText);
+                    Assert.Equal(server.Url + "quotes", Dialogs.Find<SourceGrid.Grid>(detection, "grdSteps")[0, 0].DisplayText);
 
-                    Find<Button>(detection, "btnAdd").PerformClick();
+                    Dialogs.Find<Button>(detection, "btnAdd").PerformClick();
 
                     Assert.Equal(server.Url + "quotes", editor.Added.Single().Url);
                     Assert.Same(editor.Added[0], item.UrlSteps.Single());
@@ -76,10 +71,10 @@ namespace ValmeDex.Tests
                     ((Button)All(detection).First(c => c is Button && c.Text == "Get")).PerformClick();
 
                     DetectPostFields picker = detection.OwnedForms.OfType<DetectPostFields>().Single();
-                    SourceGrid.Grid fields = Find<SourceGrid.Grid>(picker, "grdFields");
+                    SourceGrid.Grid fields = Dialogs.Find<SourceGrid.Grid>(picker, "grdFields");
                     Assert.Equal(new[] { "sym", "from" }, new[] { fields[1, 1].DisplayText, fields[2, 1].DisplayText });
                     fields[1, 3].Value = UrlParamInfoType.Symbol;
-                    Find<Button>(picker, "btnOK").PerformClick();
+                    Dialogs.Find<Button>(picker, "btnOK").PerformClick();
 
                     UrlStep step = editor.Added.Single();
                     Assert.Equal(server.Url + "quote", step.Url);

@@ -87,16 +87,75 @@ namespace ValmeDex.Tests
             return host;
         }
 
-        /// <summary>Runs the window messages until the condition holds or 20 seconds pass.</summary>
-        public static bool WaitFor(Func<bool> condition)
+        /// <summary>Runs the window messages until the condition holds or the seconds pass.</summary>
+        public static bool WaitFor(Func<bool> condition, int seconds = 20)
         {
-            DateTime end = DateTime.Now.AddSeconds(20);
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!condition() && DateTime.Now < end)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
             return condition();
+        }
+    }
+
+    /// <summary>Answers the windows a test opens, from a timer of the test's thread.</summary>
+    internal static class Dialogs
+    {
+        /// <summary>Runs the action once on the first shown form that matches, even inside a modal loop.</summary>
+        public static System.Windows.Forms.Timer When(Func<Form, bool> match, Action<Form> action)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in new List<Form>(OpenForms()))
+                {
+                    if (form.Visible && match(form))
+                    {
+                        timer.Stop();
+                        timer.Dispose();
+                        action(form);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        public static void CloseMessageBox()
+        {
+            When(f => f.GetType().DeclaringType == typeof(MessageBox), f => f.Close());
+        }
+
+        public static IEnumerable<Form> OpenForms()
+        {
+            foreach (Form form in Application.OpenForms)
+                yield return form;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            Control[] found = parent.Controls.Find(name, true);
+            Assert.Single(found);
+            return (T)found[0];
+        }
+    }
+
+    /// <summary>Reads the private members of the plug-in's windows that a test drives.</summary>
+    internal static class Internals
+    {
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
         }
     }
 }

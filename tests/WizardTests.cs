@@ -29,11 +29,6 @@ namespace ValmeDex.Tests
             return null;
         }
 
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
-        }
-
         private static UrlStep CsvStep(LocalServer server, DownloadItem item)
         {
             server.Add("/prices.csv", "Date;Close\n2024-01-02;10.5\n2024-01-03;11\n");
@@ -54,7 +49,7 @@ namespace ValmeDex.Tests
                 Button next = Find(wizard, "Next >");
                 Assert.False(next.Enabled);
                 Assert.True(TestHost.WaitFor(() => next.Enabled));
-                Assert.Contains("2024-01-03;11", Field<TextBox>(wizard, "textRawData").Text);
+                Assert.Contains("2024-01-03;11", Internals.Field<TextBox>(wizard, "textRawData").Text);
                 wizard.Close();
             }
         }
@@ -76,17 +71,17 @@ namespace ValmeDex.Tests
                 {
                     CSV_Settings wizard = (CSV_Settings)Application.OpenForms["CSV_Settings"];
                     Button next = wizard == null ? null : Find(wizard, "Next >") ?? Find(wizard, "Finish");
-                    if (next == null || !next.Enabled || page == 3 && !Field<Button>(wizard, "buttonShowGrid").Visible)
+                    if (next == null || !next.Enabled || page == 3 && !Internals.Field<Button>(wizard, "buttonShowGrid").Visible)
                         return;
                     if (page == 1)
-                        foreach (Control c in Field<CsvImport>(wizard, "csvImport").Controls[0].Controls)
+                        foreach (Control c in Internals.Field<CsvImport>(wizard, "csvImport").Controls[0].Controls)
                             if (c is ComboBox)
                                 ((ComboBox)c).SelectedItem = "Semicolon";
                     if (page == 2)
-                        preview = ((ListView)Field<CsvOutput>(wizard, "csvOutput").Controls[0]).Items[1].SubItems[1].Text;
+                        preview = ((ListView)Internals.Field<CsvOutput>(wizard, "csvOutput").Controls[0]).Items[1].SubItems[1].Text;
                     if (page == 3)
                     {
-                        rows = ((PrimaryParserReport)Field<Button>(wizard, "buttonShowGrid").Tag).Rows.Count;
+                        rows = ((PrimaryParserReport)Internals.Field<Button>(wizard, "buttonShowGrid").Tag).Rows.Count;
                         timer.Stop();
                     }
                     page++;
@@ -94,7 +89,7 @@ namespace ValmeDex.Tests
                 };
                 editor.Show();
                 timer.Start();
-                Grid grid = Field<Grid>(editor, "grdUrls");
+                Grid grid = Internals.Field<Grid>(editor, "grdUrls");
                 typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(1, 4), false });
                 Assert.Equal(4, page);
                 Assert.Equal("10.5", preview);
@@ -114,7 +109,7 @@ namespace ValmeDex.Tests
                 item.UrlSteps.Add(step);
                 CSV_Settings wizard = new CSV_Settings(item, step);
                 wizard.Show();
-                Label status = Field<Label>(wizard, "labelStatus");
+                Label status = Internals.Field<Label>(wizard, "labelStatus");
                 Assert.True(TestHost.WaitFor(() => status.Text != string.Empty));
                 Assert.Equal("Error while fetching : " + server.Url + "missing.csv", status.Text);
                 Assert.False(Find(wizard, "Next >").Enabled);
@@ -138,23 +133,12 @@ namespace ValmeDex.Tests
                 foreach (string button in new[] { "OK", "Cancel" })
                 {
                     bool answered = false;
-                    Timer timer = new Timer();
-                    timer.Interval = 50;
-                    timer.Tick += (s, e) =>
+                    Dialogs.When(form => form is SelectURLSettings, form =>
                     {
-                        foreach (Form form in Application.OpenForms)
-                        {
-                            if (form is SelectURLSettings && !answered)
-                            {
-                                answered = true;
-                                timer.Stop();
-                                ((ListBox)form.Controls[0].Controls[0]).SelectedIndex = 1;
-                                Find(form, button).PerformClick();
-                                return;
-                            }
-                        }
-                    };
-                    timer.Start();
+                        answered = true;
+                        ((ListBox)form.Controls[0].Controls[0]).SelectedIndex = 1;
+                        Find(form, button).PerformClick();
+                    });
                     using (CSV_Settings wizard = new CSV_Settings(item, step))
                     {
                         wizard.Show();
