@@ -58,6 +58,7 @@ namespace ValmeDex.Tests
 
             row.Checked = true;
             Assert.True(PlugIn.IsAutoDownload(item.GetListItem()));
+            row.Checked = false;
         }
 
         [Fact]

@@ -171,8 +171,10 @@ namespace ValmeDex.Tests
                     PlugIn.Instance.LoadingAccountCompleted("test");
                     PlugIn.Instance.AfterChangingAccount("test");
 
-                    Assert.True(TestHost.WaitFor(() => SymbolsMenu("AUB").Exists(i => i.Text.StartsWith(item.Name))));
                     Assert.True(TestHost.WaitFor(() => server.Requests.Contains("/q?s=AUA" + Run), 45));
+                    // Asked once the rebuilt menu has indexed the downloaders: the menu reads its
+                    // index while a rebuild still fills it from a pool thread.
+                    Assert.True(TestHost.WaitFor(() => SymbolsMenu("AUB").Exists(i => i.Text.StartsWith(item.Name))));
                 }
                 finally
                 {
