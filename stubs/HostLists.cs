@@ -20,7 +20,7 @@ namespace QualaTra.Structs
         /// <summary>The item's key in its list: category and name.</summary>
         public string Directory
         {
-            get { return (Category ?? string.Empty) + "\\" + (Name ?? string.Empty); }
+            get { return GetListItem().Directory; }
         }
 
         public ListItemsItem GetListItem()

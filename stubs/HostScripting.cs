@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Acornima.Ast;
 using Jint;
 using QualaTra.Structs;
 
@@ -27,7 +28,7 @@ namespace QualaTra.Structs
     {
         private readonly List<Type> types = new List<Type>();
         private readonly Dictionary<string, object> data = new Dictionary<string, object>();
-        private string script;
+        private Prepared<Script>? script;
         private Engine engine;
 
         public SimpleJScriptParser()
@@ -47,8 +48,7 @@ namespace QualaTra.Structs
             script = null;
             try
             {
-                Engine.PrepareScript(text ?? string.Empty);
-                script = text ?? string.Empty;
+                script = Engine.PrepareScript(text ?? string.Empty);
                 ErrorInfo = string.Empty;
             }
             catch (Exception e)
@@ -59,7 +59,7 @@ namespace QualaTra.Structs
 
         public bool IsParsed()
         {
-            return script != null;
+            return script.HasValue;
         }
 
         public void InitData(Dictionary<string, object> values)
@@ -79,7 +79,7 @@ namespace QualaTra.Structs
                     engine.SetValue(type.Name, Jint.Runtime.Interop.TypeReference.CreateTypeReference(engine, type));
                 foreach (KeyValuePair<string, object> pair in data)
                     engine.SetValue(pair.Key, pair.Value);
-                engine.Execute(script);
+                engine.Execute(script.Value);
                 return string.Empty;
             }
             catch (Exception e)
