@@ -567,7 +567,7 @@ namespace QualaTra.ValmeDex
                 ce.timeframe = ReadString(brMaster.ReadBytes(1));
 
                 ce.period = brMaster.ReadInt16();
-                ce.filename = String.Format("{0}\\{1}", brMaster.ReadUInt16(), path);
+                ce.filename = String.Format("{0}\\F{1}.MWD", path, brMaster.ReadUInt16());
 
                 if (!File.Exists(ce.filename))
                 {

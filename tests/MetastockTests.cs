@@ -116,6 +116,19 @@ namespace ValmeDex.Tests
             WriteData(Path.Combine(folder, "F1.MWD"), 7, new float[] { 1240102, 10, 12, 9.5f, 11.25f, 1000, 0 }, new float[] { 1240103, 11, 13, 10, 12.5f, 2000, 0 });
             // intraday: date, time, open, high, low, close, volume, open interest
             WriteData(Path.Combine(folder, "F2.MWD"), 8, new float[] { 1240102, 93000, 20, 21, 19, 20.5f, 300, 0 });
+            // the intraday catalog: one entry, time frame 'I', period 1, file number 3, all fields
+            string listed = "MSL" + folder.Substring(folder.Length - 4);
+            byte[] secmaster = new byte[300];
+            secmaster[10] = 1;
+            System.Text.Encoding.ASCII.GetBytes(listed).CopyTo(secmaster, 151);
+            secmaster[212] = (byte)'I';
+            secmaster[213] = 1;
+            secmaster[215] = 3;
+            secmaster[220] = 248;
+            BitConverter.GetBytes(20240102u).CopyTo(secmaster, 258);
+            BitConverter.GetBytes(20240102u).CopyTo(secmaster, 266);
+            File.WriteAllBytes(Path.Combine(folder, "secmaster.lst"), secmaster);
+            WriteData(Path.Combine(folder, "F3.MWD"), 8, new float[] { 1240102, 100000, 30, 31, 29, 30.5f, 400, 0 }, new float[] { 1240102, 101500, 31, 32, 30, 31.5f, 500, 0 });
 
             DownloadItem item = new DownloadItem();
             item.Category = "MetastockTests";
@@ -135,17 +148,19 @@ namespace ValmeDex.Tests
             lock (ParserClass.Imported)
                 foreach (ImportedContent content in ParserClass.Imported)
                     foreach (string[] row in content.Rows)
-                        if (row[0] == daily || row[0] == intraday)
+                        if (row[0] == daily || row[0] == intraday || row[0] == listed)
                         {
                             lines.Add(string.Join(",", row));
                             if (!contents.Contains(content))
                                 contents.Add(content);
                         }
-            Assert.Equal(2, contents.Count);
+            Assert.Equal(3, contents.Count);
             Assert.Equal(new string[] {
                 daily + ",01/02/2024 00:00:00,10,12,9.5,11.25,1000,0",
                 daily + ",01/03/2024 00:00:00,11,13,10,12.5,2000,0",
-                intraday + ",01/02/2024 09:30:00,20,21,19,20.5,300,0" }, lines);
+                intraday + ",01/02/2024 09:30:00,20,21,19,20.5,300,0",
+                listed + ",01/02/2024 10:00:00,30,31,29,30.5,400,0",
+                listed + ",01/02/2024 10:15:00,31,32,30,31.5,500,0" }, lines);
         }
     }
 }
