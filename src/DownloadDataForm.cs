@@ -53,6 +53,11 @@ namespace QualaTra.ValmeDex
             get { return m_ListItem; }
         }
 
+        internal bool IsRunning
+        {
+            get { return m_Worker != null; }
+        }
+
         /// <summary>Starts a run unless one is running.</summary>
         internal void StartDownload()
         {
@@ -106,13 +111,14 @@ namespace QualaTra.ValmeDex
             }
             if (m_Worker.ErrorSymbols.Count > 0)
                 m_Errors.Text = "Symbols with errors: " + string.Join(", ", m_Worker.ErrorSymbols.ToArray());
-            m_Worker = null;
             m_Start.Enabled = true;
             m_Stop.Enabled = false;
 
             if (!isStopped)
                 m_Item.Settings.LastDownloadDate = m_Item.Settings.IsToday ? DateTime.Today : m_Item.Settings.StartDate;
+            // Still running while it saves, so that the manager does not reload this view.
             PlugIn.DownloadItemList.SaveItem(m_Item);
+            m_Worker = null;
             ListItemsItemMeta meta = PlugIn.DownloadItemList.GetMeta(m_ListItem) ?? new ListItemsItemMeta();
             meta.SetItem("QuantityOfSymbols", symbols.Count);
             meta.SetItem("LastUsed", DateTime.Now);

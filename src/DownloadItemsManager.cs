@@ -22,6 +22,7 @@ namespace QualaTra.ValmeDex
         {
             InitializeComponent();
             FillList();
+            PlugIn.DownloadItemList.UpdatedItem += new UpdatedItem(OnUpdatedItem);
         }
 
         public void ViewDownload(ListItemsItem item, bool start)
@@ -44,15 +45,43 @@ namespace QualaTra.ValmeDex
                 if (downloadItem == null)
                     return;
                 page = new TabPage(item.Name);
-                page.Tag = new DownloadDataForm(item, downloadItem);
-                page.Controls.Add((DownloadDataForm)page.Tag);
                 m_Tabs.TabPages.Add(page);
-                ((DownloadDataForm)page.Tag).Show();
+                SetView(page, item, downloadItem);
                 created = true;
             }
             m_Tabs.SelectedTab = page;
             if (start)
                 ((DownloadDataForm)page.Tag).StartDownload();
+        }
+
+        private static void SetView(TabPage page, ListItemsItem item, DownloadItem downloadItem)
+        {
+            page.Tag = new DownloadDataForm(item, downloadItem);
+            page.Controls.Add((DownloadDataForm)page.Tag);
+            ((DownloadDataForm)page.Tag).Show();
+        }
+
+        /// <summary>
+        /// A stored downloader was saved (by the editor, a host command or the symbols menu): its
+        /// open tab, unless it is running, takes the stored item, so that a start runs it as stored
+        /// and its end saves no older copy over it.
+        /// </summary>
+        private void OnUpdatedItem(ListItemsItem item, ItemChange change)
+        {
+            TabPage page = GetPage(item);
+            DownloadItem downloadItem = PlugIn.DownloadItemList.GetItem(item);
+            if (page == null || downloadItem == null || ((DownloadDataForm)page.Tag).IsRunning)
+                return;
+            Control old = (Control)page.Tag;
+            SetView(page, item, downloadItem);
+            page.Controls.Remove(old);
+            old.Dispose();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            PlugIn.DownloadItemList.UpdatedItem -= new UpdatedItem(OnUpdatedItem);
+            base.OnFormClosed(e);
         }
 
         /// <summary>

@@ -126,6 +126,28 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
+        public void AStartAfterAnEditRunsTheStoredDownloaderAndKeepsIt()
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                DownloadItem item = Store(server, "EA1");
+                PlugIn.StartDownloader(item.GetListItem());
+                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 1 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
+
+                DownloadItem edited = PlugIn.DownloadItemList.GetItem(item.GetListItem());
+                server.Add("/q.csv?s=EB1&to=" + DateTime.Today.ToString("yyyyMMdd"), "2024-01-02,1.5\n");
+                edited.UrlSteps[0].UrlFields[0].Data = new List<FilterItem> { new FilterItemCustomList(true, new List<string> { "EB1" }) };
+                PlugIn.DownloadItemList.UpdateItem(edited);
+                PlugIn.StartDownloader(item.GetListItem());
+                Assert.Equal(2, Dialogs.Find<TabControl>(Manager(), "m_Tabs").TabCount);
+
+                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 2 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
+                Assert.StartsWith("/q.csv?s=EB1", server.Requests[1]);
+                Assert.Equal(new[] { "EB1" }, PlugIn.DownloadItemList.GetItem(item.GetListItem()).UrlSteps[0].UrlFields[0].GetElements(null));
+            }
+        }
+
+        [Fact]
         public void StartDownloaderCommandFindsTheDownloaderOfADatabaseAndOfAPeriod()
         {
             using (LocalServer server = new LocalServer())
