@@ -128,8 +128,8 @@ namespace QualaTra.ValmeDex
       // back restores them.
       m_akceptedSetting.StartDate = m_dateStart.Value;
       m_akceptedSetting.EndDate = m_dateEndDate.Value;
-      m_akceptedSetting.EndDateOffset = (int)m_numDaysFromEndDate.Value;
-      m_akceptedSetting.StartDateOffset = (int)m_numOffset.Value;
+      m_akceptedSetting.EndDateOffset = OffsetDates.Days(m_numDaysFromEndDate);
+      m_akceptedSetting.StartDateOffset = OffsetDates.Days(m_numOffset);
       // With nothing selected this is null, and CalculateDates then yields no dates.
       m_akceptedSetting.Interval = (string)m_cboInterval.SelectedItem;
       m_akceptedSetting.SkipWeekend = m_checkSkipWeekend.Checked;

@@ -42,10 +42,10 @@ namespace QualaTra.ValmeDex
         }
 
         /// <summary>
-        /// Read from the text: under Mono a number typed in one box stays unparsed when the other
-        /// box is clicked next.
+        /// Read from the text: under Mono a number typed in a box stays unparsed until Enter or the
+        /// arrows, also when another control is clicked next.
         /// </summary>
-        static int Days(NumericUpDown days)
+        internal static int Days(NumericUpDown days)
         {
             decimal value;
             return decimal.TryParse(days.Text, out value) ? (int)value : (int)days.Value;

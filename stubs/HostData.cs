@@ -295,6 +295,7 @@ namespace QualaTra.DataManipulation
         private readonly ComboBox separator = new ComboBox();
         private readonly NumericUpDown skip = new NumericUpDown();
         private readonly TextBox dateFormat = new TextBox();
+        private readonly TextBox timeFrame = new TextBox();
         private readonly TextBox columns = new TextBox();
         private AsciiSettings loaded = new AsciiSettings();
 
@@ -308,6 +309,7 @@ namespace QualaTra.DataManipulation
             AddRow(table, "Separator", separator);
             AddRow(table, "Lines to skip", skip);
             AddRow(table, "Date format", dateFormat);
+            AddRow(table, "Time frame (empty: none)", timeFrame);
             AddRow(table, "Columns (database.field, ...)", columns);
             columns.Width = 400;
             Controls.Add(table);
@@ -328,6 +330,7 @@ namespace QualaTra.DataManipulation
             separator.SelectedItem = loaded.Separator.ToString();
             skip.Value = loaded.NbLinesToSkip;
             dateFormat.Text = loaded.DateCustom;
+            timeFrame.Text = loaded.TimeFrame;
             columns.Text = string.Join(", ", loaded.Columns.ConvertAll(c => c.ToString()).ToArray());
         }
 
@@ -336,8 +339,12 @@ namespace QualaTra.DataManipulation
             AsciiSettings settings = (AsciiSettings)QualaTra.Structs.General.GetClone(loaded);
             if (separator.SelectedItem != null)
                 settings.Separator = (ColumnSeparator)Enum.Parse(typeof(ColumnSeparator), (string)separator.SelectedItem);
-            settings.NbLinesToSkip = (int)skip.Value;
+            // Read from the text, as the plug-in reads its number boxes: under Mono a typed number
+            // reaches Value only on Enter or the arrows.
+            decimal lines;
+            settings.NbLinesToSkip = decimal.TryParse(skip.Text, out lines) ? (int)lines : (int)skip.Value;
             settings.DateCustom = dateFormat.Text;
+            settings.TimeFrame = timeFrame.Text.Length == 0 ? null : timeFrame.Text;
             settings.Columns = new List<ColumnSettings>();
             foreach (string column in columns.Text.Split(','))
             {

@@ -126,6 +126,10 @@ namespace ValmeDex.Tests
                 PressButton(editor, "Add");
                 Internals.Field<TextBox>(editor, "m_name").Text = "d";
                 Internals.Field<ComboBox>(editor, "m_type").SelectedItem = "Date";
+                CreateDates dates = Internals.Field<CreateDates>(editor, "m_dates");
+                Internals.Field<RadioButton>(dates, "m_radioEndDateMinus").Checked = true;
+                Internals.Field<NumericUpDown>(dates, "m_numOffset").Text = "3";
+                Internals.Field<Button>(dates, "m_btnApply").PerformClick();
                 PressButton(editor, "OK");
                 Assert.Equal("2 field(s)", grid[1, 2].DisplayText);
                 Press(form, "btnCancel");
@@ -137,6 +141,7 @@ namespace ValmeDex.Tests
             Assert.IsType<List<FilterItem>>(fields[0].Data);
             Assert.Equal(UrlParamInfoType.Date, fields[1].Type);
             Assert.IsType<CreateDatesSettings>(fields[1].Data);
+            Assert.Equal(4, fields[1].GetElements(item.UrlSteps[0]).Count);
         }
 
         [Fact]

@@ -55,10 +55,14 @@ namespace ValmeDex.Tests
             using (LocalServer server = new LocalServer())
             {
                 DownloadItem daily = SaveDownloader("Daily", server.Url, null, "-");
+                // No setting names it: the intraday chart takes the downloader listed as intraday.
+                DownloadItem intraday = SaveDownloader("Intraday", server.Url, "1", "-");
+                Assert.Contains(SymbolsMenu("ACI" + Run), i => i.Text.StartsWith(intraday.Name + " - Intraday"));
                 string before = DataFile.GetData(Tr._(0x6c685c4d), true);
                 DataFile.SetData(Tr._(0x6c685c4d), daily.Directory, true);
                 string symbol = "ACD" + Run;
                 long chart = host.AddChart(symbol, true);
+                long intradayChart = host.AddChart("ACI" + Run, false);
                 ToolStripMenuItem check = ToolsItem(host, Tr._(0x6c684679));
                 Dialogs.CloseMessageBox();
                 check.PerformClick();
@@ -73,6 +77,10 @@ namespace ValmeDex.Tests
                         Assert.Contains(host.Charts[chart].Texts, t => t.Contains(symbol));
                         Assert.Contains(host.Charts[chart].Texts, t => t.EndsWith(daily.Directory));
                     }
+
+                    host.SelectChart(intradayChart);
+                    Assert.True(TestHost.WaitFor(() => host.Charts[intradayChart].Updates > 0));
+                    Assert.Contains("/q?s=ACI" + Run, server.Requests);
                 }
                 finally
                 {

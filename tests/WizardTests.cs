@@ -74,9 +74,12 @@ namespace ValmeDex.Tests
                     if (next == null || !next.Enabled || page == 3 && !Internals.Field<Button>(wizard, "buttonShowGrid").Visible)
                         return;
                     if (page == 1)
-                        foreach (Control c in Internals.Field<CsvImport>(wizard, "csvImport").Controls[0].Controls)
-                            if (c is ComboBox)
-                                ((ComboBox)c).SelectedItem = "Semicolon";
+                    {
+                        CsvImport import = Internals.Field<CsvImport>(wizard, "csvImport");
+                        Internals.Field<ComboBox>(import, "separator").SelectedItem = "Semicolon";
+                        Internals.Field<NumericUpDown>(import, "skip").Text = "1";
+                        Internals.Field<TextBox>(import, "timeFrame").Text = "5";
+                    }
                     if (page == 2)
                         preview = ((ListView)Internals.Field<CsvOutput>(wizard, "csvOutput").Controls[0]).Items[1].SubItems[1].Text;
                     if (page == 3)
@@ -93,8 +96,10 @@ namespace ValmeDex.Tests
                 typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(1, 4), false });
                 Assert.Equal(4, page);
                 Assert.Equal("10.5", preview);
-                Assert.Equal(3, rows);
+                Assert.Equal(2, rows);
                 Assert.Equal(ColumnSeparator.Semicolon, step.Settings.Separator);
+                Assert.Equal(1, step.Settings.NbLinesToSkip);
+                Assert.Equal("5", step.Settings.TimeFrame);
             }
         }
 
