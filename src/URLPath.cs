@@ -31,12 +31,6 @@ namespace QualaTra.ValmeDex
 
 		internal List<LineItemDownload_URLScript> Paths { get { return paths; } set { paths = value; } }
 
-		internal LineItemDownload_URLScript MainURL { get { return this.Paths.Count > 0 ? this.Paths[ 0 ] : null; } }
-
-		internal string URL { get { return this.MainURL == null ? string.Empty : this.MainURL.URL; } }
-
-		internal List<UrlParamInfo> CustomPostFields { get { return this.MainURL == null ? null : this.MainURL.CustomPostFields; } }
-
 		[JScriptFieldDescription( "Add a URL to the current Path", new string[] { "URL", "Message to display" } )]
 		public void AddURL( string url, string progressMessage )
 		{

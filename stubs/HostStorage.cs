@@ -1,5 +1,5 @@
 // Stand-in for the host program's external price databases, its historical, intraday and tick
-// storage, and its spreadsheet converter.
+// storage, its spreadsheet converter, its translated texts and the `Language` translation table.
 using System;
 using System.Collections.Generic;
 using System.IO;

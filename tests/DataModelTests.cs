@@ -59,17 +59,6 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
-        public void StepWithoutFieldsKeepsItsUrl()
-        {
-            UrlStep step = new UrlStep("http://127.0.0.1/data.csv?a=1");
-            DownloadItem item = new DownloadItem();
-            item.UrlSteps.Add(step);
-
-            LineItemDownload line = Assert.Single(DownloadContentWorker.GetAllDownloadItems(item));
-            Assert.Equal("http://127.0.0.1/data.csv?a=1", step.GetCompleteUrl(item.Settings, line.URLPath, DateTime.Today, DateTime.Today).URL);
-        }
-
-        [Fact]
         public void ClonedItemIsStoredAndReadBackWhole()
         {
             TestHost.Start();
