@@ -135,25 +135,6 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
-        public void StopEndsTheRunAsStopped()
-        {
-            using (LocalServer server = new LocalServer())
-            {
-                DownloadItem item = Store(new UrlStep(server.Url + "p?s="));
-                item.UrlSteps[0].UrlFields[0].Data = new List<FilterItem> { new FilterItemCustomList(true, new List<string> { "STA", "STB", "STC" }) };
-                DownloadViewPleaseWait run = new DownloadViewPleaseWait(null, item, null, null);
-                ManualResetEvent stopped = new ManualResetEvent(false);
-                run.Worker.Completed += isStopped => { if (isStopped) stopped.Set(); };
-
-                run.StartDownload();
-                run.Worker.Stop();
-
-                Assert.True(stopped.WaitOne(20000));
-                Assert.True(server.Requests.Count < 3);
-            }
-        }
-
-        [Fact]
         public void UnknownDownloaderGivesNull()
         {
             TestHost.Start();

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using System.Windows.Forms;
 using QualaTra.Structs;
 using QualaTra.ValmeDex;
-using SourceGrid;
 using Grid = SourceGrid.Grid;
 using Xunit;
 
@@ -29,10 +28,10 @@ namespace ValmeDex.Tests
             {
                 Press(form, "toolStripSignalAddUrl");
                 Press(form, "toolStripSignalAddUrl");
-                EditCell(grid, 1, 1, "http://127.0.0.1/a?s=X");
-                EditCell(grid, 1, 3, "CSV");
-                EditCell(grid, 1, 6, "_TICKERANDNAME_");
-                Click(grid, 1, 0);
+                GridCells.Edit(grid, 1, 1, "http://127.0.0.1/a?s=X");
+                GridCells.Edit(grid, 1, 3, "CSV");
+                GridCells.Edit(grid, 1, 6, "_TICKERANDNAME_");
+                GridCells.Click(grid, 1, 0);
                 Assert.IsType<SourceGrid.Cells.Button>(grid[1, 4]);
                 Press(form, "btnCancel");
             });
@@ -55,15 +54,15 @@ namespace ValmeDex.Tests
             Edit(item, (form, grid) =>
             {
                 Assert.Equal(new[] { "Up", "Copy", "Delete" }, new[] { grid[0, 7].DisplayText, grid[0, 8].DisplayText, grid[0, 9].DisplayText });
-                Click(grid, 2, 7);
+                GridCells.Click(grid, 2, 7);
                 Assert.Equal(new[] { "b", "a" }, Urls(item));
-                Dialogs.When(f => f.Text == StringTable.Attention, box => PressButton(box, "Yes"));
-                Click(grid, 1, 8);
+                Dialogs.When(f => f.Text == StringTable.Attention, box => Dialogs.Button(box, "Yes").PerformClick());
+                GridCells.Click(grid, 1, 8);
                 Assert.Equal(new[] { "b", "b", "a" }, Urls(item));
                 Assert.NotSame(item.UrlSteps[0], item.UrlSteps[1]);
                 UrlStep copy = item.UrlSteps[0];
-                Dialogs.When(f => f.Text == StringTable.Attention, box => PressButton(box, "Yes"));
-                Click(grid, 1, 9);
+                Dialogs.When(f => f.Text == StringTable.Attention, box => Dialogs.Button(box, "Yes").PerformClick());
+                GridCells.Click(grid, 1, 9);
                 Assert.Equal(new[] { "b", "a" }, Urls(item));
                 Assert.DoesNotContain(copy, item.UrlSteps);
                 Assert.Equal(3, grid.RowsCount);
@@ -80,11 +79,11 @@ namespace ValmeDex.Tests
             Edit(item, (form, grid) =>
             {
                 Press(form, "toolStripSignalAddUrl");
-                EditCell(grid, 1, 1, "http://127.0.0.1/first");
-                Dialogs.When(f => f.Text == "Save as", box => { asked++; Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
+                GridCells.Edit(grid, 1, 1, "http://127.0.0.1/first");
+                Dialogs.When(f => f.Text == "Save as", box => { asked++; Dialogs.All(box).OfType<TextBox>().First().Text = name; Dialogs.Button(box, "OK").PerformClick(); });
                 Press(form, "btnOK");
             });
-            Timer second = Dialogs.When(f => f.Text == "Save as", box => { asked++; PressButton(box, "OK"); });
+            Timer second = Dialogs.When(f => f.Text == "Save as", box => { asked++; Dialogs.Button(box, "OK").PerformClick(); });
             Edit(item, (form, grid) => Press(form, "btnOK"));
             second.Dispose();
 
@@ -103,7 +102,7 @@ namespace ValmeDex.Tests
 
             Edit(PlugIn.DownloadItemList.GetItem("", item.Name), (form, grid) =>
             {
-                EditCell(grid, 1, 1, "http://127.0.0.1/changed");
+                GridCells.Edit(grid, 1, 1, "http://127.0.0.1/changed");
                 Press(form, "btnCancel");
             });
 
@@ -117,20 +116,20 @@ namespace ValmeDex.Tests
             item.UrlSteps.Add(new UrlStep("http://127.0.0.1/a"));
             Edit(item, (form, grid) =>
             {
-                Click(grid, 1, 2);
-                DetectPostFieldsEditor editor = OpenForm<DetectPostFieldsEditor>();
-                PressButton(editor, "Add");
+                GridCells.Click(grid, 1, 2);
+                DetectPostFieldsEditor editor = Dialogs.OpenForms().OfType<DetectPostFieldsEditor>().First();
+                Dialogs.Button(editor, "Add").PerformClick();
                 Internals.Field<TextBox>(editor, "m_name").Text = "s";
                 Internals.Field<ComboBox>(editor, "m_type").SelectedItem = "Symbol";
                 Internals.Field<TextBox>(editor, "m_values").Text = "AAA\r\nBBB";
-                PressButton(editor, "Add");
+                Dialogs.Button(editor, "Add").PerformClick();
                 Internals.Field<TextBox>(editor, "m_name").Text = "d";
                 Internals.Field<ComboBox>(editor, "m_type").SelectedItem = "Date";
                 CreateDates dates = Internals.Field<CreateDates>(editor, "m_dates");
                 Internals.Field<RadioButton>(dates, "m_radioEndDateMinus").Checked = true;
                 Internals.Field<NumericUpDown>(dates, "m_numOffset").Text = "3";
                 Internals.Field<Button>(dates, "m_btnApply").PerformClick();
-                PressButton(editor, "OK");
+                Dialogs.Button(editor, "OK").PerformClick();
                 Assert.Equal("2 field(s)", grid[1, 2].DisplayText);
                 Press(form, "btnCancel");
             });
@@ -152,8 +151,8 @@ namespace ValmeDex.Tests
             item.UrlSteps[0].UrlFields.Add(new UrlParamInfo("s", "X", UrlParamInfoType.Nothing));
             Edit(item, (form, grid) =>
             {
-                Click(grid, 1, 2);
-                PressButton(OpenForm<DetectPostFieldsEditor>(), "Cancel");
+                GridCells.Click(grid, 1, 2);
+                Dialogs.Button(Dialogs.OpenForms().OfType<DetectPostFieldsEditor>().First(), "Cancel").PerformClick();
                 Assert.Equal("1 field(s)", grid[1, 2].DisplayText);
                 Press(form, "btnCancel");
             });
@@ -178,12 +177,12 @@ namespace ValmeDex.Tests
                         CheckScript(scriptForm, checks);
                         ((URLScriptForm)scriptForm).ScriptText = script;
                         CheckScript(scriptForm, checks);
-                        PressButton(scriptForm, "OK");
+                        Dialogs.Button(scriptForm, "OK").PerformClick();
                     });
-                    PressButton(settings, "URL script...");
-                    PressButton(settings, "OK");
+                    Dialogs.Button(settings, "URL script...").PerformClick();
+                    Dialogs.Button(settings, "OK").PerformClick();
                 });
-                Click(grid, 1, 5);
+                GridCells.Click(grid, 1, 5);
                 Press(form, "btnCancel");
             });
 
@@ -202,17 +201,17 @@ namespace ValmeDex.Tests
             {
                 form.Shown += delegate
                 {
-                    Dialogs.When(f => f.Text == "Save as", box => { Find<TextBox>(box).Text = name; PressButton(box, "OK"); });
-                    PressButton(form, "Save Script As");
+                    Dialogs.When(f => f.Text == "Save as", box => { Dialogs.All(box).OfType<TextBox>().First().Text = name; Dialogs.Button(box, "OK").PerformClick(); });
+                    Dialogs.Button(form, "Save Script As").PerformClick();
                     form.ScriptText = "var b = 2;";
                     Dialogs.When(f => f.Text == "Load", box =>
                     {
-                        ListBox list = Find<ListBox>(box);
+                        ListBox list = Dialogs.All(box).OfType<ListBox>().First();
                         list.SelectedIndex = list.FindStringExact("\\" + name);
-                        PressButton(box, "OK");
+                        Dialogs.Button(box, "OK").PerformClick();
                     });
-                    PressButton(form, "Load Script");
-                    PressButton(form, "OK");
+                    Dialogs.Button(form, "Load Script").PerformClick();
+                    Dialogs.Button(form, "OK").PerformClick();
                 };
                 form.ShowDialog();
                 Assert.Equal("var a = 1;", form.ScriptText);
@@ -221,8 +220,8 @@ namespace ValmeDex.Tests
 
         static void CheckScript(Form scriptForm, List<string> checks)
         {
-            Dialogs.When(f => f.Text == "Check", box => { checks.Add(Internals.Field<string>(box, "msgbox_text")); PressButton(box, "OK"); });
-            PressButton(scriptForm, "Check");
+            Dialogs.When(f => f.Text == "Check", box => { checks.Add(Internals.Field<string>(box, "msgbox_text")); Dialogs.Button(box, "OK").PerformClick(); });
+            Dialogs.Button(scriptForm, "Check").PerformClick();
         }
 
         static string[] Urls(DownloadItem item)
@@ -257,16 +256,6 @@ namespace ValmeDex.Tests
                 throw new Exception(failure.Message, failure);
         }
 
-        static T OpenForm<T>() where T : Form
-        {
-            foreach (Form form in Dialogs.OpenForms())
-            {
-                if (form is T)
-                    return (T)form;
-            }
-            throw new InvalidOperationException(typeof(T).Name + " is not open");
-        }
-
         static void Press(Form form, string name)
         {
             object control = Internals.Field<object>(form, name);
@@ -274,55 +263,6 @@ namespace ValmeDex.Tests
                 ((ToolStripButton)control).PerformClick();
             else
                 ((Button)control).PerformClick();
-        }
-
-        static void PressButton(Control parent, string text)
-        {
-            foreach (Button button in FindAll<Button>(parent))
-            {
-                if (button.Text.Replace("&", string.Empty) == text)
-                {
-                    button.PerformClick();
-                    return;
-                }
-            }
-            throw new InvalidOperationException("no button " + text + " in " + parent.Text);
-        }
-
-        static T Find<T>(Control parent) where T : Control
-        {
-            return FindAll<T>(parent)[0];
-        }
-
-        static List<T> FindAll<T>(Control parent) where T : Control
-        {
-            List<T> found = new List<T>();
-            foreach (Control control in parent.Controls)
-            {
-                if (control is T)
-                    found.Add((T)control);
-                found.AddRange(FindAll<T>(control));
-            }
-            return found;
-        }
-
-        /// <summary>A click on a cell, as the grid handles a mouse click or the space bar.</summary>
-        static void Click(Grid grid, int row, int column)
-        {
-            typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(row, column), false });
-        }
-
-        /// <summary>Opens the cell's editor, types or picks the value and presses Enter.</summary>
-        static void EditCell(Grid grid, int row, int column, string value)
-        {
-            typeof(Grid).GetMethod("BeginEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(row, column), null });
-            Control editor = Internals.Field<Control>(grid, "editControl");
-            ComboBox combo = editor as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
-                combo.SelectedItem = value;
-            else
-                editor.Text = value;
-            typeof(Grid).GetMethod("EndEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { true });
         }
     }
 }

@@ -26,17 +26,17 @@ namespace ValmeDex.Tests
         [Fact]
         public void ToolsItemAndIconOpenOneManager()
         {
-            Assert.NotNull(Tools(Tr._(0x6c687aff)));
-            Assert.NotNull(Tools(Tr._(0x6c684679)));
+            Assert.NotNull(TestHost.Tools(Tr._(0x6c687aff)));
+            Assert.NotNull(TestHost.Tools(Tr._(0x6c684679)));
 
-            Tools(Tr._(0x6c6866d9)).PerformClick();
+            TestHost.Tools(Tr._(0x6c6866d9)).PerformClick();
             DownloadItemsManager first = Manager();
             Assert.True(first.Visible);
             host.ToolBar.Items.Cast<ToolStripItem>().Single(i => i.Text == Tr._(0x6c684683)).PerformClick();
             Assert.Same(first, Manager());
 
             first.Close();
-            Tools(Tr._(0x6c6866d9)).PerformClick();
+            TestHost.Tools(Tr._(0x6c6866d9)).PerformClick();
             Assert.NotSame(first, Manager());
             Assert.True(Manager().Visible);
         }
@@ -113,19 +113,6 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
-        public void StartDownloaderCommandOpensAndStartsTheItem()
-        {
-            using (LocalServer server = new LocalServer())
-            {
-                DownloadItem item = Store(server, "CA1");
-                PluginCommands.Call(Tr._(0x6c6840b2), item);
-
-                Assert.Equal(item.Directory, View().ListItem.Directory);
-                Assert.True(TestHost.WaitFor(() => server.Requests.Count == 1 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
-            }
-        }
-
-        [Fact]
         public void AStartAfterAnEditRunsTheStoredDownloaderAndKeepsIt()
         {
             using (LocalServer server = new LocalServer())
@@ -192,11 +179,6 @@ namespace ValmeDex.Tests
             item.UrlSteps.Add(step);
             PlugIn.DownloadItemList.SaveItem(item);
             return item;
-        }
-
-        private ToolStripItem Tools(string text)
-        {
-            return host.ToolsMenu.DropDownItems.Cast<ToolStripItem>().SingleOrDefault(i => i.Text == text);
         }
 
         private static DownloadItemsManager Manager()

@@ -14,23 +14,21 @@ namespace ValmeDex.Tests
     [Collection("Host")]
     public class MetastockTests
     {
-        private static void OpenDialog(AbPluginHost host, Action<ExternalDatabaseForm> answer)
+        private static void OpenDialog(Action<ExternalDatabaseForm> answer)
         {
             Dialogs.When(f => f is ExternalDatabaseForm, f => answer((ExternalDatabaseForm)f));
-            foreach (ToolStripItem item in host.ToolsMenu.DropDownItems)
-                if (item.Text == Tr._(0x6c687aff))
-                    item.PerformClick();
+            TestHost.Tools(Tr._(0x6c687aff)).PerformClick();
         }
 
         [Fact]
         public void ExternalDatabaseDialogKeepsTheChosenProvider()
         {
-            AbPluginHost host = TestHost.Start();
+            TestHost.Start();
             int initializations = TickerDataBuilder.ExternalDatabaseInitializations;
             bool settingsShown = false, tickedAgain = false;
             try
             {
-                OpenDialog(host, form =>
+                OpenDialog(form =>
                 {
                     Dialogs.Find<CheckBox>(form, "radMetastock").Checked = true;
                     settingsShown = Dialogs.Find<Button>(form, "btnMetastockSettings").Visible;
@@ -49,7 +47,7 @@ namespace ValmeDex.Tests
                 Assert.Equal(initializations + 1, TickerDataBuilder.ExternalDatabaseInitializations);
                 Assert.Same(typeof(MyExternalDatabase), TickerManagement.DeserializeManager(Tr._(0x6c686aaf), Tr._(0x6c683d95), true, true).GetType());
 
-                OpenDialog(host, form =>
+                OpenDialog(form =>
                 {
                     tickedAgain = Dialogs.Find<CheckBox>(form, "radMetastock").Checked;
                     Dialogs.Find<CheckBox>(form, "radMetastock").Checked = false;

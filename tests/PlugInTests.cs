@@ -35,14 +35,6 @@ namespace ValmeDex.Tests
             return item;
         }
 
-        private static ToolStripMenuItem ToolsItem(AbPluginHost host, string text)
-        {
-            foreach (ToolStripItem item in host.ToolsMenu.DropDownItems)
-                if (item.Text == text)
-                    return (ToolStripMenuItem)item;
-            return null;
-        }
-
         private static List<ToolStripItem> SymbolsMenu(params string[] symbols)
         {
             return (List<ToolStripItem>)PluginCommands.Call(Tr._(0x6c684170), new List<string>(symbols), false, null, null);
@@ -63,7 +55,7 @@ namespace ValmeDex.Tests
                 string symbol = "ACD" + Run;
                 long chart = host.AddChart(symbol, true);
                 long intradayChart = host.AddChart("ACI" + Run, false);
-                ToolStripMenuItem check = ToolsItem(host, Tr._(0x6c684679));
+                ToolStripMenuItem check = TestHost.Tools(Tr._(0x6c684679));
                 Dialogs.CloseMessageBox();
                 check.PerformClick();
                 try

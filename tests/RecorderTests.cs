@@ -22,11 +22,6 @@ namespace ValmeDex.Tests
             }
         }
 
-        private static IEnumerable<Control> All(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-        }
-
         private static Detection OpenAt(Detection detection, string url)
         {
             detection.Show();
@@ -45,7 +40,7 @@ namespace ValmeDex.Tests
                 DownloadItem item = new DownloadItem();
                 using (Detection detection = OpenAt(new Detection(editor, item), server.Url + "quotes"))
                 {
-                    Assert.True(TestHost.WaitFor(() => All(detection).Any(c => c.Text.Contains("Quotes"))));
+                    Assert.True(TestHost.WaitFor(() => Dialogs.All(detection).Any(c => c.Text.Contains("Quotes"))));
                     Assert.Equal(server.Url + "quotes", Dialogs.Find<SourceGrid.Grid>(detection, "grdSteps")[0, 0].DisplayText);
 
                     Dialogs.Find<Button>(detection, "btnAdd").PerformClick();
@@ -67,8 +62,8 @@ namespace ValmeDex.Tests
                 EditorGrid editor = new EditorGrid();
                 using (Detection detection = OpenAt(new Detection(editor, new DownloadItem()), server.Url + "form"))
                 {
-                    Assert.True(TestHost.WaitFor(() => All(detection).Any(c => c is Button && c.Text == "Get")));
-                    ((Button)All(detection).First(c => c is Button && c.Text == "Get")).PerformClick();
+                    Assert.True(TestHost.WaitFor(() => Dialogs.All(detection).Any(c => c is Button && c.Text == "Get")));
+                    ((Button)Dialogs.All(detection).First(c => c is Button && c.Text == "Get")).PerformClick();
 
                     DetectPostFields picker = detection.OwnedForms.OfType<DetectPostFields>().Single();
                     SourceGrid.Grid fields = Dialogs.Find<SourceGrid.Grid>(picker, "grdFields");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using QualaTra.DataManipulation;
 using QualaTra.Language;
@@ -23,18 +22,6 @@ namespace ValmeDex.Tests
             foreach (string field in fields)
                 database.AddField(field, DatabaseFieldType.DateTime);
             TableDatabase.CreateDatabase(database, true);
-        }
-
-        /// <summary>Clicks a grid cell, picks the value in its list and commits it, as a user does.</summary>
-        private static void Edit(SourceGrid.Grid grid, int row, int column, string value)
-        {
-            typeof(SourceGrid.Grid).GetMethod("CellClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new SourceGrid.Position(row, column), true });
-            ComboBox combo = null;
-            foreach (Control control in grid.Controls)
-                if (control is ComboBox && control.Visible)
-                    combo = (ComboBox)control;
-            combo.SelectedItem = value;
-            typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
         }
 
         [Fact]
@@ -79,9 +66,9 @@ namespace ValmeDex.Tests
 
                 Dialogs.Find<Button>(parser, "addNodeButton").PerformClick();
                 Dialogs.Find<Button>(parser, "addNodeButton").PerformClick();
-                Edit(grid, 5, 0, Language.Tag(4092));
-                Edit(grid, 5, 2, database);
-                Edit(grid, 5, 3, "Headline");
+                GridCells.Edit(grid, 5, 0, Language.Tag(4092));
+                GridCells.Edit(grid, 5, 2, database);
+                GridCells.Edit(grid, 5, 3, "Headline");
                 Dialogs.Find<CheckBox>(parser, "removeOldDataCheckBox").Checked = true;
                 RssSettings back = parser.RssSettings;
 

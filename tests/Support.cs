@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -87,6 +88,12 @@ namespace ValmeDex.Tests
             return host;
         }
 
+        /// <summary>The host's Tools menu item with that text, or null.</summary>
+        public static ToolStripMenuItem Tools(string text)
+        {
+            return Start().ToolsMenu.DropDownItems.OfType<ToolStripMenuItem>().SingleOrDefault(i => i.Text == text);
+        }
+
         /// <summary>Runs the window messages until the condition holds or the seconds pass.</summary>
         public static bool WaitFor(Func<bool> condition, int seconds = 20)
         {
@@ -141,6 +148,46 @@ namespace ValmeDex.Tests
             Control[] found = parent.Controls.Find(name, true);
             Assert.Single(found);
             return (T)found[0];
+        }
+
+        /// <summary>Every control inside the parent, at any depth.</summary>
+        public static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>The visible button with that caption ("&" left out), or null.</summary>
+        public static Button Button(Control parent, string text)
+        {
+            return All(parent).OfType<Button>().FirstOrDefault(b => b.Visible && b.Text.Replace("&", string.Empty) == text);
+        }
+    }
+
+    /// <summary>Drives the cells of the grid replacement as a user does.</summary>
+    internal static class GridCells
+    {
+        private static object Call(SourceGrid.Grid grid, string method, params object[] arguments)
+        {
+            return typeof(SourceGrid.Grid).GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, arguments);
+        }
+
+        /// <summary>A click on a cell, as the grid handles a mouse click or the space bar.</summary>
+        public static void Click(SourceGrid.Grid grid, int row, int column)
+        {
+            Call(grid, "CellClick", new SourceGrid.Position(row, column), false);
+        }
+
+        /// <summary>Opens the cell's editor, types or picks the value and presses Enter.</summary>
+        public static void Edit(SourceGrid.Grid grid, int row, int column, string value)
+        {
+            Call(grid, "BeginEdit", new SourceGrid.Position(row, column), null);
+            Control editor = Internals.Field<Control>(grid, "editControl");
+            ComboBox combo = editor as ComboBox;
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
+                combo.SelectedItem = value;
+            else
+                editor.Text = value;
+            Call(grid, "EndEdit", true);
         }
     }
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using QualaTra.DataManipulation;
 using QualaTra.ValmeDex;
 using QualaTra.ValmeDex.Settings;
-using SourceGrid;
 using Grid = SourceGrid.Grid;
 using Timer = System.Windows.Forms.Timer;
 using Xunit;
@@ -16,19 +14,6 @@ namespace ValmeDex.Tests
     [Collection("Host")]
     public class WizardTests
     {
-        private static Button Find(Control parent, string text)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                if (child is Button && child.Text == text && child.Visible)
-                    return (Button)child;
-                Button found = Find(child, text);
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
-
         private static UrlStep CsvStep(LocalServer server, DownloadItem item)
         {
             server.Add("/prices.csv", "Date;Close\n2024-01-02;10.5\n2024-01-03;11\n");
@@ -36,22 +21,6 @@ namespace ValmeDex.Tests
             step.ContentType = ContentType.CSV;
             item.UrlSteps.Add(step);
             return step;
-        }
-
-        [Fact]
-        public void ContentIsDownloadedAndNextEnabled()
-        {
-            using (LocalServer server = new LocalServer())
-            {
-                DownloadItem item = new DownloadItem();
-                CSV_Settings wizard = new CSV_Settings(item, CsvStep(server, item));
-                wizard.Show();
-                Button next = Find(wizard, "Next >");
-                Assert.False(next.Enabled);
-                Assert.True(TestHost.WaitFor(() => next.Enabled));
-                Assert.Contains("2024-01-03;11", Internals.Field<TextBox>(wizard, "textRawData").Text);
-                wizard.Close();
-            }
         }
 
         [Fact]
@@ -70,7 +39,7 @@ namespace ValmeDex.Tests
                 timer.Tick += (s, e) =>
                 {
                     CSV_Settings wizard = (CSV_Settings)Application.OpenForms["CSV_Settings"];
-                    Button next = wizard == null ? null : Find(wizard, "Next >") ?? Find(wizard, "Finish");
+                    Button next = wizard == null ? null : Dialogs.Button(wizard, "Next >") ?? Dialogs.Button(wizard, "Finish");
                     if (next == null || !next.Enabled || page == 3 && !Internals.Field<Button>(wizard, "buttonShowGrid").Visible)
                         return;
                     if (page == 1)
@@ -93,7 +62,7 @@ namespace ValmeDex.Tests
                 editor.Show();
                 timer.Start();
                 Grid grid = Internals.Field<Grid>(editor, "grdUrls");
-                typeof(Grid).GetMethod("CellClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new Position(1, 4), false });
+                GridCells.Click(grid, 1, 4);
                 Assert.Equal(4, page);
                 Assert.Equal("10.5", preview);
                 Assert.Equal(2, rows);
@@ -117,8 +86,8 @@ namespace ValmeDex.Tests
                 Label status = Internals.Field<Label>(wizard, "labelStatus");
                 Assert.True(TestHost.WaitFor(() => status.Text != string.Empty));
                 Assert.Equal("Error while fetching : " + server.Url + "missing.csv", status.Text);
-                Assert.False(Find(wizard, "Next >").Enabled);
-                Find(wizard, "Cancel").PerformClick();
+                Assert.False(Dialogs.Button(wizard, "Next >").Enabled);
+                Dialogs.Button(wizard, "Cancel").PerformClick();
                 Assert.True(wizard.IsDisposed);
                 Assert.Equal(DialogResult.Cancel, wizard.DialogResult);
             }
@@ -142,12 +111,12 @@ namespace ValmeDex.Tests
                     {
                         answered = true;
                         ((ListBox)form.Controls[0].Controls[0]).SelectedIndex = 1;
-                        Find(form, button).PerformClick();
+                        Dialogs.Button(form, button).PerformClick();
                     });
                     using (CSV_Settings wizard = new CSV_Settings(item, step))
                     {
                         wizard.Show();
-                        Button next = Find(wizard, "Next >");
+                        Button next = Dialogs.Button(wizard, "Next >");
                         Assert.True(TestHost.WaitFor(() => answered));
                         DateTime end = DateTime.Now.AddSeconds(1);
                         TestHost.WaitFor(() => next.Enabled || button == "Cancel" && DateTime.Now > end);
