@@ -17,10 +17,10 @@ namespace Raccoom.Xml
 
     public class RssItem
     {
-        public DateTime PubDate { get; set; }
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public string Category { get; set; }
-        public string Link { get; set; }
+        public DateTime PubDate { get; private set; }
+        public string Title { get; private set; }
+        public string Description { get; private set; }
+        public string Category { get; private set; }
+        public string Link { get; private set; }
     }
 }
