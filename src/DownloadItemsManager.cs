@@ -69,8 +69,10 @@ namespace QualaTra.ValmeDex
         private void OnUpdatedItem(ListItemsItem item, ItemChange change)
         {
             TabPage page = GetPage(item);
+            if (page == null || ((DownloadDataForm)page.Tag).IsRunning)
+                return;
             DownloadItem downloadItem = PlugIn.DownloadItemList.GetItem(item);
-            if (page == null || downloadItem == null || ((DownloadDataForm)page.Tag).IsRunning)
+            if (downloadItem == null)
                 return;
             Control old = (Control)page.Tag;
             SetView(page, item, downloadItem);
