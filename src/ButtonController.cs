@@ -15,8 +15,6 @@ namespace QualaTra.ValmeDex
     {
         SourceGrid.Grid grid;
         Form parentForm;
-        UrlStep urlStep;
-        int row;
 
         CustomEvents symbolEvents;
         public ButtonController(SourceGrid.Grid grid, Form parentForm)
@@ -42,14 +40,11 @@ namespace QualaTra.ValmeDex
         public override void OnExecuted(SourceGrid.CellContext sender, EventArgs e)
         {
             base.OnExecuted(sender, e);
-            // Only cells tagged with a UrlStep open the editor. Any other cell clears urlStep, so
-            // a later editor close does nothing.
+            // Only cells tagged with a UrlStep open the editor. Each editor keeps its own step, so
+            // several editors may be open at once.
             if (grid[sender.Position.Row, sender.Position.Column].Tag is UrlStep)
             {
-                // The row is stored because OnEditorDisposed needs it after the click has
-                // finished.
-                row = sender.Position.Row;
-                urlStep = grid[sender.Position.Row, sender.Position.Column].Tag as UrlStep;
+                UrlStep urlStep = grid[sender.Position.Row, sender.Position.Column].Tag as UrlStep;
 
                 DetectPostFieldsEditor f2 = new DetectPostFieldsEditor(urlStep,parentForm);
                 f2.StartPosition = FormStartPosition.Manual;
@@ -57,19 +52,18 @@ namespace QualaTra.ValmeDex
                 f2.Show();
                 // Handling Disposed means the grid is updated only once the editor is fully
                 // closed.
-                f2.Disposed += OnEditorDisposed;
-            }
-            else
-            {
-                urlStep = null;
+                f2.Disposed += delegate { OnEditorDisposed(f2, urlStep); };
             }
         }
 
-        void OnEditorDisposed(object sender, EventArgs e)
+        void OnEditorDisposed(DetectPostFieldsEditor f3, UrlStep urlStep)
         {
-            if (urlStep != null)
+            // The step's row is found when the editor closes: rows may have moved or gone since.
+            int row = 1;
+            while (row < grid.RowsCount && grid[row, 2].Tag != urlStep)
+                row++;
+            if (row < grid.RowsCount)
             {
-                DetectPostFieldsEditor f3 = sender as DetectPostFieldsEditor;
                 urlStep.UrlFields = f3.GetUrlStep().UrlFields;
 
                 grid[row, 2].Value = urlStep.UrlFields.Count.ToString() + " field(s)";

@@ -161,6 +161,29 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
+        public void TwoOpenFieldEditorsEachWriteTheirOwnStep()
+        {
+            DownloadItem item = new DownloadItem();
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/a"));
+            item.UrlSteps.Add(new UrlStep("http://127.0.0.1/b"));
+            Edit(item, (form, grid) =>
+            {
+                GridCells.Click(grid, 1, 2);
+                DetectPostFieldsEditor first = Dialogs.OpenForms().OfType<DetectPostFieldsEditor>().Single();
+                GridCells.Click(grid, 2, 2);
+                DetectPostFieldsEditor second = Dialogs.OpenForms().OfType<DetectPostFieldsEditor>().Single(f => f != first);
+                Dialogs.Button(first, "Add").PerformClick();
+                Dialogs.Button(first, "OK").PerformClick();
+                Dialogs.Button(second, "Cancel").PerformClick();
+                Assert.Equal(new[] { "1 field(s)", "0 field(s)" }, new[] { grid[1, 2].DisplayText, grid[2, 2].DisplayText });
+                Press(form, "btnCancel");
+            });
+
+            Assert.Single(item.UrlSteps[0].UrlFields);
+            Assert.Empty(item.UrlSteps[1].UrlFields);
+        }
+
+        [Fact]
         public void UrlScriptIsCheckedAndSavedWithTheStep()
         {
             const string script = "var p = pathDownload.NewPath();\r\np.AddURL('http://127.0.0.1/one?s=' + pathDownload.Symbol, 'one');\r\np.AddURL('http://127.0.0.1/two?s=' + pathDownload.Symbol, 'two');";
