@@ -18,10 +18,10 @@ namespace QualaTra.ValmeDex
         /// </summary>
         KeyValuePair<string, string> m_key;
         /// <summary>
-        /// True while the current selection has not passed the field check; set by the selection
-        /// handler and read when saving.
+        /// True while the current selection, none at first, has not passed the field check; set by
+        /// the selection handler and read when saving.
         /// </summary>
-        private bool m_Cancel;
+        private bool m_Cancel = true;
         private IContainer components;
         private ListBox listBox1;
         private Label label1;
