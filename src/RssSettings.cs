@@ -64,7 +64,7 @@ namespace QualaTra.ValmeDex
             m_onNodeNameEditEnded.EditEnded += new EventHandler(onNodeNameEditEnded);
 
             m_onDelete = new CustomEvents();
-            m_onDelete.EditEnded += new EventHandler(onDelete);
+            m_onDelete.Click += new EventHandler(onDelete);
         }
 
         public RssSettings RssSettings
@@ -228,8 +228,8 @@ namespace QualaTra.ValmeDex
             grid[rowIndex, 1] = new SourceGrid.Cells.Cell(rssItem.Name, typeof(string));
             grid[rowIndex, 1].AddController(m_onNodeNameEditEnded);
 
-            // The delete cell is not editable; its controller still receives the edit-ended event
-            // that triggers onDelete.
+            // The delete cell is not editable, so no edit ends there; a click on it triggers
+            // onDelete.
             grid[rowIndex, 4] = new SourceGrid.Cells.Cell(Images.DeleteIcon());
             grid[rowIndex, 4].Editor.EditableMode = SourceGrid.EditableMode.None;
             grid[rowIndex, 4].AddController(m_onDelete);
@@ -238,7 +238,7 @@ namespace QualaTra.ValmeDex
             {
                 // Node rows span the name cell over three columns in place of the database and
                 // field cells, so they stop here.
-                grid[rowIndex, 1].RowSpan = 3;
+                grid[rowIndex, 1].ColumnSpan = 3;
                 return;
             }
 

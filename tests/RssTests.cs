@@ -30,6 +30,13 @@ namespace ValmeDex.Tests
             string good = "RssGood" + Run, bad = "RssBad" + Run;
             CreateDatabase(good, "RssItemGuid", "RssNodeName", "Text", "RssItemDate", "TextDate");
             CreateDatabase(bad, "RssItemGuid", "Text");
+            using (RssDatabase form = new RssDatabase(new KeyValuePair<string, string>(null, null)))
+            {
+                form.Show();
+                Dialogs.CloseMessageBox();
+                Dialogs.Find<Button>(form, "UserOKButton").PerformClick();
+                Assert.Equal(DialogResult.None, form.DialogResult);
+            }
             using (RssDatabase form = new RssDatabase(new KeyValuePair<string, string>(bad, null)))
             {
                 form.Show();
@@ -69,13 +76,16 @@ namespace ValmeDex.Tests
                 GridCells.Edit(grid, 5, 0, Language.Tag(4092));
                 GridCells.Edit(grid, 5, 2, database);
                 GridCells.Edit(grid, 5, 3, "Headline");
+                Dialogs.When(f => f.Text == Language.Tag(4101), box => Dialogs.Button(box, "Yes").PerformClick());
+                GridCells.Click(grid, 1, 4);
                 Dialogs.Find<CheckBox>(parser, "removeOldDataCheckBox").Checked = true;
                 RssSettings back = parser.RssSettings;
 
                 Assert.False(replaceShown);
-                Assert.Equal(5, back.List.Count);
-                Assert.IsType<RssNode>(back.List[3]);
-                RssItem item = Assert.IsType<RssItem>(back.List[4]);
+                Assert.Equal(4, back.List.Count);
+                Assert.Equal(Language.Tag(4087), back.List[0].Name);
+                Assert.IsType<RssNode>(back.List[2]);
+                RssItem item = Assert.IsType<RssItem>(back.List[3]);
                 Assert.Equal(database, item.DbName);
                 Assert.Equal("Headline", item.FieldName);
                 Assert.True(back.removeOldData);

@@ -38,7 +38,7 @@ namespace SourceGrid.Cells
             Value = value;
             Editor = editor;
             View = new Views.Cell();
-            RowSpan = 1;
+            ColumnSpan = 1;
         }
 
         public object Value { get; set; }
@@ -55,9 +55,9 @@ namespace SourceGrid.Cells
         public Editors.EditorBase Editor { get; }
 
         /// <summary>
-        /// Kept as set; the grid draws every cell in its own row.
+        /// Kept as set; the grid draws every cell in its own column.
         /// </summary>
-        public int RowSpan { get; set; }
+        public int ColumnSpan { get; set; }
 
         public void AddController(Controllers.ControllerBase controller)
         {
