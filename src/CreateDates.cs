@@ -156,6 +156,7 @@ namespace QualaTra.ValmeDex
     {
       // Rebuilds the preview list before notifying listeners, so handlers see the new dates.
       m_textPreview.Lines = m_akceptedSetting.CalculateDates().ToArray();
+      m_labelNumDates.Text = "Dat (" + m_textPreview.Lines.Length + "):";
 
       if(DatesChanged != null)
         DatesChanged();

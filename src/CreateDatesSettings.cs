@@ -133,13 +133,14 @@ namespace QualaTra.ValmeDex
         break;
 
       case "CoMiesiąc":
+        int months = 0;
         while(iterDate <= upperDateLimit)
         {
           if(!this.SkipWeekend || (iterDate.DayOfWeek != DayOfWeek.Saturday && iterDate.DayOfWeek != DayOfWeek.Sunday))
             list.Add(iterDate);
-          // AddMonths clips to the month's length, so 31 January steps to 28 or 29 February and
-          // later months keep that day.
-          iterDate = iterDate.AddMonths(1);
+          // AddMonths clips to the month's length, so each step counts from the start: 31 January
+          // gives 28 or 29 February and then 31 March again.
+          iterDate = lowerDateLimit.AddMonths(++months);
         }
         break;
 
