@@ -49,9 +49,10 @@ this.isExact = isExact;
         {
 
 
-            // The library click runs first. The element scan below then looks for a link whose
-            // text matches and clicks it as well.
-            o.AutomationTask_PerformClickLink(AnchorText);
+            // The library click runs first. Only when it finds no link does the element scan below
+            // look for a link whose text matches and click it.
+            if (o.AutomationTask_PerformClickLink(AnchorText))
+                return false;
 
             IfacesEnumsStructsClasses.IHTMLDocument2 doc = o.GetActiveDocument();
             // With no active document nothing can be scanned, so the step reports true as if no

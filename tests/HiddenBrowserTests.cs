@@ -44,6 +44,9 @@ namespace ValmeDex.Tests
                 lock (ParserClass.Imported)
                     imported = ParserClass.Imported.Single(c => c.Symbol == "HBQ1");
                 Assert.Equal(new[] { "2024-01-03", "11" }, imported.Rows[1]);
+                // The link is clicked once.
+                lock (server.Requests)
+                    Assert.Single(server.Requests, "/prices.csv");
             }
         }
 
