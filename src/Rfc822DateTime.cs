@@ -8,9 +8,9 @@ namespace QualaTra.ValmeDex
 
         public static DateTime FromString(string date)
         {
-            // Position of the last colon; the text after it is taken as the zone mark, so a date
-            // with no colon gives -1 and the whole string becomes the mark.
-            int sub = date.LastIndexOf(':');
+            // Position of the last space; the text after it is taken as the zone mark, so a date
+            // with no space gives -1 and the whole string becomes the mark.
+            int sub = date.LastIndexOf(' ');
             DateTime earliest;
 
             try
@@ -18,7 +18,7 @@ namespace QualaTra.ValmeDex
                 // First tries the framework parser on the whole string; any parse failure falls
                 // through to the manual zone handling below.
                 earliest = Convert.ToDateTime(date);
-                // Only the exact suffixes "GMT" and "CDT" after the last colon get converted here;
+                // Only the exact suffixes "GMT" and "CDT" after the last space get converted here;
                 // any other text the parser accepts is returned as parsed, in local time.
                 if (date.Substring(sub + 1) == "GMT")
                 {
@@ -38,12 +38,12 @@ namespace QualaTra.ValmeDex
                 
             }
 
-            // Parses only the part before the last colon, so the seconds and the zone mark are
-            // dropped; a time with seconds loses them here.
+            // Parses only the part before the last space, so the zone mark is dropped and read
+            // below.
             earliest = Convert.ToDateTime(date.Substring(0, sub));
 
             // Numeric offsets read as sign, two hour digits, two minute digits right after the
-            // colon; e.g. "+0130" subtracts 1 h then 30 min.
+            // space; e.g. "+0130" subtracts 1 h then 30 min.
             if (date[sub + 1] == '+')
             {
                 int hours = Convert.ToInt32(date.Substring(sub + 2, 2));
@@ -60,19 +60,19 @@ namespace QualaTra.ValmeDex
             }
             else if (date.Substring(sub + 1) == "GMT")
             {
-                earliest = earliest.AddHours(1);
+                earliest = earliest.AddHours(0);
             }
             else if (date.Substring(sub + 1) == "BST")
             {
-                earliest = earliest.AddHours(2);
+                earliest = earliest.AddHours(-1);
             }
             else if (date.Substring(sub + 1) == "MSD")
             {
-                earliest = earliest.AddHours(3);
+                earliest = earliest.AddHours(-4);
             }
             else if (date.Substring(sub + 1) == "MSK")
             {
-                earliest = earliest.AddHours(4);
+                earliest = earliest.AddHours(-3);
             }
             else if (date.Substring(sub + 1) == "EST")
             {
@@ -80,31 +80,31 @@ namespace QualaTra.ValmeDex
             }
             else if (date.Substring(sub + 1) == "EDT")
             {
-                earliest = earliest.AddHours(6);
+                earliest = earliest.AddHours(4);
             }
             else if (date.Substring(sub + 1) == "CST")
             {
-                earliest = earliest.AddHours(7);
+                earliest = earliest.AddHours(6);
             }
             else if (date.Substring(sub + 1) == "CDT")
             {
-                earliest = earliest.AddHours(8);
+                earliest = earliest.AddHours(5);
             }
             else if (date.Substring(sub + 1) == "MST")
             {
-                earliest = earliest.AddHours(9);
+                earliest = earliest.AddHours(7);
             }
             else if (date.Substring(sub + 1) == "MDT")
             {
-                earliest = earliest.AddHours(10);
+                earliest = earliest.AddHours(6);
             }
             else if (date.Substring(sub + 1) == "PST")
             {
-                earliest = earliest.AddHours(11);
+                earliest = earliest.AddHours(8);
             }
             else if (date.Substring(sub + 1) == "PDT")
             {
-                earliest = earliest.AddHours(12);
+                earliest = earliest.AddHours(7);
             }
             else if (date.Substring(sub + 1) == "GMT")
             {

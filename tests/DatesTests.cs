@@ -32,9 +32,11 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
-        public void Rfc822GmtDatesAreReadAsUniversalTime()
+        public void Rfc822DatesAreReadAsUniversalTime()
         {
             Assert.Equal(new DateTime(2024, 1, 2, 15, 4, 5), Rfc822DateTime.FromString("Tue, 02 Jan 2024 15:04:05 GMT"));
+            // A zone name the framework does not read: its offset from the table, seconds kept.
+            Assert.Equal(new DateTime(2024, 7, 2, 19, 4, 5), Rfc822DateTime.FromString("Tue, 02 Jul 2024 15:04:05 EDT"));
         }
     }
 }
