@@ -164,15 +164,15 @@ namespace QualaTra.ValmeDex
 
         void webBrowser1_NewWindow3(object sender, DWebBrowserEvents2_NewWindow3Event e)
         {
-            // In both branches the new window is cancelled; only a No answer sends its URL to the
-            // embedded browser instead.
+            // A Yes answer lets the new window open; a No answer cancels it and sends its URL to
+            // the embedded browser instead.
             if (MessageBox.Show("Ano = Konkretne navazne okno.\r\nNe = Navigovat puvodni okno.\r\n\r\nOtevrit nove okno?", General.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
             {
                 e.cancel = true;
                 LoadToWebBrowser(e.bstrUrl);
             }
             else
-                e.cancel = true;
+                e.cancel = false;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -228,7 +228,7 @@ namespace QualaTra.ValmeDex
                                     start = true;
 
                                 if (!start)
-                                    sb.Append(lines[i] + "\r\n");
+                                    sb.Append(lines[i].TrimEnd('\r') + "\r\n");
 
                                 if (lines[i].Contains("-----------"))
                                     start = false;
