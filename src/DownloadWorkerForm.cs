@@ -71,6 +71,20 @@ namespace QualaTra.ValmeDex
 
         private void DownloadWorkerForm_SendEnd()
         {
+            // Raised on the worker's thread: the controls are set on the UI thread.
+            if (this.InvokeRequired == true)
+            {
+                try
+                {
+                    this.Invoke(new SendEnd(DownloadWorkerForm_SendEnd));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The Form's Handle may have not been created yet
+                    // or already be destroyed
+                }
+                return;
+            }
             this.m_Finish.Text = "OK";
             if (this.m_DownloadWorker.Count == 0)
             {
@@ -80,6 +94,20 @@ namespace QualaTra.ValmeDex
 
         private void DownloadWorkerForm_BrowsingPageStarted(string e, string content)
         {
+            // Raised on a download thread: the controls are set on the UI thread.
+            if (this.InvokeRequired == true)
+            {
+                try
+                {
+                    this.Invoke(new SendError(DownloadWorkerForm_BrowsingPageStarted), new object[] { e, content });
+                }
+                catch (InvalidOperationException)
+                {
+                    // The Form's Handle may have not been created yet
+                    // or already be destroyed
+                }
+                return;
+            }
             this.m_Finish.Text = "Error occurred...";
             this.progressBar.Value = 0;
         }

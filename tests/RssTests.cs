@@ -109,10 +109,13 @@ namespace ValmeDex.Tests
                 DownloadItem item = PlugInTests.SaveDownloader("Results", server.Url, null, "RWA" + Run);
                 using (DownloadWorkerForm form = new DownloadWorkerForm(item))
                 {
-                    form.Show();
                     Button finish = Dialogs.Find<Button>(form, "m_BtOK");
+                    bool offUiThread = false;
+                    finish.TextChanged += (s, e) => offUiThread |= finish.InvokeRequired;
+                    form.Show();
 
                     Assert.True(TestHost.WaitFor(() => finish.Text == "OK"));
+                    Assert.False(offUiThread);
                     Assert.Contains("/q?s=RWA" + Run, server.Requests);
                     Assert.StartsWith(Ids.DownloadingNext + " " + server.Url + "q?s=RWA" + Run, Dialogs.Find<Label>(form, "label1").Text);
                 }
