@@ -467,7 +467,7 @@ namespace QualaTra.ValmeDex
                     // remaining steps are not visited.
                     if (!GetContent(step, prevUrl, null, urlPathStep, "", step.GetDateDateField, false, true, false))
                         break;
-                    _compteur++;
+                    lock (_lk) { _compteur++; }
                     prevUrl = step.Url;
                 }
                 else
@@ -637,15 +637,8 @@ namespace QualaTra.ValmeDex
                             }
                         }
                         if (hasError)
-                            _compteur++;
+                            lock (_lk) { _compteur++; }
                     }
-                }
-
-                // Decrement is clamped at zero. It sits inside the try, so an exception that
-                // escapes skips it and the first ending loop in Start keeps waiting for this slot.
-                lock (_lk)
-                {
-                    _currentThread = Math.Max(0, _currentThread - 1);
                 }
             }
             catch (Exception e)
@@ -654,9 +647,12 @@ namespace QualaTra.ValmeDex
             }
             finally
             {
+                // Decrement is clamped at zero. It sits in the finally, so an exception that
+                // escapes still frees this slot for the first ending loop in Start.
                 lock (_lk)
                 {
                     _listDown.Remove(li);
+                    _currentThread = Math.Max(0, _currentThread - 1);
                 }
             }
         }

@@ -213,6 +213,8 @@ namespace ValmeDex.Tests
                 DownloadItem item = Store(bad);
                 item.UrlSteps[0].UrlFields[0].Data = new List<FilterItem> { new FilterItemCustomList(true, new List<string> { "SEA" }) };
                 item.UrlSteps.Add(new UrlStep(server.Url + "ok.csv"));
+                // A date pattern that cannot be formatted fails its line outside the download.
+                item.UrlSteps.Add(new UrlStep(server.Url + "d?from={StartDate:%}"));
                 List<LineItemDownload> lines = DownloadContentWorker.GetAllDownloadItems(item);
                 DownloadContentWorker worker = new DownloadContentWorker();
                 ManualResetEvent done = new ManualResetEvent(false);
