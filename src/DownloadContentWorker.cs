@@ -1256,15 +1256,11 @@ namespace QualaTra.ValmeDex
                         req.Timeout = 6000000;
                         req.AllowAutoRedirect = true;
 
-                        // With no POST encoding and no POST fields, the request is still sent as a
-                        // POST but without a body.
+                        // With no POST encoding and no POST fields, the request is a plain GET.
                         if (urlStep.EncodingTypeForPostMethod == null && postFields == null)
                         {
 
-                            req.Method = "POST";
-                            // An empty body is announced, as servers may refuse a POST without a length.
-                            req.ContentLength = 0;
-                            req.ContentType = "application/x-www-form-urlencoded";
+                            req.Method = "GET";
                             RequestHeadersSetter(req, urlStep, Encoding.UTF8);
                         }
                         else

@@ -60,6 +60,7 @@ namespace ValmeDex.Tests
                 Assert.True(TestHost.WaitFor(() => completed == 1 && !Application.OpenForms.OfType<PleaseWait>().Any()));
                 Assert.Equal(new[] { "2024-01-02,10" }, ImportedRows("DDA"));
                 Assert.Equal(new[] { "2024-01-02,20" }, ImportedRows("DDB"));
+                Assert.Equal(new[] { "GET", "GET" }, server.Methods);
                 Thread.Sleep(500);
                 Assert.Equal(1, completed);
             }

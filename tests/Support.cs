@@ -12,12 +12,14 @@ using Xunit;
 
 namespace ValmeDex.Tests
 {
-    /// <summary>Serves fixed answers on 127.0.0.1 and records the paths asked for.</summary>
+    /// <summary>Serves fixed answers on 127.0.0.1 and records the paths and methods asked for.</summary>
     public sealed class LocalServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         public readonly Dictionary<string, byte[]> Pages = new Dictionary<string, byte[]>();
         public readonly List<string> Requests = new List<string>();
+        public readonly List<string> Methods = new List<string>();
+        public readonly Dictionary<string, string> Types = new Dictionary<string, string>();
         public readonly string Url;
 
         public LocalServer()
@@ -46,8 +48,14 @@ namespace ValmeDex.Tests
                 catch (Exception) { return; }
                 string path = context.Request.Url.PathAndQuery;
                 lock (Requests)
+                {
                     Requests.Add(path);
+                    Methods.Add(context.Request.HttpMethod);
+                }
                 byte[] body;
+                string type;
+                if (Types.TryGetValue(path, out type))
+                    context.Response.ContentType = type;
                 if (Pages.TryGetValue(path, out body))
                     context.Response.OutputStream.Write(body, 0, body.Length);
                 else
