@@ -1539,7 +1539,7 @@ namespace QualaTra.ValmeDex
             bool IsExcelFile = false;
             if (step.ContentType == ContentType.EXCEL)
                 IsExcelFile = true;
-            else if (step.ContentType == ContentType.CSV_EXCEL && contentType.StartsWith("application/vnd.ms-excel") && contentType.Contains("application/octet-stream"))
+            else if (step.ContentType == ContentType.CSV_EXCEL && (contentType.StartsWith("application/vnd.ms-excel") || contentType.Contains("application/octet-stream")))
                 IsExcelFile = true;
 
             // ZIP file

@@ -121,17 +121,20 @@ namespace ValmeDex.Tests
                 server.Pages["/z?s=ZRA"] = Zip("ZRA.csv", "2024-01-03,30");
                 server.Add("/r?s=ZRA", "<rss><channel><title>News</title><item><title>Up</title><pubDate>Tue, 02 Jan 2024 15:04:05 GMT</pubDate><link>http://127.0.0.1/n</link></item></channel></rss>");
                 const string ns = "xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"";
-                server.Pages["/x?s=ZRA"] = Zip(
+                byte[] xlsx = Zip(
                     "xl/workbook.xml", "<workbook " + ns + "><sheets><sheet name=\"S\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>",
                     "xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>",
                     "xl/worksheets/sheet1.xml", "<worksheet " + ns + "><sheetData><row r=\"1\"><c r=\"A1\" t=\"inlineStr\"><is><t>2024-01-04</t></is></c><c r=\"B1\"><v>40</v></c></row></sheetData></worksheet>");
-                DownloadItem item = Store(new UrlStep(server.Url + "z?s=") { ContentType = ContentType.ZIP }, new UrlStep(server.Url + "r?s=") { ContentType = ContentType.RSS }, new UrlStep(server.Url + "x?s=") { ContentType = ContentType.EXCEL });
+                server.Pages["/x?s=ZRA"] = xlsx;
+                server.Pages["/c?s=ZRA"] = xlsx;
+                server.Types["/c?s=ZRA"] = "application/vnd.ms-excel";
+                DownloadItem item = Store(new UrlStep(server.Url + "z?s=") { ContentType = ContentType.ZIP }, new UrlStep(server.Url + "r?s=") { ContentType = ContentType.RSS }, new UrlStep(server.Url + "x?s=") { ContentType = ContentType.EXCEL }, new UrlStep(server.Url + "c?s=") { ContentType = ContentType.CSV_EXCEL });
                 ManualResetEvent done = new ManualResetEvent(false);
 
                 PluginCommands.Call(DownloadDataDirectly, item.Category, item.Name, new[] { "ZRA" }, true, new WaitCallback(s => done.Set()), null, null);
 
                 Assert.True(done.WaitOne(20000));
-                Assert.Equal(new[] { "2024-01-03,30", "2024/1/2 15:4:5,Up,,,http://127.0.0.1/n", "2024-01-04,40" }, ImportedRows("ZRA"));
+                Assert.Equal(new[] { "2024-01-03,30", "2024/1/2 15:4:5,Up,,,http://127.0.0.1/n", "2024-01-04,40", "2024-01-04,40" }, ImportedRows("ZRA"));
             }
         }
 
