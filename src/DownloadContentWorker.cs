@@ -1117,8 +1117,10 @@ namespace QualaTra.ValmeDex
                         else if (m != null)
                         {
                             // Advances to the child text node. An element with no text yields the
-                            // next node's value, which may be empty.
-                            reader.Read();
+                            // next node's value, which may be empty; an empty element such as
+                            // <category/> is not read past and gives its own empty value.
+                            if (!reader.IsEmptyElement)
+                                reader.Read();
                             // Repeated names get numbered keys; for example, a second and third
                             // category become category.1 and category.2.
                             if (fieldsNumber.ContainsKey(fullName))
@@ -1238,8 +1240,11 @@ namespace QualaTra.ValmeDex
                         req.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 6.1; Trident/4.0; .NET CLR 1.1.4322; EvlaRia; QualaTrar; http://www.veltelin.com)";
                         // Delete cookies from previous download
                         req.CookieContainer = new CookieContainer();
-                        if (_cookies != null && _cookies.Count > 0)
-                            req.CookieContainer.Add(_cookies);
+                        lock (_lk)
+                        {
+                            if (_cookies != null && _cookies.Count > 0)
+                                req.CookieContainer.Add(_cookies);
+                        }
 
                         // Specify where we come from before downloading CSV file
                         if (!string.IsNullOrEmpty(refererURL))
@@ -1287,14 +1292,16 @@ namespace QualaTra.ValmeDex
                                 list = urlStep.UrlFields;
 
                             string value = string.Empty;
-                            // Values are joined with & as they stand, without URL-encoding; a
-                            // blank field name sends the value alone.
+                            // Values are joined with &; symbols, dates, custom values, logins and
+                            // passwords are URL-encoded, while a plain field's value (as recorded,
+                            // already encoded) goes as it stands. A blank field name sends the value
+                            // alone.
                             foreach (UrlParamInfo urlp in list)
                             {
                                 if (urlp.Field.Trim().Length == 0)
                                     value = value + urlp.Valeur2 + "&";
                                 else
-                                    value = value + urlp.Field + "=" + urlp.Valeur2 + "&";
+                                    value = value + urlp.Field + "=" + (urlp.Type == UrlParamInfoType.Nothing ? urlp.Valeur2 : System.Web.HttpUtility.UrlEncode(urlp.Valeur2, enco)) + "&";
                             }
                             // Drops the trailing separator left by the loop; for example, a=1&b=2&
                             // becomes a=1&b=2.
@@ -1321,47 +1328,51 @@ namespace QualaTra.ValmeDex
                         foreach (Cookie theCookie in httpResponse.Cookies)
                             theCookie.Path = "/";
 
-                        if (httpResponse.Cookies.Count > 0)
+                        // The cookies are shared by the lines downloading at the same time.
+                        lock (_lk)
                         {
-                            if (_cookies == null)
-                                _cookies = httpResponse.Cookies;
-                            else
+                            if (httpResponse.Cookies.Count > 0)
                             {
-                                // Cookies already known by name get their value updated in place.
-                                // New names are collected first and added after the loop, so the
-                                // collection is not changed while it is enumerated.
-                                List<Cookie> l = new List<Cookie>();
-                                foreach (Cookie cookie1 in httpResponse.Cookies)
+                                if (_cookies == null)
+                                    _cookies = httpResponse.Cookies;
+                                else
                                 {
-                                    bool isBreak = false;
-                                    foreach (Cookie cookie2 in _cookies)
+                                    // Cookies already known by name get their value updated in place.
+                                    // New names are collected first and added after the loop, so the
+                                    // collection is not changed while it is enumerated.
+                                    List<Cookie> l = new List<Cookie>();
+                                    foreach (Cookie cookie1 in httpResponse.Cookies)
                                     {
-                                        if (cookie2.Name == cookie1.Name)
+                                        bool isBreak = false;
+                                        foreach (Cookie cookie2 in _cookies)
                                         {
-                                            cookie2.Value = cookie1.Value;
-                                            isBreak = true;
-                                            break;
+                                            if (cookie2.Name == cookie1.Name)
+                                            {
+                                                cookie2.Value = cookie1.Value;
+                                                isBreak = true;
+                                                break;
+                                            }
                                         }
+                                        if (!isBreak)
+                                            l.Add(cookie1);
                                     }
-                                    if (!isBreak)
-                                        l.Add(cookie1);
-                                }
-                                foreach (Cookie cookie in l)
-                                    _cookies.Add(cookie);
+                                    foreach (Cookie cookie in l)
+                                        _cookies.Add(cookie);
 
+                                }
                             }
                         }
                     }
                 }
 
                 string contentType = string.Empty;
-                // RSS is parsed directly from the response and returns early. Parse errors become
-                // the content text rather than an exception.
+                // RSS is parsed directly from the response, or the local file, and returns early.
+                // Parse errors become the content text rather than an exception.
                 if (urlStep.ContentType == ContentType.RSS)
                 {
                     try
                     {
-                        string s = GetContentFromRss1(response.GetResponseStream(), urlStep);
+                        string s = GetContentFromRss1(response == null ? strm : response.GetResponseStream(), urlStep);
                         lstContainer.Add(new GetContentContainer(s, urlPath, currentTicker));
                         return lstContainer;
                     }
@@ -1625,7 +1636,7 @@ namespace QualaTra.ValmeDex
                     try
                     {
                         File.Delete(file);
-                        File.Delete(folder);
+                        Directory.Delete(folder, true);
                     }
                     catch { }
                 }
@@ -1636,7 +1647,7 @@ namespace QualaTra.ValmeDex
                     try
                     {
                         File.Delete(file);
-                        File.Delete(folder);
+                        Directory.Delete(folder, true);
                     }
                     catch { }
                     return lstContainer;
