@@ -1213,7 +1213,7 @@ namespace QualaTra.ValmeDex
                     }
                     // A MetaStock path that is not an existing directory falls through and is
                     // opened as a file.
-                    strm = new FileStream(urlPath, FileMode.Open);
+                    strm = new FileStream(urlPath, FileMode.Open, FileAccess.Read);
                 }
                 else
                 {
