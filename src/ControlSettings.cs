@@ -26,8 +26,8 @@ namespace QualaTra.ValmeDex
       if(item.Settings.SendUpdatesEverySeconds > 0)
       {
         m_numSendIntervalMin.Enabled = true;
-        // Seconds become minutes, e.g. 600 becomes 10; setting Value raises ValueChanged, which
-        // writes back whole minutes times 60.
+        // Seconds become minutes, e.g. 600 becomes 10 and 90 becomes 1.5; setting Value raises
+        // ValueChanged, which writes back the same number of seconds.
         m_numSendIntervalMin.Value = (decimal)item.Settings.SendUpdatesEverySeconds / 60m;
 
         m_checkSendRealTime.Checked = true;
@@ -50,8 +50,8 @@ namespace QualaTra.ValmeDex
       if(m_checkSendRealTime.Checked)
       {
         m_numSendIntervalMin.Enabled = true;
-        // The cast drops any fraction, so 1.5 minutes is stored as 60 seconds, not 90.
-        m_item.Settings.SendUpdatesEverySeconds = (int)m_numSendIntervalMin.Value * 60;
+        // A fraction of a minute is kept, so 1.5 minutes is stored as 90 seconds.
+        m_item.Settings.SendUpdatesEverySeconds = (int)Math.Round(m_numSendIntervalMin.Value * 60);
       }
       else
       {
@@ -67,7 +67,7 @@ namespace QualaTra.ValmeDex
         return;
 
       // A value of zero stores 0 seconds, which LoadData reads back as sending turned off.
-      m_item.Settings.SendUpdatesEverySeconds = (int)m_numSendIntervalMin.Value * 60;
+      m_item.Settings.SendUpdatesEverySeconds = (int)Math.Round(m_numSendIntervalMin.Value * 60);
     }
 
     //! Zdarzenie wyzwalane przy zmianie zaznaczenia kontrolki Odświeżaj interaktywne wykresy

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using QualaTra.Structs;
 
@@ -6,7 +7,9 @@ namespace QualaTra.ValmeDex
 {
     /// <summary>
     /// Indexes configured downloaders for context menus, keyed by list item. Call Init before any
-    /// other member: only GetDownloaderMenu tolerates the dictionaries still being null.
+    /// other member: only GetDownloaderMenu tolerates the dictionaries still being null. The members
+    /// that read or change the dictionaries are synchronized, since the scan fills them from a
+    /// pool thread.
     /// </summary>
     public class DownloaderMenu
     {
@@ -59,6 +62,7 @@ namespace QualaTra.ValmeDex
         /// dictionaries can be edited while looping over the outer keys because the outer
         /// dictionary itself is not changed.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         void Deleted(ListItemsItem item)
         {
             dicDownloader.Remove(item);
@@ -99,6 +103,7 @@ namespace QualaTra.ValmeDex
         /// Returns the first spec registered for this control name, compared case-insensitively, or
         /// null when there is none or Deleted emptied the list.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal DownloaderMenuSpec GetHelpDownloader(string datatype)
         {
             if (dicDownloaderHelpCodes.ContainsKey(datatype) && dicDownloaderHelpCodes[datatype].Count > 0)
@@ -112,6 +117,7 @@ namespace QualaTra.ValmeDex
         /// Reads only dicDownloader. When symbolControls is set, entries without start/end date
         /// controls are skipped before the datatype test.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal List<ListItemsItem> GetDownloaderList(bool historical, bool symbolControls)
         {
             List<ListItemsItem> list = new List<ListItemsItem>();
@@ -132,6 +138,7 @@ namespace QualaTra.ValmeDex
             return list;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal DownloaderMenuSpec GetHelpDownloader(bool intraday)
         {
             if (dicDownloaderHelpCodes.ContainsKey("help://quotes"))
@@ -139,7 +146,7 @@ namespace QualaTra.ValmeDex
                 List<DownloaderMenuSpec> helpQuotes = dicDownloaderHelpCodes["help://quotes"];
                 for (int i = 0; i < helpQuotes.Count; i++)
                 {
-                    if (helpQuotes[i].IsHistorical == intraday)
+                    if (helpQuotes[i].IsHistorical != intraday)
                     {
                         return helpQuotes[i];
                     }
@@ -154,6 +161,7 @@ namespace QualaTra.ValmeDex
         /// neighbouring sections have items. The symbol section is built only when exactly one
         /// category is selected.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal List<ToolStripItem> GetDownloaderMenu(List<string> categories, bool symbolControl)
         {
             // This one array instance goes into every item's Tag and later becomes the categories
@@ -361,6 +369,7 @@ namespace QualaTra.ValmeDex
         /// order matters: the URL-identifier scan must finish before the category and routing
         /// decisions use its flags.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void CheckDownloader(DownloadItem item)
         {
             if (item == null) return;

@@ -67,6 +67,8 @@ namespace ValmeDex.Tests
             using (LocalServer server = new LocalServer())
             {
                 DownloadItem item = Store(server, "VA1", "VB1");
+                item.Settings.SendUpdatesEverySeconds = 90;
+                PlugIn.DownloadItemList.SaveItem(item);
                 PlugIn.OpenDownloader(item.GetListItem());
                 DownloadDataForm view = View();
                 Assert.True(Dialogs.Find<StartEndDate>(view, "m_Dates").Visible);
@@ -78,6 +80,7 @@ namespace ValmeDex.Tests
                 ListItemsItemMeta meta = PlugIn.DownloadItemList.GetMeta(item.GetListItem());
                 Assert.Equal(2, meta.GetItem<int>("QuantityOfSymbols"));
                 Assert.Equal(DateTime.Today, meta.GetItem<DateTime>("LastUsed").Date);
+                Assert.Equal(90, PlugIn.DownloadItemList.GetItem(item.GetListItem()).Settings.SendUpdatesEverySeconds);
 
                 Dialogs.Find<Button>(view, "m_Close").Select();
                 Dialogs.Find<Button>(view, "m_Close").PerformClick();
@@ -151,6 +154,12 @@ namespace ValmeDex.Tests
                 DataFile.SetData(Tr._(0x6c685c4d), null, true);
                 Assert.Equal(byPeriod.Directory, View().ListItem.Directory);
                 Assert.True(TestHost.WaitFor(() => server.Requests.Count == 2 && Dialogs.Find<Button>(View(), "m_Start").Enabled));
+
+                // With no downloader set for the period, the one listed as intraday is taken.
+                PlugInTests.SaveDownloader("Daily", server.Url, null, "-");
+                PlugInTests.SaveDownloader("Intraday", server.Url, "1", "-");
+                PluginCommands.Call(Tr._(0x6c6840b2), Tr._(0x6c6821cc));
+                Assert.NotNull(PlugIn.DownloadItemList.GetItem(View().ListItem).UrlSteps[0].Settings.TimeFrame);
             }
         }
 
