@@ -325,7 +325,7 @@ namespace QualaTra.ValmeDex
             {
                 MetaStockTable result = new MetaStockTable();
                 result.Symbol = e.symbol;
-                FileStream file = new FileStream(e.filename, FileMode.Open, FileAccess.Read);
+                using FileStream file = new FileStream(e.filename, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(file);
                 // The first record of the file is a header. Its second ushort is the record count,
                 // and that count includes the header itself.
@@ -358,9 +358,11 @@ namespace QualaTra.ValmeDex
                     MetaStockRow row = new MetaStockRow();
                     fdate = ReadSingle(br.ReadBytes(4));
 
-                    // Rows whose date decodes to NaN are not added.
+                    // Rows whose date decodes to NaN are not added; the rest of the record is
+                    // skipped so the next row starts aligned.
                     if (float.IsNaN(fdate))
                     {
+                        br.ReadBytes((flags - 1) * 4);
                         continue;
                     }
 
@@ -420,7 +422,7 @@ namespace QualaTra.ValmeDex
             {
                 return;
             }
-            FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
+            using FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
             BinaryReader brMaster = new BinaryReader(fsMaster);
             int numSecurities;
 
@@ -496,7 +498,7 @@ namespace QualaTra.ValmeDex
             {
                 return;
             }
-            FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
+            using FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
             BinaryReader brMaster = new BinaryReader(fsMaster);
 
             int numSecurities = brMaster.ReadUInt16();
@@ -550,7 +552,7 @@ namespace QualaTra.ValmeDex
             {
                 return;
             }
-            FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
+            using FileStream fsMaster = new FileStream(fnMaster, FileMode.Open, FileAccess.Read);
             BinaryReader brMaster = new BinaryReader(fsMaster);
 
             brMaster.ReadBytes(10);

@@ -110,8 +110,9 @@ namespace ValmeDex.Tests
                 master.Write(MasterRecord(1, 7, 'D', daily));
                 master.Write(MasterRecord(2, 8, 'I', intraday));
             }
-            // daily: date, open, high, low, close, volume, open interest
-            WriteData(Path.Combine(folder, "F1.MWD"), 7, new float[] { 1240102, 10, 12, 9.5f, 11.25f, 1000, 0 }, new float[] { 1240103, 11, 13, 10, 12.5f, 2000, 0 });
+            // daily: date, open, high, low, close, volume, open interest; a row with a missing date
+            // is left out
+            WriteData(Path.Combine(folder, "F1.MWD"), 7, new float[] { 1240102, 10, 12, 9.5f, 11.25f, 1000, 0 }, new float[] { float.NaN, 1, 1, 1, 1, 1, 0 }, new float[] { 1240103, 11, 13, 10, 12.5f, 2000, 0 });
             // intraday: date, time, open, high, low, close, volume, open interest
             WriteData(Path.Combine(folder, "F2.MWD"), 8, new float[] { 1240102, 93000, 20, 21, 19, 20.5f, 300, 0 });
             // the intraday catalog: one entry, time frame 'I', period 1, file number 3, all fields
