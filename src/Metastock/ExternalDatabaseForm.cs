@@ -207,8 +207,10 @@ namespace QualaTra.ValmeDex.Metastock
             if (radAscii.Checked)
             {
                 IExternalDatabase ptr = null;
-                // If the plug failed to load, results keeps its previous value.
-                if (temp.TryGetValue("Metastock Data File Folder", out ptr))
+                // If the plug failed to load, results keeps its previous value; a folder database
+                // that is already chosen keeps its settings.
+                if (temp.TryGetValue("Metastock Data File Folder", out ptr)
+                    && (results == null || results.Database == null || results.Database.GetName() != ptr.GetName()))
                 {
                     results = new MyExternalDatabase(ptr);
                 }
