@@ -616,8 +616,11 @@ namespace QualaTra.ValmeDex
                 {
                     // Turning the feature off forgets which symbols were already downloaded, so
                     // turning it on again downloads them once more.
-                    m_AutoDownloadSymbolsFromChart.Clear();
-                    m_AutoDownloadSymbolsFromPriceChart.Clear();
+                    lock (m_ListSymbolFromChart)
+                    {
+                        m_AutoDownloadSymbolsFromChart.Clear();
+                        m_AutoDownloadSymbolsFromPriceChart.Clear();
+                    }
                     m_AutoDownloadSymbolFromChart = false;
                     DataFile.SetData(Tr._(0x6c684645), Tr._(0x6c6847bb), false);
                 }
@@ -1052,11 +1055,10 @@ namespace QualaTra.ValmeDex
             m_AutoDownloadItemList = new List<ListItemsItem>();
 
             // The read is delayed 30 seconds on a pool thread, so IsAutoDownload returns false for
-            // every item during that window after an account loads. The marked downloaders then run
-            // on the main window's thread.
+            // every item during that window after an account loads. The list is then read, and the
+            // marked downloaders run, on the main window's thread, where the list is used.
             System.Threading.ThreadPool.QueueUserWorkItem(delegate (object n) { System.Threading.Thread.Sleep(30000); // bugfix:fait planter le login si on le faisait tout de suite après le login, on attend 30s
-                _ReadAutoDownloads();
-                host.GetMainForm().BeginInvoke(new MethodInvoker(delegate { foreach (ListItemsItem item in m_AutoDownloadItemList) DownloadItemsWithDefaultSettings(item); }));
+                host.GetMainForm().BeginInvoke(new MethodInvoker(delegate { _ReadAutoDownloads(); foreach (ListItemsItem item in m_AutoDownloadItemList) DownloadItemsWithDefaultSettings(item); }));
             });
             
         }
