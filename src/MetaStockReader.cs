@@ -512,7 +512,7 @@ namespace QualaTra.ValmeDex
                 CatalogEntry ce = new CatalogEntry();
 
                 UInt16 number = (UInt16)BitConverter.ToUInt16(brMaster.ReadBytes(2), 0);
-                ce.filename = String.Format("{0}\\F{1}.MWD", brMaster.ReadByte(), path);
+                ce.filename = String.Format("{0}\\F{1}.MWD", path, brMaster.ReadByte());
 
                 if (!File.Exists(ce.filename))
                 {
