@@ -90,6 +90,7 @@ namespace QualaTra.ValmeDex
 			jsParser.AddType( typeof( QuantShare.Scripting.Net ) );
 			jsParser.AddType( typeof( QuantShare.Scripting.HTMLElement ) );
 			jsParser.AddType( typeof( QuantShare.Scripting.JsonData ) );
+			jsParser.AddType( typeof( HTMLElement1 ) );
 
 			jsParser.Parse( script.GetPreCode(), script.GetExternalDlls(), formula );
 			return jsParser;

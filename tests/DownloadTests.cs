@@ -189,7 +189,7 @@ namespace ValmeDex.Tests
                     server.Add("/b?s=" + symbol, "2024-01-05," + symbol);
                 }
                 UrlStep step = new UrlStep(server.Url + "p?s=");
-                step.ScriptText = "var p = pathDownload.NewPath();\np.AddURL('a?s=' + pathDownload.Symbol, 'Login');\np.AddURL('b?s=' + pathDownload.Symbol, 'Prices');";
+                step.ScriptText = "var element = HTMLElement1;\nvar p = pathDownload.NewPath();\np.AddURL('a?s=' + pathDownload.Symbol, 'Login');\np.AddURL('b?s=' + pathDownload.Symbol, 'Prices');";
                 DownloadItem item = Store(step);
                 ManualResetEvent done = new ManualResetEvent(false);
 
