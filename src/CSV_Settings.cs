@@ -78,6 +78,7 @@ public class CSV_Settings : Form
       // chosen database, and if that dialog is cancelled the list stays empty.
       if (this.urlStep.Settings.Columns == null || this.urlStep.Settings.Columns.Count == 0)
       {
+        this.urlStep.Settings.Columns = this.urlStep.Settings.Columns ?? new List<ColumnSettings>();
         if (this.urlStep.ContentType == ContentType.RSS)
         {
           // Tab separation and the custom date format match the RSS column layout added below.

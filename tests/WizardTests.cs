@@ -126,5 +126,29 @@ namespace ValmeDex.Tests
                 Assert.Equal(new[] { "/b.csv" }, server.Requests.ToArray());
             }
         }
+
+        [Fact]
+        public void RssStepWithoutColumnsGetsTheColumnsOfTheNamedDatabase()
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                DownloadItem item = new DownloadItem();
+                UrlStep step = new UrlStep(server.Url + "feed.xml");
+                step.ContentType = ContentType.RSS;
+                step.Settings = new AsciiSettings();
+                step.Settings.Columns = null;
+                item.UrlSteps.Add(step);
+                string name = "News" + Guid.NewGuid().ToString("N");
+                Dialogs.When(form => form is DatabaseName, form =>
+                {
+                    Dialogs.Find<TextBox>(form, "_txtName").Text = name;
+                    Dialogs.Button(form, "OK").PerformClick();
+                });
+                using (CSV_Settings wizard = new CSV_Settings(item, step))
+                    wizard.Show();
+                Assert.Equal(new[] { "Title", "Link", "Date", "Entry", "Modified", "Issued" }, step.Settings.Columns.ConvertAll(c => c.FieldName));
+                Assert.All(step.Settings.Columns, c => Assert.Equal(name, c.DatabaseName));
+            }
+        }
     }
 }
