@@ -352,6 +352,11 @@ public class CSV_Settings : Form
 
     private void OnSendError(string title, string message)
     {
+      if (this.InvokeRequired)
+      {
+        this.Invoke(new SendError(this.OnSendError), title, message);
+        return;
+      }
       this.labelStatus.Text = message;
       this.progressDownload.Value = 0;
     }
