@@ -128,6 +128,30 @@ namespace ValmeDex.Tests
         }
 
         [Fact]
+        public void ScriptPathWithBrowserActionsIsFetchedThroughTheHiddenBrowser()
+        {
+            TestHost.Start();
+            using (LocalServer server = new LocalServer())
+            {
+                server.Add("/page", "<html><body><a href='/prices.csv'>prices</a></body></html>");
+                server.Add("/prices.csv", "2024-01-02,10\n");
+                DownloadItem item = new DownloadItem();
+                UrlStep step = new UrlStep(server.Url + "step.csv");
+                step.ContentType = ContentType.CSV;
+                step.ScriptText = "var p = pathDownload.NewPath(); var actions = pathDownload.GetBrowserActions(p); actions.Visit('" + server.Url + "page'); actions.ClickLink('prices', true);";
+                item.UrlSteps.Add(step);
+                Dialogs.When(form => form is SelectURLSettings, form => Dialogs.Button(form, "OK").PerformClick());
+                using (CSV_Settings wizard = new CSV_Settings(item, step))
+                {
+                    wizard.Show();
+                    Button next = Dialogs.Button(wizard, "Next >");
+                    Assert.True(TestHost.WaitFor(() => next.Enabled));
+                    Assert.Equal("2024-01-02,10", Internals.Field<TextBox>(wizard, "textRawData").Lines[0]);
+                }
+            }
+        }
+
+        [Fact]
         public void RssStepWithoutColumnsGetsTheColumnsOfTheNamedDatabase()
         {
             using (LocalServer server = new LocalServer())
