@@ -78,6 +78,7 @@ public class CSV_Settings : Form
       // chosen database, and if that dialog is cancelled the list stays empty.
       if (this.urlStep.Settings.Columns == null || this.urlStep.Settings.Columns.Count == 0)
       {
+        this.urlStep.Settings.Columns = this.urlStep.Settings.Columns ?? new List<ColumnSettings>();
         if (this.urlStep.ContentType == ContentType.RSS)
         {
           // Tab separation and the custom date format match the RSS column layout added below.
@@ -205,7 +206,7 @@ public class CSV_Settings : Form
         startPath = this.urlStep.GetDefaultDate();
       if (startPath == null)
         return;
-      startPath.behavior = lineItemDownload.URLPath.behavior;
+      startPath.behavior = lineItemDownload.URLPaths.Count > 0 ? startPath.behavior : lineItemDownload.URLPath.behavior;
       int stepIndex = -1;
       // The step is found by reference in the item's list. It stays -1 when absent, in which case
       // no earlier steps are replayed.
@@ -351,6 +352,11 @@ public class CSV_Settings : Form
 
     private void OnSendError(string title, string message)
     {
+      if (this.InvokeRequired)
+      {
+        this.Invoke(new SendError(this.OnSendError), title, message);
+        return;
+      }
       this.labelStatus.Text = message;
       this.progressDownload.Value = 0;
     }

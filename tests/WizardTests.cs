@@ -126,5 +126,53 @@ namespace ValmeDex.Tests
                 Assert.Equal(new[] { "/b.csv" }, server.Requests.ToArray());
             }
         }
+
+        [Fact]
+        public void ScriptPathWithBrowserActionsIsFetchedThroughTheHiddenBrowser()
+        {
+            TestHost.Start();
+            using (LocalServer server = new LocalServer())
+            {
+                server.Add("/page", "<html><body><a href='/prices.csv'>prices</a></body></html>");
+                server.Add("/prices.csv", "2024-01-02,10\n");
+                DownloadItem item = new DownloadItem();
+                UrlStep step = new UrlStep(server.Url + "step.csv");
+                step.ContentType = ContentType.CSV;
+                step.ScriptText = "var p = pathDownload.NewPath(); var actions = pathDownload.GetBrowserActions(p); actions.Visit('" + server.Url + "page'); actions.ClickLink('prices', true);";
+                item.UrlSteps.Add(step);
+                Dialogs.When(form => form is SelectURLSettings, form => Dialogs.Button(form, "OK").PerformClick());
+                using (CSV_Settings wizard = new CSV_Settings(item, step))
+                {
+                    wizard.Show();
+                    Button next = Dialogs.Button(wizard, "Next >");
+                    Assert.True(TestHost.WaitFor(() => next.Enabled));
+                    Assert.Equal("2024-01-02,10", Internals.Field<TextBox>(wizard, "textRawData").Lines[0]);
+                }
+            }
+        }
+
+        [Fact]
+        public void RssStepWithoutColumnsGetsTheColumnsOfTheNamedDatabase()
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                DownloadItem item = new DownloadItem();
+                UrlStep step = new UrlStep(server.Url + "feed.xml");
+                step.ContentType = ContentType.RSS;
+                step.Settings = new AsciiSettings();
+                step.Settings.Columns = null;
+                item.UrlSteps.Add(step);
+                string name = "News" + Guid.NewGuid().ToString("N");
+                Dialogs.When(form => form is DatabaseName, form =>
+                {
+                    Dialogs.Find<TextBox>(form, "_txtName").Text = name;
+                    Dialogs.Button(form, "OK").PerformClick();
+                });
+                using (CSV_Settings wizard = new CSV_Settings(item, step))
+                    wizard.Show();
+                Assert.Equal(new[] { "Title", "Link", "Date", "Entry", "Modified", "Issued" }, step.Settings.Columns.ConvertAll(c => c.FieldName));
+                Assert.All(step.Settings.Columns, c => Assert.Equal(name, c.DatabaseName));
+            }
+        }
     }
 }
