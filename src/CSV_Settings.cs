@@ -206,7 +206,8 @@ public class CSV_Settings : Form
         startPath = this.urlStep.GetDefaultDate();
       if (startPath == null)
         return;
-      startPath.behavior = lineItemDownload.URLPaths.Count > 0 ? startPath.behavior : lineItemDownload.URLPath.behavior;
+      if (lineItemDownload.URLPaths.Count == 0)
+        startPath.behavior = lineItemDownload.URLPath.behavior;
       int stepIndex = -1;
       // The step is found by reference in the item's list. It stays -1 when absent, in which case
       // no earlier steps are replayed.
