@@ -154,15 +154,15 @@ namespace QualaTra.ValmeDex
             // later duplicates are ignored.
             if (String.Compare(entry.timeframe, "I", StringComparison.InvariantCultureIgnoreCase) == 0)
             {
-                Dictionary<int, CatalogEntry> mp;
-                if (!Intraday.TryGetValue(entry.symbol, out mp))
+                Dictionary<int, CatalogEntry> periods;
+                if (!Intraday.TryGetValue(entry.symbol, out periods))
                 {
-                    mp = new Dictionary<int, CatalogEntry>();
-                    Intraday.Add(entry.symbol, mp);
+                    periods = new Dictionary<int, CatalogEntry>();
+                    Intraday.Add(entry.symbol, periods);
                 }
-                if (!mp.ContainsKey(entry.period))
+                if (!periods.ContainsKey(entry.period))
                 {
-                    mp.Add(entry.period, entry);
+                    periods.Add(entry.period, entry);
                 }
             }
             else
@@ -181,22 +181,22 @@ namespace QualaTra.ValmeDex
         internal int Count()
         {
             // A symbol found in both EOD and Intraday is counted once.
-            Dictionary<string, int> temp = new Dictionary<string, int>(StringComparer.InvariantCultureIgnoreCase);
-            foreach (string kStr in Eod.Keys)
+            Dictionary<string, int> symbols = new Dictionary<string, int>(StringComparer.InvariantCultureIgnoreCase);
+            foreach (string symbol in Eod.Keys)
             {
-                if (!temp.ContainsKey(kStr))
+                if (!symbols.ContainsKey(symbol))
                 {
-                    temp.Add(kStr, 1);
+                    symbols.Add(symbol, 1);
                 }
             }
-            foreach (string kStr in Intraday.Keys)
+            foreach (string symbol in Intraday.Keys)
             {
-                if (!temp.ContainsKey(kStr))
+                if (!symbols.ContainsKey(symbol))
                 {
-                    temp.Add(kStr, 1);
+                    symbols.Add(symbol, 1);
                 }
             }
-            return temp.Count;
+            return symbols.Count;
         }
     }
 
@@ -261,13 +261,13 @@ namespace QualaTra.ValmeDex
             }
             else
             {
-                Dictionary<int, CatalogEntry> mp;
-                if (Storage.Intraday.TryGetValue(symbol, out mp))
+                Dictionary<int, CatalogEntry> periods;
+                if (Storage.Intraday.TryGetValue(symbol, out periods))
                 {
                     // The periods are sorted in descending order, so the first match is the
                     // largest stored period that does not exceed the requested one.
-                    int[] arr = new int[mp.Count];
-                    mp.Keys.CopyTo(arr, 0);
+                    int[] arr = new int[periods.Count];
+                    periods.Keys.CopyTo(arr, 0);
                     Array.Sort(arr);
                     Array.Reverse(arr);
                     for (int i = 0; i < arr.Length; i++)
@@ -299,11 +299,11 @@ namespace QualaTra.ValmeDex
         /// </summary>
         public MetaStockTable ReadSymbolIntraday(String symbol, ref int period)
         {
-            Dictionary<int, CatalogEntry> mp;
-            if (Storage.Intraday.TryGetValue(symbol, out mp))
+            Dictionary<int, CatalogEntry> periods;
+            if (Storage.Intraday.TryGetValue(symbol, out periods))
             {
-                int[] arr = new int[mp.Count];
-                mp.Keys.CopyTo(arr, 0);
+                int[] arr = new int[periods.Count];
+                periods.Keys.CopyTo(arr, 0);
                 Array.Sort(arr);
                 Array.Reverse(arr);
                 for (int i = 0; i < arr.Length; i++)
@@ -311,7 +311,7 @@ namespace QualaTra.ValmeDex
                     if (period >= arr[i])
                     {
                         period = arr[i];
-                        return ReadSymbol(mp[arr[i]]);
+                        return ReadSymbol(periods[arr[i]]);
                     }
                 }
             }
@@ -319,35 +319,35 @@ namespace QualaTra.ValmeDex
         }
 
 
-        private MetaStockTable ReadSymbol(CatalogEntry e)
+        private MetaStockTable ReadSymbol(CatalogEntry entry)
         {
             try
             {
                 MetaStockTable result = new MetaStockTable();
-                result.Symbol = e.symbol;
-                using FileStream file = new FileStream(e.filename, FileMode.Open, FileAccess.Read);
+                result.Symbol = entry.symbol;
+                using FileStream file = new FileStream(entry.filename, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(file);
                 // The first record of the file is a header. Its second ushort is the record count,
                 // and that count includes the header itself.
                 br.ReadUInt16();
                 UInt16 recordCount = br.ReadUInt16();
-                int flags = e.fields.getOffsetValue();
-                // Each record is flags × 4 bytes long. The 4 header bytes already read are
-                // subtracted, so flags 5 skips 16 more bytes and the first data record starts
+                int fieldCount = entry.fields.getOffsetValue();
+                // Each record is fieldCount × 4 bytes long. The 4 header bytes already read are
+                // subtracted, so fieldCount 5 skips 16 more bytes and the first data record starts
                 // aligned.
-                if (flags == 5)
+                if (fieldCount == 5)
                 {
                     br.ReadBytes(16);
                 }
-                else if (flags == 6)
+                else if (fieldCount == 6)
                 {
                     br.ReadBytes(20);
                 }
-                else if (flags == 7)
+                else if (fieldCount == 7)
                 {
                     br.ReadBytes(24);
                 }
-                else if (flags == 8)
+                else if (fieldCount == 8)
                 {
                     br.ReadBytes(28);
                 }
@@ -362,14 +362,14 @@ namespace QualaTra.ValmeDex
                     // skipped so the next row starts aligned.
                     if (float.IsNaN(fdate))
                     {
-                        br.ReadBytes((flags - 1) * 4);
+                        br.ReadBytes((fieldCount - 1) * 4);
                         continue;
                     }
 
                     // Fields are read in file order: date, optional time, optional open, high and
                     // low, then close, volume and optional open interest. Changing this order
                     // misaligns every later value.
-                    if (e.fields.isTimeField())
+                    if (entry.fields.isTimeField())
                     {
                         DateTime date = ToDate(fdate);
                         fdate = ReadSingle(br.ReadBytes(4));
@@ -381,21 +381,21 @@ namespace QualaTra.ValmeDex
                     {
                         row.Day = ToDate(fdate);
                     }
-                    if (e.fields.isOpenPrice())
+                    if (entry.fields.isOpenPrice())
                     {
                         row.Open = ReadSingle(br.ReadBytes(4));
                     }
-                    if (e.fields.isHighField())
+                    if (entry.fields.isHighField())
                     {
                         row.High = ReadSingle(br.ReadBytes(4));
                     }
-                    if (e.fields.isLowField())
+                    if (entry.fields.isLowField())
                     {
                         row.Low = ReadSingle(br.ReadBytes(4));
                     }
                     row.Close = ReadSingle(br.ReadBytes(4));
                     row.Volume = ReadSingle(br.ReadBytes(4));
-                    if (e.fields.isOpenInterest())
+                    if (entry.fields.isOpenInterest())
                     {
                         row.OpenInterest = ReadSingle(br.ReadBytes(4));
                     }
@@ -448,7 +448,7 @@ namespace QualaTra.ValmeDex
 
                 brMaster.ReadInt16();
                 brMaster.ReadByte();
-                int tmpFlags = brMaster.ReadByte();
+                int fieldCount = brMaster.ReadByte();
                 brMaster.ReadInt16();
                 ce.stockname = ReadString(brMaster.ReadBytes(16)).Trim();
                 brMaster.ReadInt16();
@@ -466,7 +466,7 @@ namespace QualaTra.ValmeDex
                 f.setOpenInterest(true);
                 if (ce.timeframe == "I")
                 {
-                    if (tmpFlags == 7)
+                    if (fieldCount == 7)
                     {
                         f.setOpenInterest(false);
                     }
@@ -474,7 +474,7 @@ namespace QualaTra.ValmeDex
                 else
                 {
                     f.setTimeField(false);
-                    if (tmpFlags == 6)
+                    if (fieldCount == 6)
                     {
                         f.setOpenInterest(false);
                     }
@@ -511,7 +511,7 @@ namespace QualaTra.ValmeDex
             {
                 CatalogEntry ce = new CatalogEntry();
 
-                UInt16 number = (UInt16)BitConverter.ToUInt16(brMaster.ReadBytes(2), 0);
+                UInt16 number = BitConverter.ToUInt16(brMaster.ReadBytes(2), 0);
                 ce.filename = String.Format("{0}\\F{1}.MWD", path, brMaster.ReadByte());
 
                 if (!File.Exists(ce.filename))
@@ -689,7 +689,7 @@ namespace QualaTra.ValmeDex
         {
             // There is no range check here, so a malformed value makes the DateTime constructor
             // throw. The exception then propagates to the caller of the catalog read.
-            uint uiDate = (uint)uDate;
+            uint uiDate = uDate;
             int iDay = (int)uiDate % 100;
             uiDate /= 100;
             int iMonth = (int)uiDate % 100;
