@@ -15,12 +15,12 @@ namespace QualaTra.ValmeDex.Metastock
         /// The selection this dialog returns. It is null when neither type is chosen.
         /// </summary>
         private MyExternalDatabase results;
-        private Dictionary<string, IExternalDatabase> temp = new Dictionary<string, IExternalDatabase>();
+        private Dictionary<string, IExternalDatabase> plugs = new Dictionary<string, IExternalDatabase>();
         public ExternalDatabaseForm()
         {
             InitializeComponent();
             // Plugs must be loaded before the checkboxes are set below. Checking radAscii looks up
-            // the loaded plug in temp.
+            // the loaded plug in plugs.
             AddPlugs();
             results = ExternalDatabase.Database;
             if (results != null && results.Database != null)
@@ -74,9 +74,9 @@ namespace QualaTra.ValmeDex.Metastock
                                 {
                                     radAscii.Visible = true;
                                     btnAscii.Visible = true;
-                                    if (!temp.ContainsKey(ext.GetName()))
+                                    if (!plugs.ContainsKey(ext.GetName()))
                                     {
-                                        temp.Add(ext.GetName(), ext);
+                                        plugs.Add(ext.GetName(), ext);
                                     }
                                 }
 
@@ -85,9 +85,9 @@ namespace QualaTra.ValmeDex.Metastock
                     }
                 }
             }
-            catch (Exception ioe)
+            catch (Exception ex)
             {
-                General.WriteLine(LogType.File, LogLevel.Fatal, ioe.ToString());
+                General.WriteLine(LogType.File, LogLevel.Fatal, ex.ToString());
             }
 
         }
@@ -181,13 +181,13 @@ namespace QualaTra.ValmeDex.Metastock
             btnMetastockSettings.Visible = radMetastock.Checked;
             if (radMetastock.Checked)
             {
-                MetastockPlug o = new MetastockPlug();
+                MetastockPlug metastock = new MetastockPlug();
                 // This local variable shadows the results field, so the field is assigned through
                 // this.results.
                 Dictionary<String, MyExternalDatabase> results = (Dictionary<string, MyExternalDatabase>)TickerManagement.DeserializeManager("ExternalDatabase", "RealTime settings", true, false);
-                if (results != null && results.ContainsKey(o.GetName()))
+                if (results != null && results.ContainsKey(metastock.GetName()))
                 {
-                    this.results = results[o.GetName()];
+                    this.results = results[metastock.GetName()];
                 }
                 else
                 {
@@ -206,13 +206,13 @@ namespace QualaTra.ValmeDex.Metastock
             btnAscii.Visible = radAscii.Checked;
             if (radAscii.Checked)
             {
-                IExternalDatabase ptr = null;
+                IExternalDatabase plug = null;
                 // If the plug failed to load, results keeps its previous value; a folder database
                 // that is already chosen keeps its settings.
-                if (temp.TryGetValue("Metastock Data File Folder", out ptr)
-                    && (results == null || results.Database == null || results.Database.GetName() != ptr.GetName()))
+                if (plugs.TryGetValue("Metastock Data File Folder", out plug)
+                    && (results == null || results.Database == null || results.Database.GetName() != plug.GetName()))
                 {
-                    results = new MyExternalDatabase(ptr);
+                    results = new MyExternalDatabase(plug);
                 }
             }
         }
