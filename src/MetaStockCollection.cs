@@ -43,8 +43,8 @@ namespace QualaTra.ValmeDex
       MetaStockCollection sortieST = new MetaStockCollection();
       foreach (MetaStockTable st in this)
       {
-        MetaStockTable st2 = new MetaStockTable();
-        st2.Symbol = st.Symbol;
+        MetaStockTable sharedTable = new MetaStockTable();
+        sharedTable.Symbol = st.Symbol;
 
         // Each lookup scans the whole list, so the cost grows with rows times shared days.
         foreach (MetaStockRow sr in st)
@@ -52,10 +52,10 @@ namespace QualaTra.ValmeDex
           if (all.Contains(sr.Day))
           {
             //So we add it
-            st2.Add(sr);
+            sharedTable.Add(sr);
           }
         }
-        sortieST.Add(st2);
+        sortieST.Add(sharedTable);
       }
       return sortieST;
     }
