@@ -12,8 +12,8 @@ namespace QualaTra.ValmeDex
 {
     public class RssParser : UserControl
     {
-        SourceGrid.Cells.Views.Cell m_viweCell = new SourceGrid.Cells.Views.Cell();
-        SourceGrid.Cells.Views.Cell isComboBoxView = new SourceGrid.Cells.Views.Cell();
+        SourceGrid.Cells.Views.Cell m_typeCellView = new SourceGrid.Cells.Views.Cell();
+        SourceGrid.Cells.Views.Cell m_comboBoxView = new SourceGrid.Cells.Views.Cell();
         RssSettings m_settings;
 
         SourceGrid.Cells.Controllers.CustomEvents m_onTypeCellEditEnded;
@@ -45,11 +45,11 @@ namespace QualaTra.ValmeDex
         {
             InitializeComponent();
 
-            m_viweCell = new SourceGrid.Cells.Views.Cell();
-            m_viweCell.BackColor = Color.MistyRose;
+            m_typeCellView = new SourceGrid.Cells.Views.Cell();
+            m_typeCellView.BackColor = Color.MistyRose;
 
-            isComboBoxView = new SourceGrid.Cells.Views.Cell();
-            isComboBoxView.BackColor = Color.WhiteSmoke;
+            m_comboBoxView = new SourceGrid.Cells.Views.Cell();
+            m_comboBoxView.BackColor = Color.WhiteSmoke;
 
             m_onTypeCellEditEnded = new CustomEvents();
             m_onTypeCellEditEnded.EditEnded += new EventHandler(onTypeCellEditEnded);
@@ -120,7 +120,7 @@ namespace QualaTra.ValmeDex
             rssItem.FieldName = (string)grid[row, 3].Value;
         }
 
-        void onDatabaseEditEnded(object e, EventArgs o)
+        void onDatabaseEditEnded(object sender, EventArgs e)
         {
             if (grid.Selection.ActivePosition.Row <= 0)
                 return;
@@ -132,7 +132,7 @@ namespace QualaTra.ValmeDex
             // The field cell is rebuilt because its combo choices depend on the selected database;
             // the controller must be added again since the new cell carries none.
             grid[row, 3] = new SourceGrid.Cells.Cell(rssItem.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboEditor(rssItem.DbName), true));
-            grid[row, 3].View = isComboBoxView;
+            grid[row, 3].View = m_comboBoxView;
             grid[row, 3].AddController(m_onFieldEditEnded);
 
         }
@@ -148,7 +148,7 @@ namespace QualaTra.ValmeDex
 
         }
 
-        void onTypeCellEditEnded(object e, EventArgs o)
+        void onTypeCellEditEnded(object sender, EventArgs e)
         {
             if (grid.Selection.ActivePosition.Row <= 0)
                 return;
@@ -221,7 +221,7 @@ namespace QualaTra.ValmeDex
             typeList.Add(Language.Tag(4092));
             string strType = rssItem is RssNode ? Language.Tag(4093) : Language.Tag(4092);
             grid[rowIndex, 0] = new SourceGrid.Cells.Cell(strType, new SourceGrid.Cells.Editors.ComboBox(typeof(string), typeList, true));
-            grid[rowIndex, 0].View = m_viweCell;
+            grid[rowIndex, 0].View = m_typeCellView;
             grid[rowIndex, 0].AddController(m_onTypeCellEditEnded);
 
             grid[rowIndex, 0].Tag = rssItem;
@@ -242,19 +242,19 @@ namespace QualaTra.ValmeDex
                 return;
             }
 
-            RssItem rssItem2 = (RssItem)rssItem;
+            RssItem item = (RssItem)rssItem;
             List<string> dbList = new List<string>();
             // The first database choice is a localized entry whose field list comes from fixed
             // tags in CreateFieldsComboEditor rather than from a database.
             dbList.Add(Language.Tag(4105));
             dbList.AddRange(TableDatabase.GetDatabases());
 
-            grid[rowIndex, 2] = new SourceGrid.Cells.Cell(rssItem2.DbName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), dbList, true));
-            grid[rowIndex, 2].View = isComboBoxView;
+            grid[rowIndex, 2] = new SourceGrid.Cells.Cell(item.DbName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), dbList, true));
+            grid[rowIndex, 2].View = m_comboBoxView;
             grid[rowIndex, 2].AddController(m_onDatabaseEditEnded);
 
-            grid[rowIndex, 3] = new SourceGrid.Cells.Cell(rssItem2.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboEditor(rssItem2.DbName), true));
-            grid[rowIndex, 3].View = isComboBoxView;
+            grid[rowIndex, 3] = new SourceGrid.Cells.Cell(item.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboEditor(item.DbName), true));
+            grid[rowIndex, 3].View = m_comboBoxView;
             grid[rowIndex, 3].AddController(m_onFieldEditEnded);
         }
 
@@ -280,8 +280,8 @@ namespace QualaTra.ValmeDex
 
             List<string> list = new List<string>();
 
-            foreach (var o in TableDatabase.GetFields(database))
-                list.Add(o.Name);
+            foreach (var field in TableDatabase.GetFields(database))
+                list.Add(field.Name);
 
             return list;
         }
