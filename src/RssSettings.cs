@@ -131,7 +131,7 @@ namespace QualaTra.ValmeDex
 
             // The field cell is rebuilt because its combo choices depend on the selected database;
             // the controller must be added again since the new cell carries none.
-            grid[row, 3] = new SourceGrid.Cells.Cell(rssItem.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboEditor(rssItem.DbName), true));
+            grid[row, 3] = new SourceGrid.Cells.Cell(rssItem.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboItems(rssItem.DbName), true));
             grid[row, 3].View = m_comboBoxView;
             grid[row, 3].AddController(m_onFieldEditEnded);
 
@@ -245,7 +245,7 @@ namespace QualaTra.ValmeDex
             RssItem item = (RssItem)rssItem;
             List<string> dbList = new List<string>();
             // The first database choice is a localized entry whose field list comes from fixed
-            // tags in CreateFieldsComboEditor rather than from a database.
+            // tags in CreateFieldsComboItems rather than from a database.
             dbList.Add(Language.Tag(4105));
             dbList.AddRange(TableDatabase.GetDatabases());
 
@@ -253,7 +253,7 @@ namespace QualaTra.ValmeDex
             grid[rowIndex, 2].View = m_comboBoxView;
             grid[rowIndex, 2].AddController(m_onDatabaseEditEnded);
 
-            grid[rowIndex, 3] = new SourceGrid.Cells.Cell(item.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboEditor(item.DbName), true));
+            grid[rowIndex, 3] = new SourceGrid.Cells.Cell(item.FieldName, new SourceGrid.Cells.Editors.ComboBox(typeof(string), CreateFieldsComboItems(item.DbName), true));
             grid[rowIndex, 3].View = m_comboBoxView;
             grid[rowIndex, 3].AddController(m_onFieldEditEnded);
         }
@@ -262,7 +262,7 @@ namespace QualaTra.ValmeDex
         /// Returns the choices for the field combo: a fixed localized list for the special entry,
         /// otherwise the field names of the named database.
         /// </summary>
-        List<string> CreateFieldsComboEditor(string database)
+        List<string> CreateFieldsComboItems(string database)
         {
             if (database == Language.Tag(4105))
             {
