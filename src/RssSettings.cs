@@ -100,7 +100,6 @@ namespace QualaTra.ValmeDex
             int row = grid.Selection.ActivePosition.Row;
             // Grid row N maps to settings list index N-1 because row 0 is the fixed header; both
             // removals must happen together or the grid and list drift out of step.
-            AbRssItem rssItem = (AbRssItem)grid[row, 0].Tag;
             if (MessageBox.Show(Language.Tag(4100), Language.Tag(4101), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 grid.Rows.Remove(row);
