@@ -149,7 +149,7 @@ namespace QualaTra.ValmeDex
         }
 
 
-        private void listBox1_SelectedValueChanged(object sender, EventArgs e)
+        private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Starts out invalid so that any early return leaves saving blocked.
             m_Cancel = true;
@@ -214,7 +214,7 @@ namespace QualaTra.ValmeDex
             this.listBox1.Name = "listBox1";
             this.listBox1.Size = new System.Drawing.Size(153, 134);
             this.listBox1.TabIndex = 0;
-            this.listBox1.SelectedIndexChanged += new System.EventHandler(this.listBox1_SelectedValueChanged);
+            this.listBox1.SelectedIndexChanged += new System.EventHandler(this.listBox1_SelectedIndexChanged);
             // 
             // label1
             // 
