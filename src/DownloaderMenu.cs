@@ -43,7 +43,7 @@ namespace QualaTra.ValmeDex
         void ItemRenamed(ListItemsItem before, ListItemsItem after)
         {
             Deleted(before);
-            CheckDownloader((DownloadItem)PlugIn.DownloadItemList.GetItem(after));
+            CheckDownloader(PlugIn.DownloadItemList.GetItem(after));
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace QualaTra.ValmeDex
         void UpdatedDownloader(ListItemsItem item, ItemChange change)
         {
             Deleted(item);
-            CheckDownloader((DownloadItem)PlugIn.DownloadItemList.GetItem(item));
+            CheckDownloader(PlugIn.DownloadItemList.GetItem(item));
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace QualaTra.ValmeDex
             //Settings
             if ((bool)menu.DropDown.Tag == true)
             {
-                DownloadItem downloader = (DownloadItem)PlugIn.DownloadItemList.GetItem(item);
+                DownloadItem downloader = PlugIn.DownloadItemList.GetItem(item);
                 if (downloader != null)
                 {
                     // One filter instance is shared by every IDENTIFIER field, holding its own
