@@ -73,22 +73,22 @@ namespace QualaTra.ValmeDex
             }
             try
             {
-                foreach (List<DownloaderMenuSpec> lst in dicDownloaderHelpCodes.Values)
+                foreach (List<DownloaderMenuSpec> specs in dicDownloaderHelpCodes.Values)
                 {
                     // Matches are collected first and removed in a second pass, because removing
                     // inside the indexed loop would shift the next element onto the current index
                     // and skip it.
-                    List<DownloaderMenuSpec> llsDelete = new List<DownloaderMenuSpec>();
-                    for (int i = 0; i < lst.Count; i++)
+                    List<DownloaderMenuSpec> specsToDelete = new List<DownloaderMenuSpec>();
+                    for (int i = 0; i < specs.Count; i++)
                     {
-                        if (lst[i].Item == item)
+                        if (specs[i].Item == item)
                         {
-                            llsDelete.Add(lst[i]);
+                            specsToDelete.Add(specs[i]);
                         }
                     }
-                    for (int i = 0; i < llsDelete.Count; i++)
+                    for (int i = 0; i < specsToDelete.Count; i++)
                     {
-                        lst.Remove(llsDelete[i]);
+                        specs.Remove(specsToDelete[i]);
                     }
                 }
             }
@@ -225,7 +225,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// Builds one item per entry, in dictionary enumeration order. Tag carries the key plus the
         /// categories. DropDown.Tag carries the symbol-control flag, because Tag is already taken;
-        /// downloader_Menu casts it back to bool.
+        /// downloaderMenu_Click casts it back to bool.
         /// </summary>
         List<ToolStripItem> GetDownloaderMenu(string[] categories,
                                               Dictionary<ListItemsItem, DownloaderMenuInfo> dictionary,
@@ -250,7 +250,7 @@ namespace QualaTra.ValmeDex
                 }
                 displayName += ".";
                 ToolStripMenuItem downloaderMenu = new ToolStripMenuItem(displayName, null,
-                                                                         new System.EventHandler(downloader_Menu));
+                                                                         new System.EventHandler(downloaderMenu_Click));
                 downloaderMenu.Tag =
                     new System.Collections.Generic.KeyValuePair<ListItemsItem, string[]>(item.Key, categories);
                 downloaderMenu.DropDown.Tag = isSymbolControl;
@@ -264,13 +264,13 @@ namespace QualaTra.ValmeDex
         /// downloader, which is then opened with settings. Otherwise the data is downloaded
         /// directly, under a single symbol name in today's yyyyMMdd form.
         /// </summary>
-        void downloader_Menu(object sender, System.EventArgs e)
+        void downloaderMenu_Click(object sender, System.EventArgs e)
         {
             ListItemsItem item;
 
             ToolStripMenuItem menu = (ToolStripMenuItem)sender;
-            KeyValuePair<ListItemsItem, string[]> obj = (KeyValuePair<ListItemsItem, string[]>)menu.Tag;
-            item = obj.Key;
+            KeyValuePair<ListItemsItem, string[]> tag = (KeyValuePair<ListItemsItem, string[]>)menu.Tag;
+            item = tag.Key;
 
             //Settings
             if ((bool)menu.DropDown.Tag == true)
@@ -280,7 +280,7 @@ namespace QualaTra.ValmeDex
                 {
                     // One filter instance is shared by every IDENTIFIER field, holding its own
                     // copy of the categories.
-                    FilterItem filter = new FilterItemCustomList(true, new List<string>(obj.Value));
+                    FilterItem filter = new FilterItemCustomList(true, new List<string>(tag.Value));
                     foreach (UrlStep step in downloader.UrlSteps)
                     {
                         {
@@ -313,9 +313,9 @@ namespace QualaTra.ValmeDex
                 string[] symbols = new string[1] {"Downloader_Data_" + System.DateTime.Now.Date.ToString("yyyyMMdd")};
                 // The callback state pairs the clicked item with the categories, so the data
                 // window can open for the same categories after the download.
-                PlugIn.DownloadDataDirectly(item.Category, item.Name, obj.Value, false,
+                PlugIn.DownloadDataDirectly(item.Category, item.Name, tag.Value, false,
                                             new System.Threading.WaitCallback(downloaderMenu_RanWhenDownloaded),
-                                            new KeyValuePair<ToolStripMenuItem, string[]>(menu, obj.Value),
+                                            new KeyValuePair<ToolStripMenuItem, string[]>(menu, tag.Value),
                                             symbols);
             }
         }
@@ -324,10 +324,10 @@ namespace QualaTra.ValmeDex
         /// Runs once the direct download finishes and opens a data window for the requested
         /// categories.
         /// </summary>
-        void downloaderMenu_RanWhenDownloaded(object sender)
+        void downloaderMenu_RanWhenDownloaded(object state)
         {
-            KeyValuePair<ToolStripMenuItem, string[]> obj = (KeyValuePair<ToolStripMenuItem, string[]>)sender;
-            string[] categories = obj.Value;
+            KeyValuePair<ToolStripMenuItem, string[]> clicked = (KeyValuePair<ToolStripMenuItem, string[]>)state;
+            string[] categories = clicked.Value;
             PlugIn.AddDataWindow(categories);
         }
 
@@ -356,7 +356,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// The state argument is unused. Each listed downloader is indexed in turn.
         /// </summary>
-        void CheckDownloaders(object o)
+        void CheckDownloaders(object state)
         {
             foreach (ListItemsItem item in ValmeDex.PlugIn.DownloadItemList.GetListItems())
             {
