@@ -278,7 +278,7 @@ namespace QualaTra.ValmeDex
                 DownloadItem downloader = PlugIn.DownloadItemList.GetItem(item);
                 if (downloader != null)
                 {
-                    // One filter instance is shared by every IDENTIFIER field, holding its own
+                    // One filter instance is shared by every Symbol field, holding its own
                     // copy of the categories.
                     FilterItem filter = new FilterItemCustomList(true, new List<string>(tag.Value));
                     foreach (UrlStep step in downloader.UrlSteps)
@@ -403,7 +403,7 @@ namespace QualaTra.ValmeDex
 
                 foreach (UrlParamInfo info in step.UrlFields)
                 {
-                    // Only the first IDENTIFIER field of a step counts. The start/end-date flag
+                    // Only the first Symbol field of a step counts. The start/end-date flag
                     // needs that step's Settings.TimeFrame to be present.
                     if (info.Type == UrlParamInfoType.Symbol)
                     {
