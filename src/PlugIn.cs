@@ -111,8 +111,8 @@ namespace QualaTra.ValmeDex
                 MainScriptVariables.AddMainScriptType(Tr._(0x6c688a1b), Tr._(0x6c68416f), typeof(QSDownloader), false);
                 MainScriptVariables.AddReferencedType(typeof(QSDownloader), false);
                 DownloadContentWorker.UnlockwithoutSchemeRegistry();
-                downaderMenu = new DownloaderMenu(host);
-                downaderMenu.Init();
+                downloaderMenu = new DownloaderMenu(host);
+                downloaderMenu.Init();
             }
         }
 
@@ -128,7 +128,7 @@ namespace QualaTra.ValmeDex
             }
         }
 
-        static DownloaderMenu downaderMenu;
+        static DownloaderMenu downloaderMenu;
 
         /// <summary>
         /// Cette méthode permet de démarrer un téléchargeur.
@@ -160,7 +160,7 @@ namespace QualaTra.ValmeDex
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(header.DatabaseName);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -220,7 +220,7 @@ namespace QualaTra.ValmeDex
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -265,7 +265,7 @@ namespace QualaTra.ValmeDex
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(header.DatabaseName);
                 // The menu downloader is used only when it downloads by symbol; a list-only
                 // downloader cannot take the symbol list, so the user is asked instead.
                 if (spec != null && spec.IsBySymbol)
@@ -311,7 +311,7 @@ namespace QualaTra.ValmeDex
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null && spec.IsBySymbol)
                 {
                     DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
@@ -341,7 +341,7 @@ namespace QualaTra.ValmeDex
 
         public List<ToolStripItem> GetSymbolsDownloadMenu(List<string> symbols, bool useManager, WaitCallback completed, object state)
         {
-            return downaderMenu.GetDownloaderMenu(symbols, useManager);
+            return downloaderMenu.GetDownloaderMenu(symbols, useManager);
         }
 
         /// <summary>
@@ -818,7 +818,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, true);
+                    List<ListItemsItem> list = downloaderMenu.GetDownloaderList(onhistorical, true);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -847,7 +847,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, false);
+                    List<ListItemsItem> list = downloaderMenu.GetDownloaderList(onhistorical, false);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -1046,7 +1046,7 @@ namespace QualaTra.ValmeDex
         {
             IsChangingAccount = false;
 
-            downaderMenu.Init(); // MAJ des menus
+            downloaderMenu.Init(); // MAJ des menus
         }
 
         public override void LoadingAccountCompleted(string accountname)
