@@ -131,9 +131,9 @@ namespace QualaTra.ValmeDex
             if (!m_Item.Settings.DoNotRefreshCharts)
             {
                 if (symbols.Count > 0)
-                    PlugIn.UpdateListEnabedDownload(symbols.ToArray());
+                    PlugIn.UpdateListEnabledDownload(symbols.ToArray());
                 else
-                    PlugIn.UpdateListEnabedDownload();
+                    PlugIn.UpdateListEnabledDownload();
             }
         }
 

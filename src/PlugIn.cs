@@ -261,7 +261,7 @@ namespace QualaTra.ValmeDex
                 if (!string.IsNullOrEmpty(header.AssociatedDownloadItemBySymbol))
                 {//On s'occupe du téléchargement par symbol
                     directory = header.AssociatedDownloadItemBySymbol;
-                    if (DownloadSymbolFormList(directory, symbols, completed, state, false, false ))
+                    if (DownloadSymbolFromList(directory, symbols, completed, state, false, false ))
                         return;
                 }
 
@@ -270,7 +270,7 @@ namespace QualaTra.ValmeDex
                 // downloader cannot take the symbol list, so the user is asked instead.
                 if (spec != null && spec.IsBySymbol)
                 {
-                    DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
+                    DownloadSymbolFromList(spec.Item.Directory, symbols, completed, state, false, false);
                 }
                 else
                 {
@@ -306,7 +306,7 @@ namespace QualaTra.ValmeDex
                 if (!string.IsNullOrEmpty(directoryIntraday))
                 {
                     directory = directoryIntraday;
-                    if (DownloadSymbolFormList(directory, symbols, completed, state, false, false))
+                    if (DownloadSymbolFromList(directory, symbols, completed, state, false, false))
                         return;
                 }
 
@@ -314,7 +314,7 @@ namespace QualaTra.ValmeDex
                 DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null && spec.IsBySymbol)
                 {
-                    DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
+                    DownloadSymbolFromList(spec.Item.Directory, symbols, completed, state, false, false);
                 }
                 else
                 {
@@ -526,7 +526,7 @@ namespace QualaTra.ValmeDex
         /// Returns true as soon as a list item with the directory is found, even when its
         /// DownloadItem cannot be loaded, so callers do not then fall back to another downloader.
         /// </summary>
-        private bool DownloadSymbolFormList(string directory, List<string> symbols, WaitCallback completed, object state, bool silent, bool changeTime)
+        private bool DownloadSymbolFromList(string directory, List<string> symbols, WaitCallback completed, object state, bool silent, bool changeTime)
         {
             foreach (ListItemsItem item in DownloadItemList.GetListItems())
             {
@@ -692,7 +692,7 @@ namespace QualaTra.ValmeDex
                         AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
                         // Silent and changeTime are both true here, so no wait window or error box
                         // appears and the start date is reset to now.
-                        DownloadSymbolFormList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
+                        DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
                     }
                 }
                 else
@@ -722,7 +722,7 @@ namespace QualaTra.ValmeDex
                     if (tmp.Value.Count > 0)
                     {
                         AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
-                        DownloadSymbolFormList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
+                        DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
                     }
                 }
                 else
@@ -760,7 +760,7 @@ namespace QualaTra.ValmeDex
                         List<string> symbols = new List<string>();
                         symbols.Add(chartProperties.tickerName ?? string.Empty);
 
-                        DownloadSymbolFormList(directory, symbols, (WaitCallback)obj, null, true, true);
+                        DownloadSymbolFromList(directory, symbols, (WaitCallback)obj, null, true, true);
                     }
                     else
                     {
@@ -776,7 +776,7 @@ namespace QualaTra.ValmeDex
                         List<string> symbols = new List<string>();
                         symbols.Add(chartProperties.tickerName ?? string.Empty);
 
-                        DownloadSymbolFormList(directory, symbols, (WaitCallback)obj, null, true, true);
+                        DownloadSymbolFromList(directory, symbols, (WaitCallback)obj, null, true, true);
                     }
                     else
                     {
@@ -987,7 +987,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// Pour forcer la mise à jour des symboles des graphiques ouverts, lorsque Auto Download est enclenché.
         /// </summary>
-        internal static void UpdateListEnabedDownload()
+        internal static void UpdateListEnabledDownload()
         {
             long[] charts = host.GetAllChartsIds();
             // Forced refresh is skipped entirely above 40 open charts, and above 20 in the
@@ -1008,7 +1008,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// Pour forcer la mise à jour pour les symboles ciblé, lorsque Auto Download est enclenché.
         /// </summary>        
-        internal static void UpdateListEnabedDownload(string[] stockSymbols)
+        internal static void UpdateListEnabledDownload(string[] stockSymbols)
         {
             int i = 0;
             for (i = 0; i < stockSymbols.Length; i++)
