@@ -434,15 +434,15 @@ namespace QualaTra.ValmeDex
                         // Keys are matched case-insensitively; for a duplicated key the first
                         // occurrence wins, and entries without exactly one '=' (for example
                         // "a=b=c") are ignored.
-                        Dictionary<string, string> additionnalFields = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+                        Dictionary<string, string> additionalFields = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
                         if (fields != null)
                         {
                             foreach (string s in fields)
                             {
                                 string[] sp = s.Split(new char[] { '=' });
-                                if (sp.Length == 2 && !additionnalFields.ContainsKey(sp[0]))
+                                if (sp.Length == 2 && !additionalFields.ContainsKey(sp[0]))
                                 {
-                                    additionnalFields.Add(sp[0], sp[1]);
+                                    additionalFields.Add(sp[0], sp[1]);
                                 }
                             }
                         }
@@ -467,19 +467,19 @@ namespace QualaTra.ValmeDex
                                 }
                                 else if (upi.Type == UrlParamInfoType.Custom)
                                 {
-                                    if (additionnalFields.ContainsKey(upi.Field))
+                                    if (additionalFields.ContainsKey(upi.Field))
                                     {
                                         // Custom fields take several values separated by '|', for
                                         // example "A|B" becomes the list A, B.
-                                        string[] champs = additionnalFields[upi.Field].Split(new char[] { '|' });
+                                        string[] champs = additionalFields[upi.Field].Split(new char[] { '|' });
                                         upi.Data = new List<string>(champs);
                                     }
                                 }
                                 else
                                 {
-                                    if (additionnalFields.ContainsKey(upi.Field))
+                                    if (additionalFields.ContainsKey(upi.Field))
                                     {
-                                        upi.Valeur2 = additionnalFields[upi.Field];
+                                        upi.Valeur2 = additionalFields[upi.Field];
                                     }
                                 }
                             }
@@ -489,18 +489,18 @@ namespace QualaTra.ValmeDex
                         // culture; a value that does not parse leaves the item's date unchanged
                         // without any error.
                         DateTime date;
-                        foreach (string key in additionnalFields.Keys)
+                        foreach (string key in additionalFields.Keys)
                         {
                             if (string.Compare(key, Tr._(0x6c683805), StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                if (DateTime.TryParseExact(additionnalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
+                                if (DateTime.TryParseExact(additionalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
                                 {
                                     downloadItem.Settings.StartDate = date;
                                 }
                             }
                             else if (string.Compare(key, Tr._(0x6c68381a), StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                if (DateTime.TryParseExact(additionnalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
+                                if (DateTime.TryParseExact(additionalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
                                 {
                                     downloadItem.Settings.EndDate = date;
                                 }
@@ -667,7 +667,7 @@ namespace QualaTra.ValmeDex
                 if (string.IsNullOrEmpty(directory) == false)
                 {
                     List<string> symbols;
-                    KeyValuePair<bool, Dictionary<long, string>> tmp;
+                    KeyValuePair<bool, Dictionary<long, string>> chartSymbols;
 
                     // Both queues are guarded by the same lock object, m_ListSymbolFromChart,
                     // including the price-chart queue below; any new access to either dictionary
@@ -680,16 +680,16 @@ namespace QualaTra.ValmeDex
                         symbols = new List<string>(m_ListSymbolFromChart.Values);
 
                         Dictionary<long, string> newsymbols = new Dictionary<long, string>(m_ListSymbolFromChart);
-                        tmp = new KeyValuePair<bool, Dictionary<long, string>>(true, newsymbols);
+                        chartSymbols = new KeyValuePair<bool, Dictionary<long, string>>(true, newsymbols);
                         m_ListSymbolFromChart.Clear();
                     }
 
-                    if (tmp.Value.Count > 0)
+                    if (chartSymbols.Value.Count > 0)
                     {
                         // The state keeps the chart-id to symbol map, the directory and the quote
                         // count of the selected chart at the moment of the request; the completion
                         // handler compares the new quote count against this value.
-                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
+                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(chartSymbols, directory, chartProperties.nbQuotes);
                         // Silent and changeTime are both true here, so no wait window or error box
                         // appears and the start date is reset to now.
                         DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
@@ -706,7 +706,7 @@ namespace QualaTra.ValmeDex
                 if (string.IsNullOrEmpty(directory) == false)
                 {
                     List<string> symbols;
-                    KeyValuePair<bool, Dictionary<long, string>> tmp;
+                    KeyValuePair<bool, Dictionary<long, string>> chartSymbols;
 
                     // The lock is on m_ListSymbolFromChart even though the price-chart queue is
                     // being read, matching every other access to these queues.
@@ -715,13 +715,13 @@ namespace QualaTra.ValmeDex
                         symbols = new List<string>(m_ListSymbolFromPriceChart.Values);
 
                         Dictionary<long, string> newsymbols = new Dictionary<long, string>(m_ListSymbolFromPriceChart);
-                        tmp = new KeyValuePair<bool, Dictionary<long, string>>(false, newsymbols);
+                        chartSymbols = new KeyValuePair<bool, Dictionary<long, string>>(false, newsymbols);
                         m_ListSymbolFromPriceChart.Clear();
                     }
 
-                    if (tmp.Value.Count > 0)
+                    if (chartSymbols.Value.Count > 0)
                     {
-                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
+                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(chartSymbols, directory, chartProperties.nbQuotes);
                         DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
                     }
                 }
@@ -904,15 +904,15 @@ namespace QualaTra.ValmeDex
                     if (chartProperties != null && string.Compare(chartProperties.tickerName, symbol, StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
                         host.UpdateChart(key, symbol);
-                        ChartProperties chartProperties2 = host.GetChartWindowProperties(key);
-                        if (chartProperties2 == null || onhistorical == false)
+                        ChartProperties updatedChartProperties = host.GetChartWindowProperties(key);
+                        if (updatedChartProperties == null || onhistorical == false)
                             host.WriteTextOnChart(key, 0, Tr._(0x6c688f98), Color.Blue, 2000, true);
                         else
                         {
                             // Quotes gained by the download, relative to the count captured when
                             // the request was queued; for example, 250 before and 262 after gives
                             // 12. Zero or less shows the longer message that names the downloader.
-                            int quotecount = chartProperties2.nbQuotes - state.NbQuotes;
+                            int quotecount = updatedChartProperties.nbQuotes - state.NbQuotes;
 
                             if (quotecount > 0)
                             {
@@ -1187,8 +1187,8 @@ namespace QualaTra.ValmeDex
 
         public static void StartDownloader(ListItemsItem item)
         {
-            bool s;
-            StartDownloader(item, out s);
+            bool isRunning;
+            StartDownloader(item, out isRunning);
         }
 
         public static void StartDownloader(ListItemsItem item, out bool isRunning)
