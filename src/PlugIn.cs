@@ -356,18 +356,15 @@ namespace QualaTra.ValmeDex
                 DownloadItem dli = (DownloadItem)item;
                 if (fields.ContainsKey(Tr._(0x6c683805)))
                 {
-                    DateTime date = (DateTime)fields[Tr._(0x6c683805)];
-                    dli.Settings.StartDate = date;
+                    dli.Settings.StartDate = (DateTime)fields[Tr._(0x6c683805)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c68381a)))
                 {
-                    DateTime date = (DateTime)fields[Tr._(0x6c68381a)];
-                    dli.Settings.EndDate = date;
+                    dli.Settings.EndDate = (DateTime)fields[Tr._(0x6c68381a)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c68382d)))
                 {
-                    bool isToday = (bool)fields[Tr._(0x6c68382d)];
-                    dli.Settings.IsToday = isToday;
+                    dli.Settings.IsToday = (bool)fields[Tr._(0x6c68382d)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c6837fd)))
                 {
