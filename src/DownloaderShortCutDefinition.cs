@@ -14,9 +14,9 @@ namespace QualaTra.ValmeDex
     {
         AbPluginHost Host;
 
-        public DownloaderShortCutDefinition(AbPluginHost Host1)
+        public DownloaderShortCutDefinition(AbPluginHost host)
         {
-            Host = Host1;
+            Host = host;
             WidgetManagement.RegisterShortCut(this);
         }
 
@@ -127,10 +127,10 @@ namespace QualaTra.ValmeDex
         /// </summary>
         internal void OpenDownloader(object sender, EventArgs e)
         {
-            ShortCutWidget Widget = (ShortCutWidget)sender;
-            if (Widget.Data is ListItemsItem)
+            ShortCutWidget widget = (ShortCutWidget)sender;
+            if (widget.Data is ListItemsItem)
             {
-                PlugIn.OpenDownloader((ListItemsItem)Widget.Data);
+                PlugIn.OpenDownloader((ListItemsItem)widget.Data);
             }
             else
             {
@@ -140,10 +140,10 @@ namespace QualaTra.ValmeDex
 
         internal void StartDownloader(object sender, EventArgs e)
         {
-            ShortCutWidget Widget = (ShortCutWidget)sender;
-            if (Widget.Data is ListItemsItem)
+            ShortCutWidget widget = (ShortCutWidget)sender;
+            if (widget.Data is ListItemsItem)
             {
-                PlugIn.StartDownloader((ListItemsItem)Widget.Data);
+                PlugIn.StartDownloader((ListItemsItem)widget.Data);
             }
             else
             {
@@ -153,10 +153,10 @@ namespace QualaTra.ValmeDex
 
         internal void DownloadItemsWithDefaultSettings(object sender, EventArgs e)
         {
-            ShortCutWidget Widget = (ShortCutWidget)sender;
-            if (Widget.Data is ListItemsItem)
+            ShortCutWidget widget = (ShortCutWidget)sender;
+            if (widget.Data is ListItemsItem)
             {
-                PlugIn.DownloadItemsWithDefaultSettings((ListItemsItem)Widget.Data);
+                PlugIn.DownloadItemsWithDefaultSettings((ListItemsItem)widget.Data);
             }
             else
             {
