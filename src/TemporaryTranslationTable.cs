@@ -12,14 +12,14 @@ namespace QualaTra.ValmeDex
 		{
 			if( translationTable != null )
 			{
-				string[] ss = translationTable.Split( new char[] { '\n' } );
-				foreach( string s in ss )
+				string[] lines = translationTable.Split( new char[] { '\n' } );
+				foreach( string line in lines )
 				{
-					string[] sssss = s.ToLowerInvariant().Split( new char[] { ',' } );
-					if( sssss.Length == 2 )
+					string[] pair = line.ToLowerInvariant().Split( new char[] { ',' } );
+					if( pair.Length == 2 )
 					{
-						this.sources.Add( sssss[ 0 ].Trim() );
-						this.destinations.Add( sssss[ 1 ].Trim() );
+						this.sources.Add( pair[ 0 ].Trim() );
+						this.destinations.Add( pair[ 1 ].Trim() );
 					}
 				}
 			}
