@@ -5,7 +5,7 @@ namespace EvlaRia {
     /// <summary>
     ///   Provides access to the GUIDs of EvlaRia.
     /// </summary>
-    internal static class ae {
+    internal static class Guids {
         /// <summary>
         /// EvlaRia. Default value is "30a91731-de47-4fe3-98c3-ddbb70cb34c2".
         /// </summary>
