@@ -5,7 +5,7 @@ namespace EvlaRia {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal sealed class z {
+    internal sealed class Resources {
         private static global::System.Resources.ResourceManager resourceMan;
         
         /// <summary>
@@ -15,7 +15,7 @@ namespace EvlaRia {
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal z() {
+        internal Resources() {
         }
         
         /// <summary>
@@ -29,9 +29,9 @@ namespace EvlaRia {
                 // assignment simply replaces the earlier one.
                 if (object.ReferenceEquals(resourceMan, null)) {
                     // The base name "EvlaRia.z" must match the embedded .resources name in this
-                    // assembly. Renaming the namespace or this class without regenerating the
+                    // assembly. Changing it or the namespace without regenerating the
                     // resources makes every lookup below throw MissingManifestResourceException.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("EvlaRia.z", typeof(z).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("EvlaRia.z", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
