@@ -31,8 +31,7 @@ namespace EvlaRia {
                     // The base name "EvlaRia.z" must match the embedded .resources name in this
                     // assembly. Changing it or the namespace without regenerating the
                     // resources makes every lookup below throw MissingManifestResourceException.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("EvlaRia.z", typeof(Resources).Assembly);
-                    resourceMan = temp;
+                    resourceMan = new global::System.Resources.ResourceManager("EvlaRia.z", typeof(Resources).Assembly);
                 }
                 return resourceMan;
             }
@@ -58,57 +57,49 @@ namespace EvlaRia {
             get {
                 // GetObject returns null for a missing key, and the cast then passes the null on.
                 // A stored object that is not a Bitmap makes the cast throw InvalidCastException.
-                object obj = ResourceManager.GetObject("btnBack", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("btnBack", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap btnForward {
             get {
-                object obj = ResourceManager.GetObject("btnForward", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("btnForward", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap btnHistory {
             get {
-                object obj = ResourceManager.GetObject("btnHistory", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("btnHistory", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap btnScrollMore {
             get {
-                object obj = ResourceManager.GetObject("btnScrollMore", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("btnScrollMore", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap DeleteTables {
             get {
-                object obj = ResourceManager.GetObject("DeleteTables", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("DeleteTables", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap delete_Big {
             get {
-                object obj = ResourceManager.GetObject("delete_Big", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("delete_Big", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap down_Big {
             get {
-                object obj = ResourceManager.GetObject("down_Big", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("down_Big", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap edit_sum_formula_big {
             get {
-                object obj = ResourceManager.GetObject("edit_sum_formula_big", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("edit_sum_formula_big", resourceCulture);
             }
         }
         
@@ -117,8 +108,7 @@ namespace EvlaRia {
                 // The resource key keeps its hyphen, which is not allowed in an identifier, so the
                 // property name uses an underscore instead. Renaming the resource must update this
                 // string, not the property name.
-                object obj = ResourceManager.GetObject("go-play", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("go-play", resourceCulture);
             }
         }
         
@@ -126,8 +116,7 @@ namespace EvlaRia {
             get {
                 // As with go-play, the key keeps its hyphen while the property name uses an
                 // underscore.
-                object obj = ResourceManager.GetObject("go-stop", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("go-stop", resourceCulture);
             }
         }
         
@@ -147,22 +136,19 @@ namespace EvlaRia {
         
         internal static System.Drawing.Bitmap up_BIG {
             get {
-                object obj = ResourceManager.GetObject("up_BIG", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("up_BIG", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap window {
             get {
-                object obj = ResourceManager.GetObject("window", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("window", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap window16 {
             get {
-                object obj = ResourceManager.GetObject("window16", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("window16", resourceCulture);
             }
         }
         
@@ -172,15 +158,13 @@ namespace EvlaRia {
         /// </summary>
         internal static System.Drawing.Bitmap window16_1 {
             get {
-                object obj = ResourceManager.GetObject("window16_1", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("window16_1", resourceCulture);
             }
         }
         
         internal static System.Drawing.Bitmap word16 {
             get {
-                object obj = ResourceManager.GetObject("word16", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("word16", resourceCulture);
             }
         }
     }
