@@ -111,8 +111,8 @@ namespace QualaTra.ValmeDex
                 MainScriptVariables.AddMainScriptType(Tr._(0x6c688a1b), Tr._(0x6c68416f), typeof(QSDownloader), false);
                 MainScriptVariables.AddReferencedType(typeof(QSDownloader), false);
                 DownloadContentWorker.UnlockwithoutSchemeRegistry();
-                downaderMenu = new DownloaderMenu(host);
-                downaderMenu.Init();
+                downloaderMenu = new DownloaderMenu(host);
+                downloaderMenu.Init();
             }
         }
 
@@ -128,7 +128,7 @@ namespace QualaTra.ValmeDex
             }
         }
 
-        static DownloaderMenu downaderMenu;
+        static DownloaderMenu downloaderMenu;
 
         /// <summary>
         /// Cette méthode permet de démarrer un téléchargeur.
@@ -160,7 +160,7 @@ namespace QualaTra.ValmeDex
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(header.DatabaseName);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -220,7 +220,7 @@ namespace QualaTra.ValmeDex
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null)
                 {
                     StartDownloader(spec.Item.Directory);
@@ -261,16 +261,16 @@ namespace QualaTra.ValmeDex
                 if (!string.IsNullOrEmpty(header.AssociatedDownloadItemBySymbol))
                 {//On s'occupe du téléchargement par symbol
                     directory = header.AssociatedDownloadItemBySymbol;
-                    if (DownloadSymbolFormList(directory, symbols, completed, state, false, false ))
+                    if (DownloadSymbolFromList(directory, symbols, completed, state, false, false ))
                         return;
                 }
 
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(header.DatabaseName);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(header.DatabaseName);
                 // The menu downloader is used only when it downloads by symbol; a list-only
                 // downloader cannot take the symbol list, so the user is asked instead.
                 if (spec != null && spec.IsBySymbol)
                 {
-                    DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
+                    DownloadSymbolFromList(spec.Item.Directory, symbols, completed, state, false, false);
                 }
                 else
                 {
@@ -306,15 +306,15 @@ namespace QualaTra.ValmeDex
                 if (!string.IsNullOrEmpty(directoryIntraday))
                 {
                     directory = directoryIntraday;
-                    if (DownloadSymbolFormList(directory, symbols, completed, state, false, false))
+                    if (DownloadSymbolFromList(directory, symbols, completed, state, false, false))
                         return;
                 }
 
                 //On recherche l'item correspondant au type de téléchargeur demandé
-                DownloaderMenuSpec spec = downaderMenu.GetHelpDownloader(isIntradayDownloader);
+                DownloaderMenuSpec spec = downloaderMenu.GetHelpDownloader(isIntradayDownloader);
                 if (spec != null && spec.IsBySymbol)
                 {
-                    DownloadSymbolFormList(spec.Item.Directory, symbols, completed, state, false, false);
+                    DownloadSymbolFromList(spec.Item.Directory, symbols, completed, state, false, false);
                 }
                 else
                 {
@@ -341,7 +341,7 @@ namespace QualaTra.ValmeDex
 
         public List<ToolStripItem> GetSymbolsDownloadMenu(List<string> symbols, bool useManager, WaitCallback completed, object state)
         {
-            return downaderMenu.GetDownloaderMenu(symbols, useManager);
+            return downloaderMenu.GetDownloaderMenu(symbols, useManager);
         }
 
         /// <summary>
@@ -356,18 +356,15 @@ namespace QualaTra.ValmeDex
                 DownloadItem dli = (DownloadItem)item;
                 if (fields.ContainsKey(Tr._(0x6c683805)))
                 {
-                    DateTime date = (DateTime)fields[Tr._(0x6c683805)];
-                    dli.Settings.StartDate = date;
+                    dli.Settings.StartDate = (DateTime)fields[Tr._(0x6c683805)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c68381a)))
                 {
-                    DateTime date = (DateTime)fields[Tr._(0x6c68381a)];
-                    dli.Settings.EndDate = date;
+                    dli.Settings.EndDate = (DateTime)fields[Tr._(0x6c68381a)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c68382d)))
                 {
-                    bool isToday = (bool)fields[Tr._(0x6c68382d)];
-                    dli.Settings.IsToday = isToday;
+                    dli.Settings.IsToday = (bool)fields[Tr._(0x6c68382d)];
                 }
                 if (fields.ContainsKey(Tr._(0x6c6837fd)))
                 {
@@ -434,15 +431,15 @@ namespace QualaTra.ValmeDex
                         // Keys are matched case-insensitively; for a duplicated key the first
                         // occurrence wins, and entries without exactly one '=' (for example
                         // "a=b=c") are ignored.
-                        Dictionary<string, string> additionnalFields = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+                        Dictionary<string, string> additionalFields = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
                         if (fields != null)
                         {
                             foreach (string s in fields)
                             {
                                 string[] sp = s.Split(new char[] { '=' });
-                                if (sp.Length == 2 && !additionnalFields.ContainsKey(sp[0]))
+                                if (sp.Length == 2 && !additionalFields.ContainsKey(sp[0]))
                                 {
-                                    additionnalFields.Add(sp[0], sp[1]);
+                                    additionalFields.Add(sp[0], sp[1]);
                                 }
                             }
                         }
@@ -467,19 +464,19 @@ namespace QualaTra.ValmeDex
                                 }
                                 else if (upi.Type == UrlParamInfoType.Custom)
                                 {
-                                    if (additionnalFields.ContainsKey(upi.Field))
+                                    if (additionalFields.ContainsKey(upi.Field))
                                     {
                                         // Custom fields take several values separated by '|', for
                                         // example "A|B" becomes the list A, B.
-                                        string[] champs = additionnalFields[upi.Field].Split(new char[] { '|' });
+                                        string[] champs = additionalFields[upi.Field].Split(new char[] { '|' });
                                         upi.Data = new List<string>(champs);
                                     }
                                 }
                                 else
                                 {
-                                    if (additionnalFields.ContainsKey(upi.Field))
+                                    if (additionalFields.ContainsKey(upi.Field))
                                     {
-                                        upi.Valeur2 = additionnalFields[upi.Field];
+                                        upi.Valeur2 = additionalFields[upi.Field];
                                     }
                                 }
                             }
@@ -489,18 +486,18 @@ namespace QualaTra.ValmeDex
                         // culture; a value that does not parse leaves the item's date unchanged
                         // without any error.
                         DateTime date;
-                        foreach (string key in additionnalFields.Keys)
+                        foreach (string key in additionalFields.Keys)
                         {
                             if (string.Compare(key, Tr._(0x6c683805), StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                if (DateTime.TryParseExact(additionnalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
+                                if (DateTime.TryParseExact(additionalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
                                 {
                                     downloadItem.Settings.StartDate = date;
                                 }
                             }
                             else if (string.Compare(key, Tr._(0x6c68381a), StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                if (DateTime.TryParseExact(additionnalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
+                                if (DateTime.TryParseExact(additionalFields[key], Tr._(0x6c685ae2), CultureInfo.InvariantCulture, DateTimeStyles.None, out date) == true)
                                 {
                                     downloadItem.Settings.EndDate = date;
                                 }
@@ -526,7 +523,7 @@ namespace QualaTra.ValmeDex
         /// Returns true as soon as a list item with the directory is found, even when its
         /// DownloadItem cannot be loaded, so callers do not then fall back to another downloader.
         /// </summary>
-        private bool DownloadSymbolFormList(string directory, List<string> symbols, WaitCallback completed, object state, bool silent, bool changeTime)
+        private bool DownloadSymbolFromList(string directory, List<string> symbols, WaitCallback completed, object state, bool silent, bool changeTime)
         {
             foreach (ListItemsItem item in DownloadItemList.GetListItems())
             {
@@ -667,7 +664,7 @@ namespace QualaTra.ValmeDex
                 if (string.IsNullOrEmpty(directory) == false)
                 {
                     List<string> symbols;
-                    KeyValuePair<bool, Dictionary<long, string>> tmp;
+                    KeyValuePair<bool, Dictionary<long, string>> chartSymbols;
 
                     // Both queues are guarded by the same lock object, m_ListSymbolFromChart,
                     // including the price-chart queue below; any new access to either dictionary
@@ -680,19 +677,19 @@ namespace QualaTra.ValmeDex
                         symbols = new List<string>(m_ListSymbolFromChart.Values);
 
                         Dictionary<long, string> newsymbols = new Dictionary<long, string>(m_ListSymbolFromChart);
-                        tmp = new KeyValuePair<bool, Dictionary<long, string>>(true, newsymbols);
+                        chartSymbols = new KeyValuePair<bool, Dictionary<long, string>>(true, newsymbols);
                         m_ListSymbolFromChart.Clear();
                     }
 
-                    if (tmp.Value.Count > 0)
+                    if (chartSymbols.Value.Count > 0)
                     {
                         // The state keeps the chart-id to symbol map, the directory and the quote
                         // count of the selected chart at the moment of the request; the completion
                         // handler compares the new quote count against this value.
-                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
+                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(chartSymbols, directory, chartProperties.nbQuotes);
                         // Silent and changeTime are both true here, so no wait window or error box
                         // appears and the start date is reset to now.
-                        DownloadSymbolFormList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
+                        DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
                     }
                 }
                 else
@@ -706,7 +703,7 @@ namespace QualaTra.ValmeDex
                 if (string.IsNullOrEmpty(directory) == false)
                 {
                     List<string> symbols;
-                    KeyValuePair<bool, Dictionary<long, string>> tmp;
+                    KeyValuePair<bool, Dictionary<long, string>> chartSymbols;
 
                     // The lock is on m_ListSymbolFromChart even though the price-chart queue is
                     // being read, matching every other access to these queues.
@@ -715,14 +712,14 @@ namespace QualaTra.ValmeDex
                         symbols = new List<string>(m_ListSymbolFromPriceChart.Values);
 
                         Dictionary<long, string> newsymbols = new Dictionary<long, string>(m_ListSymbolFromPriceChart);
-                        tmp = new KeyValuePair<bool, Dictionary<long, string>>(false, newsymbols);
+                        chartSymbols = new KeyValuePair<bool, Dictionary<long, string>>(false, newsymbols);
                         m_ListSymbolFromPriceChart.Clear();
                     }
 
-                    if (tmp.Value.Count > 0)
+                    if (chartSymbols.Value.Count > 0)
                     {
-                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(tmp, directory, chartProperties.nbQuotes);
-                        DownloadSymbolFormList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
+                        AutoDownloadSymbolsFromChartState state = new AutoDownloadSymbolsFromChartState(chartSymbols, directory, chartProperties.nbQuotes);
+                        DownloadSymbolFromList(directory, symbols, new WaitCallback(AutoDownloadSymbolsFromChartCompleted), state, true, true);
                     }
                 }
                 else
@@ -760,7 +757,7 @@ namespace QualaTra.ValmeDex
                         List<string> symbols = new List<string>();
                         symbols.Add(chartProperties.tickerName ?? string.Empty);
 
-                        DownloadSymbolFormList(directory, symbols, (WaitCallback)obj, null, true, true);
+                        DownloadSymbolFromList(directory, symbols, (WaitCallback)obj, null, true, true);
                     }
                     else
                     {
@@ -776,7 +773,7 @@ namespace QualaTra.ValmeDex
                         List<string> symbols = new List<string>();
                         symbols.Add(chartProperties.tickerName ?? string.Empty);
 
-                        DownloadSymbolFormList(directory, symbols, (WaitCallback)obj, null, true, true);
+                        DownloadSymbolFromList(directory, symbols, (WaitCallback)obj, null, true, true);
                     }
                     else
                     {
@@ -818,7 +815,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, true);
+                    List<ListItemsItem> list = downloaderMenu.GetDownloaderList(onhistorical, true);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -847,7 +844,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    List<ListItemsItem> list = downaderMenu.GetDownloaderList(onhistorical, false);
+                    List<ListItemsItem> list = downloaderMenu.GetDownloaderList(onhistorical, false);
                     if (list.Count > 0)
                     {
                         return list[0].Directory;
@@ -904,15 +901,15 @@ namespace QualaTra.ValmeDex
                     if (chartProperties != null && string.Compare(chartProperties.tickerName, symbol, StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
                         host.UpdateChart(key, symbol);
-                        ChartProperties chartProperties2 = host.GetChartWindowProperties(key);
-                        if (chartProperties2 == null || onhistorical == false)
+                        ChartProperties updatedChartProperties = host.GetChartWindowProperties(key);
+                        if (updatedChartProperties == null || onhistorical == false)
                             host.WriteTextOnChart(key, 0, Tr._(0x6c688f98), Color.Blue, 2000, true);
                         else
                         {
                             // Quotes gained by the download, relative to the count captured when
                             // the request was queued; for example, 250 before and 262 after gives
                             // 12. Zero or less shows the longer message that names the downloader.
-                            int quotecount = chartProperties2.nbQuotes - state.NbQuotes;
+                            int quotecount = updatedChartProperties.nbQuotes - state.NbQuotes;
 
                             if (quotecount > 0)
                             {
@@ -987,7 +984,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// Pour forcer la mise à jour des symboles des graphiques ouverts, lorsque Auto Download est enclenché.
         /// </summary>
-        internal static void UpdateListEnabedDownload()
+        internal static void UpdateListEnabledDownload()
         {
             long[] charts = host.GetAllChartsIds();
             // Forced refresh is skipped entirely above 40 open charts, and above 20 in the
@@ -1008,7 +1005,7 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// Pour forcer la mise à jour pour les symboles ciblé, lorsque Auto Download est enclenché.
         /// </summary>        
-        internal static void UpdateListEnabedDownload(string[] stockSymbols)
+        internal static void UpdateListEnabledDownload(string[] stockSymbols)
         {
             int i = 0;
             for (i = 0; i < stockSymbols.Length; i++)
@@ -1046,7 +1043,7 @@ namespace QualaTra.ValmeDex
         {
             IsChangingAccount = false;
 
-            downaderMenu.Init(); // MAJ des menus
+            downloaderMenu.Init(); // MAJ des menus
         }
 
         public override void LoadingAccountCompleted(string accountname)
@@ -1187,8 +1184,8 @@ namespace QualaTra.ValmeDex
 
         public static void StartDownloader(ListItemsItem item)
         {
-            bool s;
-            StartDownloader(item, out s);
+            bool isRunning;
+            StartDownloader(item, out isRunning);
         }
 
         public static void StartDownloader(ListItemsItem item, out bool isRunning)
