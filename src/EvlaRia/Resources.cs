@@ -28,10 +28,10 @@ namespace EvlaRia {
                 // threads racing here may each build one. Both are equivalent, and the later
                 // assignment simply replaces the earlier one.
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    // The base name "EvlaRia.z" must match the embedded .resources name in this
-                    // assembly. Changing it or the namespace without regenerating the
+                    // The base name "EvlaRia.Resources" must match the embedded .resources name in this
+                    // assembly. Renaming the namespace or this class without regenerating the
                     // resources makes every lookup below throw MissingManifestResourceException.
-                    resourceMan = new global::System.Resources.ResourceManager("EvlaRia.z", typeof(Resources).Assembly);
+                    resourceMan = new global::System.Resources.ResourceManager("EvlaRia.Resources", typeof(Resources).Assembly);
                 }
                 return resourceMan;
             }
