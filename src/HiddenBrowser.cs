@@ -12,7 +12,7 @@ namespace QualaTra.ValmeDex
     /// </summary>
     public abstract class BrowserAction
     {
-        internal abstract bool PerformAction(HiddenBrowser e, cEXWB o);
+        internal abstract bool PerformAction(HiddenBrowser browser, cEXWB exWB);
     }
 
     /// <summary>
@@ -45,16 +45,16 @@ this.isExact = isExact;
                 anchorText =value;
             }
         }
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
+        internal override bool PerformAction(HiddenBrowser browser, cEXWB exWB)
         {
 
 
             // The library click runs first. Only when it finds no link does the element scan below
             // look for a link whose text matches and click it.
-            if (o.AutomationTask_PerformClickLink(AnchorText))
+            if (exWB.AutomationTask_PerformClickLink(AnchorText))
                 return false;
 
-            IfacesEnumsStructsClasses.IHTMLDocument2 doc = o.GetActiveDocument();
+            IfacesEnumsStructsClasses.IHTMLDocument2 doc = exWB.GetActiveDocument();
             // With no active document nothing can be scanned, so the step reports true as if no
             // link matched.
             if (doc == null)
@@ -62,25 +62,25 @@ this.isExact = isExact;
                 return true;
             }
 
-            var q = doc.anchors as IHTMLElementCollection;
+            var links = doc.anchors as IHTMLElementCollection;
             var col = doc.all as  IHTMLElementCollection;
            
            
-                q = doc.links as IHTMLElementCollection;
+                links = doc.links as IHTMLElementCollection;
             
 
             // Only the first matching link is clicked. Later links with the same text are ignored.
             if (isExact)  //isExact
             {
-                foreach (IfacesEnumsStructsClasses.IHTMLElement x in q)
+                foreach (IfacesEnumsStructsClasses.IHTMLElement link in links)
                 {
-                    if (x != null)
+                    if (link != null)
                     {
                         // innerText must equal AnchorText exactly, including case and any
                         // surrounding whitespace.
-                        if (x.innerText == AnchorText)
+                        if (link.innerText == AnchorText)
                         {
-                            x.click();
+                            link.click();
                             return false;
                         }
                     }
@@ -88,15 +88,15 @@ this.isExact = isExact;
             }
             else
             {
-                foreach (IfacesEnumsStructsClasses.IHTMLElement x in q)
+                foreach (IfacesEnumsStructsClasses.IHTMLElement link in links)
                 {
-                    if (x != null)
+                    if (link != null)
                     {
                         // The null check matters because Contains cannot be called on a missing
                         // innerText.
-                        if (x.innerText != null && x.innerText.Contains(AnchorText))
+                        if (link.innerText != null && link.innerText.Contains(AnchorText))
                         {
-                            x.click();
+                            link.click();
                             return false;
                         }
                     }
@@ -148,9 +148,9 @@ this.isExact = isExact;
         /// <summary>
         /// The result of entering data is not checked, so this step always returns true.
         /// </summary>
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
+        internal override bool PerformAction(HiddenBrowser browser, cEXWB exWB)
         {
-            o.AutomationTask_PerformEnterData(Field, Value);
+            exWB.AutomationTask_PerformEnterData(Field, Value);
             return true;
         }
     }
@@ -176,7 +176,7 @@ this.isExact = isExact;
             }
         }
 
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
+        internal override bool PerformAction(HiddenBrowser browser, cEXWB exWB)
         {
             // This blocks the calling thread for the whole delay.
             General.pause(Milliseconds);
@@ -202,11 +202,11 @@ this.isExact = isExact;
                 formName = value;
             }
         }
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
+        internal override bool PerformAction(HiddenBrowser browser, cEXWB exWB)
         {
             // The result is inverted: a successful submit returns false, and a failed submit
             // returns true.
-            if (o.AutomationTask_PerformSubmitForm(FormName))
+            if (exWB.AutomationTask_PerformSubmitForm(FormName))
             {
                 return false ;
             }
@@ -239,9 +239,9 @@ this.isExact = isExact;
         /// Navigate is only started here and the page load is not awaited, so this step always
         /// returns false.
         /// </summary>
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
+        internal override bool PerformAction(HiddenBrowser browser, cEXWB exWB)
         {
-            o.Navigate(URL);
+            exWB.Navigate(URL);
             return false;
         }
     }
