@@ -62,12 +62,7 @@ this.isExact = isExact;
                 return true;
             }
 
-            var links = doc.anchors as IHTMLElementCollection;
-            var col = doc.all as  IHTMLElementCollection;
-           
-           
-                links = doc.links as IHTMLElementCollection;
-            
+            var links = doc.links;
 
             // Only the first matching link is clicked. Later links with the same text are ignored.
             if (isExact)  //isExact
