@@ -21,10 +21,10 @@ namespace QualaTra.ValmeDex
     private System.ComponentModel.IContainer components;
     private csExWB.cEXWB m_exWB;
 
-    public HiddenBrowser(BrowserActions bactions, DownloadContentWorker worker, UrlStep urlStep, object tag)
+    public HiddenBrowser(BrowserActions browserActions, DownloadContentWorker worker, UrlStep urlStep, object tag)
     {
       InitializeComponent();
-      m_browserActions = bactions;
+      m_browserActions = browserActions;
       // Called before the event handlers are attached, so this setup can't trigger an action.
       m_browserActions.CanProgramChangeLocationURL(m_exWB);
       m_worker = worker;
