@@ -22,8 +22,8 @@ namespace QualaTra.ValmeDex
         /// -1 or 0 means the next call starts a new UrlStep; 1 or more is the index of the next URL
         /// in the current step's expanded list.
         /// </summary>
-        private int currentUrlStep = -1;
-        private int currentUrlIndex;
+        private int nextUrlIndex = -1;
+        private int currentStepIndex;
         private URLPath urls;
         /// <summary>
         /// Stops re-entry while the confirmation box is up, since DocumentComplete fires again for
@@ -119,31 +119,31 @@ namespace QualaTra.ValmeDex
 
         private void NavigateNext()
         {
-            // All steps are done once currentUrlIndex passes the last UrlStep.
-            if (currentUrlIndex >= downloadItem.UrlSteps.Count)
+            // All steps are done once currentStepIndex passes the last UrlStep.
+            if (currentStepIndex >= downloadItem.UrlSteps.Count)
                 return;
 
             string src = string.Empty;
-            if (currentUrlStep >= 1)
+            if (nextUrlIndex >= 1)
             {
-                if (currentUrlStep < urls.Paths.Count)
+                if (nextUrlIndex < urls.Paths.Count)
                 {
-                    src = urls.Paths[currentUrlStep].URL;
-                    currentUrlStep++;
+                    src = urls.Paths[nextUrlIndex].URL;
+                    nextUrlIndex++;
                 }
                 else
                 {
                     // The current step's URL list is used up: move to the next UrlStep and start
                     // its first URL.
-                    currentUrlStep = -1;
-                    currentUrlIndex++;
+                    nextUrlIndex = -1;
+                    currentStepIndex++;
                     NavigateNext();
                     return;
                 }
             }
             else
             {
-                UrlStep urlStep = downloadItem.UrlSteps[currentUrlIndex];
+                UrlStep urlStep = downloadItem.UrlSteps[currentStepIndex];
                 
                 // One UrlStep can expand to several URLs over the item's date range; e.g. three
                 // items play as index 0 now, then 1 and 2 on later loads.
@@ -155,9 +155,9 @@ namespace QualaTra.ValmeDex
                
                 src = urls.Paths[0].URL;
                 if (urls.Paths.Count > 1)
-                    currentUrlStep = 1;
+                    nextUrlIndex = 1;
                 else
-                    currentUrlIndex++;
+                    currentStepIndex++;
             }
 
             if (stop)
