@@ -164,10 +164,10 @@ namespace QualaTra.ValmeDex
                 return;
 
             object url = src;
-            object target = null;
-            object postdata = null;
+            object flags = null;
+            object targetFrameName = null;
+            object postData = null;
             object headers = null;
-            object post = null;
 
             if (this.IsDisposed)
                 return;
@@ -177,11 +177,11 @@ namespace QualaTra.ValmeDex
                 // On the pool-thread call txtURL is not updated, so the address box stays
                 // unchanged for the first URL.
                 if (this.InvokeRequired)
-                    this.Invoke(new MethodInvoker(delegate { this.webBrowser1.Navigate2(ref url, ref target, ref postdata, ref headers, ref post); }));
+                    this.Invoke(new MethodInvoker(delegate { this.webBrowser1.Navigate2(ref url, ref flags, ref targetFrameName, ref postData, ref headers); }));
                 else
                 {
                     txtURL.Text = src;
-                    this.webBrowser1.Navigate2(ref url, ref target, ref postdata, ref headers, ref post);
+                    this.webBrowser1.Navigate2(ref url, ref flags, ref targetFrameName, ref postData, ref headers);
                 }
 
             }
