@@ -244,9 +244,9 @@ namespace QualaTra.ValmeDex
                         controller.AddValues(postData, (string)e.uRL, (string)e.headers);
                     }
                 }
-                catch (Exception xco)
+                catch (Exception ex)
                 {
-                    General.WriteLine(LogType.System, LogLevel.Normal, xco.ToString());
+                    General.WriteLine(LogType.System, LogLevel.Normal, ex.ToString());
                 }
 
                 // Reads the txtURL value set above, so the recorded step is the URL being
@@ -274,10 +274,10 @@ namespace QualaTra.ValmeDex
             {
                 webBrowser1.Navigate(url);
             }
-            catch (Exception xco)
+            catch (Exception ex)
             {
                 MessageBox.Show("Zadaná URL není platná.", General.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                General.WriteLine(LogType.System, LogLevel.Normal, xco.ToString());
+                General.WriteLine(LogType.System, LogLevel.Normal, ex.ToString());
             }
         }
         #endregion Events

@@ -85,10 +85,10 @@ namespace QualaTra.ValmeDex
             {
                 webBrowser1.Navigate(url);
             }
-            catch (Exception xco)
+            catch (Exception ex)
             {
                 MessageBox.Show("Zadaná URL není platná.", General.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                General.WriteLine(LogType.System, LogLevel.Normal, xco.ToString());
+                General.WriteLine(LogType.System, LogLevel.Normal, ex.ToString());
             }
         }
 
@@ -185,9 +185,9 @@ namespace QualaTra.ValmeDex
                 }
 
             }
-            catch (ArgumentException xco)
+            catch (ArgumentException ex)
             {
-                General.WriteLine(LogType.System, LogLevel.Detail, xco.ToString());
+                General.WriteLine(LogType.System, LogLevel.Detail, ex.ToString());
             }
             catch (InvalidOperationException)
             {
