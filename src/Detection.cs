@@ -21,7 +21,7 @@ namespace QualaTra.ValmeDex
         private DetectionController controller;
         private IGridAddUrl myParent;
 
-        private bool autoDetect;
+        private bool replayingStep;
         private SourceGrid.Cells.Controllers.Button bNavigate;
         private SourceGrid.Cells.Controllers.Button bAdd;
 
@@ -110,7 +110,7 @@ namespace QualaTra.ValmeDex
         /// </summary>
         void webBrowser1_DocumentComplete(object sender, DWebBrowserEvents2_DocumentCompleteEvent e)
         {
-            autoDetect = false;
+            replayingStep = false;
         }
 
         void bAdd_Executed(object sender, EventArgs e)
@@ -131,7 +131,7 @@ namespace QualaTra.ValmeDex
                 UrlStep step = (UrlStep)grdSteps[grdSteps.Selection.ActivePosition.Row, 0].Tag;
                 // Set before navigating so BeforeNavigate2 does not add the replayed URL to the
                 // grid a second time.
-                autoDetect = true;
+                replayingStep = true;
                 LoadToWebBrowser(step.Url);
             }
         }
@@ -251,7 +251,7 @@ namespace QualaTra.ValmeDex
 
                 // Reads the txtURL value set above, so the recorded step is the URL being
                 // navigated to.
-                if (!autoDetect)
+                if (!replayingStep)
                 {
                     UrlStep urlStep = new UrlStep(txtURL.Text);
                     AddGridItem(urlStep);
