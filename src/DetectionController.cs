@@ -45,16 +45,16 @@ namespace QualaTra.ValmeDex
         /// <summary>
         /// An empty dictionary opens nothing and leaves any current picker window open.
         /// </summary>
-        internal void AddValues(Dictionary<string, string> dict, string parsedurl)
+        internal void AddValues(Dictionary<string, string> fields, string url)
         {
-            if (dict.Count > 0)
+            if (fields.Count > 0)
             {
                 // Closes the previous picker first, so only the fields of the latest form
                 // submission are shown.
                 if (detectPostFields != null && !detectPostFields.IsDisposed)
                     detectPostFields.Close();
 
-                DetectPostFields frm = new DetectPostFields(dict, parsedurl, myParent);
+                DetectPostFields frm = new DetectPostFields(fields, url, myParent);
                 frm.Owner = myParent.GetForm();
                 System.Drawing.Rectangle bounds = myParent.GetBounds();
                 frm.StartPosition = FormStartPosition.Manual;
@@ -70,13 +70,13 @@ namespace QualaTra.ValmeDex
         /// Splits url-encoded "a=1&amp;b=2" into pairs; values stay encoded, parts without '=' are
         /// dropped, and a repeated key keeps its last value.
         /// </summary>
-        internal void AddValues(string param, string parsedurl, string headers)
+        internal void AddValues(string postData, string url, string headers)
         {
-            if (!string.IsNullOrEmpty(param))
+            if (!string.IsNullOrEmpty(postData))
             {
-                Dictionary<string, string> dict = new Dictionary<string, string>();
+                Dictionary<string, string> fields = new Dictionary<string, string>();
 
-                string[] parameters = param.Split(new char[] { '&' });
+                string[] parameters = postData.Split(new char[] { '&' });
                 foreach (string parameter in parameters)
                 {
                     int idx = parameter.IndexOf('=');
@@ -89,17 +89,17 @@ namespace QualaTra.ValmeDex
                         if (parameter.Length > idx + 1)
                             value = parameter.Substring(idx + 1);
 
-                        if (dict.ContainsKey(key))
-                            dict[key] = value;
+                        if (fields.ContainsKey(key))
+                            fields[key] = value;
                         else
-                            dict.Add(key, value);
+                            fields.Add(key, value);
                     }
                 }
 
                 if (detectPostFields != null && !detectPostFields.IsDisposed)
                     detectPostFields.Close();
 
-                DetectPostFields frm = new DetectPostFields(dict, parsedurl, myParent);
+                DetectPostFields frm = new DetectPostFields(fields, url, myParent);
                 frm.Headers = headers;
                 frm.Owner = myParent.GetForm();
                 System.Drawing.Rectangle bounds = myParent.GetBounds();
