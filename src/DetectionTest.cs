@@ -22,8 +22,8 @@ namespace QualaTra.ValmeDex
         /// -1 or 0 means the next call starts a new UrlStep; 1 or more is the index of the next URL
         /// in the current step's expanded list.
         /// </summary>
-        private int currentUrlStep = -1;
-        private int currentUrlIndex;
+        private int nextUrlIndex = -1;
+        private int currentStepIndex;
         private URLPath urls;
         /// <summary>
         /// Stops re-entry while the confirmation box is up, since DocumentComplete fires again for
@@ -85,10 +85,10 @@ namespace QualaTra.ValmeDex
             {
                 webBrowser1.Navigate(url);
             }
-            catch (Exception xco)
+            catch (Exception ex)
             {
                 MessageBox.Show("Zadaná URL není platná.", General.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                General.WriteLine(LogType.System, LogLevel.Normal, xco.ToString());
+                General.WriteLine(LogType.System, LogLevel.Normal, ex.ToString());
             }
         }
 
@@ -119,31 +119,31 @@ namespace QualaTra.ValmeDex
 
         private void NavigateNext()
         {
-            // All steps are done once currentUrlIndex passes the last UrlStep.
-            if (currentUrlIndex >= downloadItem.UrlSteps.Count)
+            // All steps are done once currentStepIndex passes the last UrlStep.
+            if (currentStepIndex >= downloadItem.UrlSteps.Count)
                 return;
 
             string src = string.Empty;
-            if (currentUrlStep >= 1)
+            if (nextUrlIndex >= 1)
             {
-                if (currentUrlStep < urls.Paths.Count)
+                if (nextUrlIndex < urls.Paths.Count)
                 {
-                    src = urls.Paths[currentUrlStep].URL;
-                    currentUrlStep++;
+                    src = urls.Paths[nextUrlIndex].URL;
+                    nextUrlIndex++;
                 }
                 else
                 {
                     // The current step's URL list is used up: move to the next UrlStep and start
                     // its first URL.
-                    currentUrlStep = -1;
-                    currentUrlIndex++;
+                    nextUrlIndex = -1;
+                    currentStepIndex++;
                     NavigateNext();
                     return;
                 }
             }
             else
             {
-                UrlStep urlStep = downloadItem.UrlSteps[currentUrlIndex];
+                UrlStep urlStep = downloadItem.UrlSteps[currentStepIndex];
                 
                 // One UrlStep can expand to several URLs over the item's date range; e.g. three
                 // items play as index 0 now, then 1 and 2 on later loads.
@@ -155,19 +155,19 @@ namespace QualaTra.ValmeDex
                
                 src = urls.Paths[0].URL;
                 if (urls.Paths.Count > 1)
-                    currentUrlStep = 1;
+                    nextUrlIndex = 1;
                 else
-                    currentUrlIndex++;
+                    currentStepIndex++;
             }
 
             if (stop)
                 return;
 
             object url = src;
-            object target = null;
-            object postdata = null;
+            object flags = null;
+            object targetFrameName = null;
+            object postData = null;
             object headers = null;
-            object post = null;
 
             if (this.IsDisposed)
                 return;
@@ -177,17 +177,17 @@ namespace QualaTra.ValmeDex
                 // On the pool-thread call txtURL is not updated, so the address box stays
                 // unchanged for the first URL.
                 if (this.InvokeRequired)
-                    this.Invoke(new MethodInvoker(delegate { this.webBrowser1.Navigate2(ref url, ref target, ref postdata, ref headers, ref post); }));
+                    this.Invoke(new MethodInvoker(delegate { this.webBrowser1.Navigate2(ref url, ref flags, ref targetFrameName, ref postData, ref headers); }));
                 else
                 {
                     txtURL.Text = src;
-                    this.webBrowser1.Navigate2(ref url, ref target, ref postdata, ref headers, ref post);
+                    this.webBrowser1.Navigate2(ref url, ref flags, ref targetFrameName, ref postData, ref headers);
                 }
 
             }
-            catch (ArgumentException xco)
+            catch (ArgumentException ex)
             {
-                General.WriteLine(LogType.System, LogLevel.Detail, xco.ToString());
+                General.WriteLine(LogType.System, LogLevel.Detail, ex.ToString());
             }
             catch (InvalidOperationException)
             {

@@ -1,248 +1,197 @@
 using System;
-using System.Linq;
-using QualaTra.Structs;
-using csExWB;
-using IfacesEnumsStructsClasses;
+using System.Collections.Generic;
 
 namespace QualaTra.ValmeDex
 {
+  /// <summary>
+  /// Invisible form that runs the browser actions one after another. Each action starts after a
+  /// page load or a download finishes, and the form closes when there are no actions left.
+  /// </summary>
+  public class HiddenBrowser : System.Windows.Forms.Form
+  {
+
+    private List<KeyValuePair<string, bool>> m_filePaths;
+    private bool m_isDownloading;
+    private bool m_isClosed;
+    private int m_actionIndex = -1;
+    private BrowserActions m_browserActions;
+    private DownloadContentWorker m_worker;
+    private UrlStep m_urlStep;
+    private object m_tag;
+    private System.ComponentModel.IContainer components;
+    private csExWB.cEXWB m_exWB;
+
+    public HiddenBrowser(BrowserActions browserActions, DownloadContentWorker worker, UrlStep urlStep, object tag)
+    {
+      InitializeComponent();
+      m_browserActions = browserActions;
+      // Called before the event handlers are attached, so this setup can't trigger an action.
+      m_browserActions.CanProgramChangeLocationURL(m_exWB);
+      m_worker = worker;
+      m_urlStep = urlStep;
+      m_tag = tag;
+      FilePaths = new List<KeyValuePair<string, bool>>();
+      Visible = false;
+      m_exWB.DocumentComplete += OnDocumentComplete;
+      m_exWB.FileDownloadExStart += OnFileDownloadStart;
+      m_exWB.FileDownloadExProgress += OnFileDownloadProgress;
+      m_exWB.FileDownloadExEnd += OnFileDownloadEnd;
+      m_exWB.FileDownloadExError += OnFileDownloadError;
+    }
+    public List<KeyValuePair<string, bool>> FilePaths
+    {
+      get { return m_filePaths; }
+      set { m_filePaths = value; }
+    }
+    public bool IsDownloading
+    {
+      get { return m_isDownloading; }
+      set { m_isDownloading = value; }
+    }
+    public bool IsClosed
+    {
+      get { return m_isClosed; }
+      set { m_isClosed = value; }
+    }
+    protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+    {
+      base.OnClosing(e);
+      // If the form closes without saving any file, a navigation error is reported once.
+      if (FilePaths.Count == 0)
+      {
+        m_worker.CallBrowsingPageInfo(m_urlStep, "Navigation error", m_tag);
+      }
+      IsClosed = true;
+    }
+
+    #region Events
+    private void OnDocumentComplete(object sender, csExWB.DocumentCompleteEventArgs e)
+    {
+      // Only a completed top-level load moves to the next action. Frames and the first about:blank
+      // load would otherwise make actions run too early.
+      if (e.url != "about:blank" && e.istoplevel && m_exWB.ReadyState == IfacesEnumsStructsClasses.tagREADYSTATE.READYSTATE_COMPLETE)
+      {
+        NextAction();
+      }
+    }
+
+    internal void NavigationError()
+    {
+      m_worker.CallBrowsingPageInfo(m_urlStep, "Navigation Pending", m_tag);
+      NextAction();
+    }
     /// <summary>
-    /// Each step in a script subclasses this. PerformAction returns false after a step has clicked,
-    /// navigated or submitted, and true otherwise.
+    /// An action that returns true lets the next action run right away. An action that returns
+    /// false waits for a later page-load or download event to call this method again.
     /// </summary>
-    public abstract class BrowserAction
+    public void NextAction()
     {
-        internal abstract bool PerformAction(HiddenBrowser e, cEXWB o);
+      m_actionIndex++;
+      if (m_browserActions.bFunctions.Count > m_actionIndex)
+      {
+        if (m_browserActions.bFunctions[m_actionIndex].Invoke(this, m_exWB))
+        {
+          NextAction();
+        }
+      }
+      else
+      {
+        Close();
+      }
+    }
+    private void OnFileDownloadError(object sender, csExWB.FileDownloadExErrorEventArgs e)
+    {
+      // A failed download still moves on, so the remaining actions run.
+      m_worker.CallBrowsingError(m_urlStep, "Cannot download", e.m_URL ?? string.Empty, m_tag, false);
+      IsDownloading = false;
+      NextAction();
+    }
+    private void OnFileDownloadEnd(object sender, csExWB.FileDownloadExEndEventArgs e)
+    {
+      FilePaths.Add(new KeyValuePair<string, bool>(e.m_SavedFileNamePath, true));
+      IsDownloading = false;
+      NextAction();
     }
 
-    /// <summary>
-    /// Actions is a list of high level operations that may be performed on the hidden browser which
-    /// wrap lower level operations. For example clicking on a LINK is an Action. There may be ambiguity
-    /// in doing Actions eg there may be many anchor elements on the page.., but in daily downloads you would expect
-    /// them to be controlled and consistent.
-    /// </summary>
-    public class BrowserClickLink : BrowserAction
+    private void OnFileDownloadProgress(object sender, csExWB.FileDownloadExProgressEventArgs e)
     {
-        string anchorText;  bool isExact;
-        /// <summary>
-        /// isExact selects whole-text matching against AnchorText. When false, a link matches if
-        /// its text contains AnchorText.
-        /// </summary>
-        public BrowserClickLink(string anchorText, bool isExact)
-        {
-            this.AnchorText = anchorText;
-this.isExact = isExact;
-        }
-        public string AnchorText
-        {
-            get
-            {
-                return anchorText;
-            }
-
-            set
-            {
-                anchorText =value;
-            }
-        }
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
-        {
-
-
-            // The library click runs first. Only when it finds no link does the element scan below
-            // look for a link whose text matches and click it.
-            if (o.AutomationTask_PerformClickLink(AnchorText))
-                return false;
-
-            IfacesEnumsStructsClasses.IHTMLDocument2 doc = o.GetActiveDocument();
-            // With no active document nothing can be scanned, so the step reports true as if no
-            // link matched.
-            if (doc == null)
-            {
-                return true;
-            }
-
-            var q = doc.anchors as IHTMLElementCollection;
-            var col = doc.all as  IHTMLElementCollection;
-           
-           
-                q = doc.links as IHTMLElementCollection;
-            
-
-            // Only the first matching link is clicked. Later links with the same text are ignored.
-            if (isExact)  //isExact
-            {
-                foreach (IfacesEnumsStructsClasses.IHTMLElement x in q)
-                {
-                    if (x != null)
-                    {
-                        // innerText must equal AnchorText exactly, including case and any
-                        // surrounding whitespace.
-                        if (x.innerText == AnchorText)
-                        {
-                            x.click();
-                            return false;
-                        }
-                    }
-                }
-            }
-            else
-            {
-                foreach (IfacesEnumsStructsClasses.IHTMLElement x in q)
-                {
-                    if (x != null)
-                    {
-                        // The null check matters because Contains cannot be called on a missing
-                        // innerText.
-                        if (x.innerText != null && x.innerText.Contains(AnchorText))
-                        {
-                            x.click();
-                            return false;
-                        }
-                    }
-                }
-            }
-
-            // No link matched, so true is returned, the same result as when there is no document.
-            return true;
-        }
+      m_worker.CallBrowsingPageInfo(m_urlStep, "Download Progress", m_tag);
+    }
+    private void OnFileDownloadStart(object sender, csExWB.FileDownloadExEventArgs e)
+    {
+      IsDownloading = true;
+      e.m_SendProgressEvents = true;
+      // Saved files go under the application path in "scripts\Downloaded Files". The tick count
+      // added in front keeps files with the same name from overwriting each other.
+      string directory = QualaTra.Structs.TickerManagement.GetAppPath() + "scripts\\Downloaded Files\\";
+      if (!System.IO.Directory.Exists(directory))
+      {
+        System.IO.Directory.CreateDirectory(directory);
+      }
+      string fileName = System.IO.Path.GetFileName(e.m_Filename ?? string.Empty);
+      e.m_PathToSave = directory + DateTime.Now.Ticks.ToString() + "_" + fileName;
     }
 
-    public class BrowserSetField : BrowserAction // FORM.XXXX.. setting a value in a form field.
+    #endregion Events
+
+    #region Components
+    protected override void Dispose(bool disposing)
     {
-        string field;
-        string value;
-        public BrowserSetField(string fieldname, string value)
-        {
-            this.Field = fieldname;
-            this.Value = value;
-
-        }
-
-        public string Field
-        {
-            get
-            {
-                return field;
-            }
-
-            set
-            {
-                field = value;
-            }
-        }
-
-        public string Value
-        {
-            get
-            {
-                return this.value;
-            }
-
-            set
-            {
-                this.value = value;
-            }
-        }
-
-        /// <summary>
-        /// The result of entering data is not checked, so this step always returns true.
-        /// </summary>
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
-        {
-            o.AutomationTask_PerformEnterData(Field, Value);
-            return true;
-        }
+      if (disposing && (components != null))
+      {
+        components.Dispose();
+      }
+      base.Dispose(disposing);
     }
 
-
-    public class BrowserSleep : BrowserAction
+    private void InitializeComponent()
     {
-        int milliseconds;
-        public BrowserSleep(int milliseconds)
-        {
-            this.Milliseconds = milliseconds;
-        }
+      this.m_exWB = new csExWB.cEXWB();
+      SuspendLayout();
 
-        public int Milliseconds
-        {
-            get
-            {
-                return milliseconds;
-            }
-            set
-            {
-                milliseconds = value;
-            }
-        }
+      // m_exWB
+      this.m_exWB.Border3DEnabled = false;
+      this.m_exWB.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.m_exWB.DocumentSource = "about:blank";
+      this.m_exWB.DocumentTitle = "";
+      this.m_exWB.DownloadActiveX = true;
+      this.m_exWB.DownloadFrames = true;
+      this.m_exWB.DownloadImages = true;
+      this.m_exWB.DownloadJava = true;
+      this.m_exWB.DownloadScripts = true;
+      this.m_exWB.DownloadSounds = true;
+      this.m_exWB.DownloadVideo = true;
+      this.m_exWB.FileDownloadDirectory = "c:\\";
+      this.m_exWB.Location = new System.Drawing.Point(0, 0);
+      this.m_exWB.LocationUrl = "about:blank";
+      this.m_exWB.Name = "m_exWB";
+      this.m_exWB.ObjectForScripting = null;
+      this.m_exWB.OffLine = false;
+      this.m_exWB.RegisterAsBrowser = false;
+      this.m_exWB.RegisterAsDropTarget = false;
+      this.m_exWB.RegisterForInternalDragDrop = true;
+      this.m_exWB.ScrollBarsEnabled = true;
+      this.m_exWB.SendSourceOnDocumentCompleteWBEx = false;
+      this.m_exWB.Silent = false;
+      this.m_exWB.Size = new System.Drawing.Size(288, 262);
+      this.m_exWB.TabIndex = 1;
+      this.m_exWB.Text = "cEXWB1";
+      this.m_exWB.TextSize = IfacesEnumsStructsClasses.TextSizeWB.Medium;
+      this.m_exWB.UseInternalDownloadManager = true;
+      this.m_exWB.WBDOCDOWNLOADCTLFLAG = 112;
+      this.m_exWB.WBDOCHOSTUIDBLCLK = IfacesEnumsStructsClasses.DOCHOSTUIDBLCLK.DEFAULT;
+      this.m_exWB.WBDOCHOSTUIFLAG = 262276;
 
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
-        {
-            // This blocks the calling thread for the whole delay.
-            General.pause(Milliseconds);
-            return true;
-        }
+      // HiddenBrowser
+      this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+      this.ClientSize = new System.Drawing.Size(288, 262);
+      this.Controls.Add(this.m_exWB);
+      this.Name = "HiddenBrowser";
+      ShowIcon = false;
+      ShowInTaskbar = false;
+      ResumeLayout(false);
     }
-
-   public class BrowserSubmitForm : BrowserAction
-    {
-        string formName;
-        public BrowserSubmitForm(string formName)
-        {
-            this.FormName = formName;
-        }
-        public string FormName
-        {
-            get
-            {
-                return formName;
-            }
-            set
-            {
-                formName = value;
-            }
-        }
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
-        {
-            // The result is inverted: a successful submit returns false, and a failed submit
-            // returns true.
-            if (o.AutomationTask_PerformSubmitForm(FormName))
-            {
-                return false ;
-            }
-            else
-            {
-                return true;
-            }
-        }
-    }
-
-    public class BrowserVisit : BrowserAction
-    {
-        string url;
-        public BrowserVisit(string url)
-        {
-            this.URL = url;
-        }
-        public string URL
-        {
-            get
-            {
-                return url;
-            }
-            set
-            {
-                url = value;
-            }
-        }
-        /// <summary>
-        /// Navigate is only started here and the page load is not awaited, so this step always
-        /// returns false.
-        /// </summary>
-        internal override bool PerformAction(HiddenBrowser e, cEXWB o)
-        {
-            o.Navigate(URL);
-            return false;
-        }
-    }
+    #endregion Components
+  }
 }
