@@ -437,7 +437,7 @@ public class CSV_Settings : Form
       return stringBuilder.ToString();
     }
 
-    private void OnBrowsingPageComplete(UrlStep step, string text, string title, string ticker, DateTime date, double progress, string extra, bool silent, object state)
+    private void OnBrowsingPageComplete(UrlStep step, string content, string completeUrl, string ticker, DateTime date, double progress, string progressMessage, bool isLastURL, object state)
     {
       if (this.IsDisposed)
       {
@@ -447,7 +447,7 @@ public class CSV_Settings : Form
       {
         // The dialog returns here when it has been cancelled or the user answers No, so nothing
         // more is done for this page.
-        if (this.cancelled || !silent && MessageBox.Show("Error, while fetching " + title + ".\r\nDo you want to continue the download?", "Error", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+        if (this.cancelled || !isLastURL && MessageBox.Show("Error, while fetching " + completeUrl + ".\r\nDo you want to continue the download?", "Error", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
           return;
         try
         {
@@ -456,7 +456,7 @@ public class CSV_Settings : Form
           if (step != this.urlStep)
             return;
           if (this.InvokeRequired)
-            this.Invoke(new MethodInvoker(() => { this.downloadedContent = text; this.SetOutput(); this.wizard.NextEnabled = true; }));
+            this.Invoke(new MethodInvoker(() => { this.downloadedContent = content; this.SetOutput(); this.wizard.NextEnabled = true; }));
           this.worker._StopDownload();
         }
         catch (InvalidOperationException ex)
