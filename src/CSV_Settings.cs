@@ -89,12 +89,12 @@ public class CSV_Settings : Form
           {
             if (databaseName.ShowDialog() == DialogResult.OK)
             {
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Title", string.Empty, DatabaseFieldType.Text, (byte) 1));
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Link", string.Empty, DatabaseFieldType.Text, (byte) 1));
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Date", string.Empty, DatabaseFieldType.Text, (byte) 1));
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Entry", string.Empty, DatabaseFieldType.Text, (byte) 1));
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Modified", string.Empty, DatabaseFieldType.Text, (byte) 1));
-              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Issued", string.Empty, DatabaseFieldType.Text, (byte) 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Title", string.Empty, DatabaseFieldType.Text, 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Link", string.Empty, DatabaseFieldType.Text, 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Date", string.Empty, DatabaseFieldType.Text, 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Entry", string.Empty, DatabaseFieldType.Text, 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Modified", string.Empty, DatabaseFieldType.Text, 1));
+              this.urlStep.Settings.Columns.Add(new ColumnSettings(databaseName.DbName, "Issued", string.Empty, DatabaseFieldType.Text, 1));
             }
           }
         }
@@ -190,7 +190,7 @@ public class CSV_Settings : Form
       catch (InvalidOperationException ex)
       {
       }
-      URLPath startPath = (URLPath) null;
+      URLPath startPath = null;
       if (lineItemDownload.URLPaths.Count > 0)
       {
         try
@@ -231,12 +231,12 @@ public class CSV_Settings : Form
           URLPath stepPath = this.downloadItem.UrlSteps[i].PrepareURLPath(previousUrl);
           if (stepPath.Paths.Count > 0)
             previousPage = stepPath.Paths[stepPath.Paths.Count - 1].URL;
-          this.worker.GetContent(this.downloadItem.UrlSteps[i], previousPage, (object) null, stepPath, this.currentSymbol, new DateTime(), false, true, false);
+          this.worker.GetContent(this.downloadItem.UrlSteps[i], previousPage, null, stepPath, this.currentSymbol, new DateTime(), false, true, false);
         }
       }
       URLPath currentUrl = this.urlStep.GetCompleteUrl(this.downloadItem.Settings, startPath, this.downloadItem.Settings.StartDate, this.downloadItem.Settings.EndDate);
       URLPath currentPath = this.urlStep.PrepareURLPath(currentUrl);
-      this.worker.GetContent(this.urlStep, previousPage, (object) null, currentPath, this.currentSymbol, new DateTime(), false, true, false);
+      this.worker.GetContent(this.urlStep, previousPage, null, currentPath, this.currentSymbol, new DateTime(), false, true, false);
     }
 
     private void OnPreviewPageShown(object sender, EventArgs e)
@@ -248,12 +248,12 @@ public class CSV_Settings : Form
     {
       // The column settings are read on the UI thread before parsing moves to a pool thread, which
       // then only sees this snapshot.
-      AsciiSettings settings = this.csvImport.SaveData((string) null, new List<string>(), new List<string>());
+      AsciiSettings settings = this.csvImport.SaveData(null, new List<string>(), new List<string>());
       this.textLog.Text = string.Empty;
       this.labelParsing.Visible = true;
       this.progressParsing.Visible = true;
       this.buttonShowGrid.Visible = false;
-      ThreadPool.QueueUserWorkItem(new WaitCallback(this.ParseContent), (object) settings);
+      ThreadPool.QueueUserWorkItem(new WaitCallback(this.ParseContent), settings);
     }
 
     private void ParseContent(object settings)
@@ -313,7 +313,7 @@ public class CSV_Settings : Form
       // Closing the form stops the worker so callbacks stop arriving for it. Finish keeps the
       // edited settings on the step.
       if (this.DialogResult == DialogResult.OK)
-        this.urlStep.Settings = this.csvImport.SaveData((string) null, new List<string>(), new List<string>());
+        this.urlStep.Settings = this.csvImport.SaveData(null, new List<string>(), new List<string>());
       base.OnClosing(e);
       if (this.worker == null)
         return;
@@ -514,7 +514,7 @@ public class CSV_Settings : Form
     /// </summary>
     public void SetOutput()
     {
-      AsciiSettings settings = this.csvImport.SaveData((string) null, new List<string>(), new List<string>());
+      AsciiSettings settings = this.csvImport.SaveData(null, new List<string>(), new List<string>());
       ParserClass parserClass = new ParserClass(settings);
       string[] allLines = this.downloadedContent.Split(new char[] { '\n' });
       // The preview caps at 2000 lines beyond the skipped header lines. For example, 5000 lines
