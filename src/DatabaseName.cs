@@ -108,8 +108,8 @@ namespace QualaTra.ValmeDex
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DatabaseName));
       this.label1 = new System.Windows.Forms.Label();
       this._txtName = new System.Windows.Forms.TextBox();
-      this._butOK = new System.Windows.Forms.Button();
       this._butCancel = new System.Windows.Forms.Button();
+      this._butOK = new System.Windows.Forms.Button();
       this.SuspendLayout();
       // 
       // label1
@@ -128,25 +128,25 @@ namespace QualaTra.ValmeDex
       this._txtName.Size = new System.Drawing.Size(185, 20);
       this._txtName.TabIndex = 1;
       // 
-      // _butOK
-      // 
-      this._butOK.Location = new System.Drawing.Point(253, 82);
-      this._butOK.Name = "_butOK";
-      this._butOK.Size = new System.Drawing.Size(75, 23);
-      this._butOK.TabIndex = 5;
-      this._butOK.Text = "Anuluj";
-      this._butOK.UseVisualStyleBackColor = true;
-      this._butOK.Click += new System.EventHandler(this.OnButtonCancel_Click);
-      // 
       // _butCancel
       // 
-      this._butCancel.Location = new System.Drawing.Point(172, 82);
+      this._butCancel.Location = new System.Drawing.Point(253, 82);
       this._butCancel.Name = "_butCancel";
       this._butCancel.Size = new System.Drawing.Size(75, 23);
-      this._butCancel.TabIndex = 4;
-      this._butCancel.Text = "OK";
+      this._butCancel.TabIndex = 5;
+      this._butCancel.Text = "Anuluj";
       this._butCancel.UseVisualStyleBackColor = true;
-      this._butCancel.Click += new System.EventHandler(this.OnButtonOK_Click);
+      this._butCancel.Click += new System.EventHandler(this.OnButtonCancel_Click);
+      // 
+      // _butOK
+      // 
+      this._butOK.Location = new System.Drawing.Point(172, 82);
+      this._butOK.Name = "_butOK";
+      this._butOK.Size = new System.Drawing.Size(75, 23);
+      this._butOK.TabIndex = 4;
+      this._butOK.Text = "OK";
+      this._butOK.UseVisualStyleBackColor = true;
+      this._butOK.Click += new System.EventHandler(this.OnButtonOK_Click);
       // 
       // DatabaseName
       // 
@@ -154,8 +154,8 @@ namespace QualaTra.ValmeDex
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.BackColor = System.Drawing.Color.WhiteSmoke;
       this.ClientSize = new System.Drawing.Size(338, 113);
-      this.Controls.Add(this._butOK);
       this.Controls.Add(this._butCancel);
+      this.Controls.Add(this._butOK);
       this.Controls.Add(this._txtName);
       this.Controls.Add(this.label1);
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
@@ -179,11 +179,11 @@ namespace QualaTra.ValmeDex
 
     Label label1;
     /// <summary>
-    /// The button named OK is labelled Anuluj and wired to cancel; the one named Cancel is the OK
+    /// The button named Cancel is labelled Anuluj and wired to cancel; the one named OK is the OK
     /// button.
     /// </summary>
     TextBox _txtName;
-    Button _butOK;
     Button _butCancel;
+    Button _butOK;
   }
 }
