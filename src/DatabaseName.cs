@@ -63,19 +63,19 @@ namespace QualaTra.ValmeDex
         // A new Legacy database gets five float fields; date and time are stored as a float too.
         DatabaseHeader header = DatabaseHeader.CreateDatabaseHeader(this._txtName.Text, (byte) DatabaseType.Legacy);
 
-        DatabaseFields ext = new DatabaseFields(header);
-        ext.AddField("DateAndTime", DatabaseFieldType.Float);
-        ext.AddField("Open", DatabaseFieldType.Float);
-        ext.AddField("High", DatabaseFieldType.Float);
-        ext.AddField("Low", DatabaseFieldType.Float);
-        ext.AddField("Close", DatabaseFieldType.Float);
+        DatabaseFields fields = new DatabaseFields(header);
+        fields.AddField("DateAndTime", DatabaseFieldType.Float);
+        fields.AddField("Open", DatabaseFieldType.Float);
+        fields.AddField("High", DatabaseFieldType.Float);
+        fields.AddField("Low", DatabaseFieldType.Float);
+        fields.AddField("Close", DatabaseFieldType.Float);
 
-        var cbr = TableDatabase.CreateDatabase(ext, false);
+        var result = TableDatabase.CreateDatabase(fields, false);
 
         // Key false means creation failed and Value holds the message; the dialog stays open.
-        if(!cbr.Key)
+        if(!result.Key)
         {
-          MessageBox.Show(cbr.Value, "Azyl", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          MessageBox.Show(result.Value, "Azyl", MessageBoxButtons.OK, MessageBoxIcon.Warning);
           return;
         }
 
