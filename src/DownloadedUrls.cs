@@ -51,14 +51,14 @@ namespace QualaTra.ValmeDex
         private void loadGrid(KeyValuePair<ContentType, string>[] values)
         {
             Image img;
-            DataGridViewRow[] bookmarkSubItems = new DataGridViewRow[values.Length];
+            DataGridViewRow[] rows = new DataGridViewRow[values.Length];
 
             int index = 0;
             ContentType iType;
             foreach (KeyValuePair<ContentType, string> pair in values)
             {
                 img = null;
-                iType = (ContentType)pair.Key;
+                iType = pair.Key;
                 if (iType == ContentType.Nothing)
                 {
                     img = QualaTra.AzClasses.GetImageManger(QualaTra.Synchronization.Images.Idx.del);
@@ -92,18 +92,18 @@ namespace QualaTra.ValmeDex
                     img = QualaTra.AzClasses.GetImageManger(QualaTra.Synchronization.Images.Idx.exporter);
                 }
 
-                bookmarkSubItems[index] = new DataGridViewRow();
+                rows[index] = new DataGridViewRow();
                 DataGridViewImageCell iCell = new DataGridViewImageCell();
                 iCell.Value = img;
-                DataGridViewTextBoxCell bCell = new DataGridViewTextBoxCell();
-                bCell.Value = pair.Value;
-                bookmarkSubItems[index].Cells.Add(iCell);
-                bookmarkSubItems[index].Cells.Add(bCell);
+                DataGridViewTextBoxCell urlCell = new DataGridViewTextBoxCell();
+                urlCell.Value = pair.Value;
+                rows[index].Cells.Add(iCell);
+                rows[index].Cells.Add(urlCell);
                 index++;
             }
             // Adding all rows in a single AddRange call means the grid is updated once instead of
             // once per row.
-            this.m_dataGridView.Rows.AddRange(bookmarkSubItems);
+            this.m_dataGridView.Rows.AddRange(rows);
         }
 
 		/// <summary>
