@@ -46,17 +46,17 @@ namespace QualaTra.ValmeDex
             {
                 UrlStep urlStep = grid[sender.Position.Row, sender.Position.Column].Tag as UrlStep;
 
-                DetectPostFieldsEditor f2 = new DetectPostFieldsEditor(urlStep,parentForm);
-                f2.StartPosition = FormStartPosition.Manual;
-                f2.Location = Cursor.Position;
-                f2.Show();
+                DetectPostFieldsEditor editor = new DetectPostFieldsEditor(urlStep,parentForm);
+                editor.StartPosition = FormStartPosition.Manual;
+                editor.Location = Cursor.Position;
+                editor.Show();
                 // Handling Disposed means the grid is updated only once the editor is fully
                 // closed.
-                f2.Disposed += delegate { OnEditorDisposed(f2, urlStep); };
+                editor.Disposed += delegate { OnEditorDisposed(editor, urlStep); };
             }
         }
 
-        void OnEditorDisposed(DetectPostFieldsEditor f3, UrlStep urlStep)
+        void OnEditorDisposed(DetectPostFieldsEditor editor, UrlStep urlStep)
         {
             // The step's row is found when the editor closes: rows may have moved or gone since.
             int row = 1;
@@ -64,7 +64,7 @@ namespace QualaTra.ValmeDex
                 row++;
             if (row < grid.RowsCount)
             {
-                urlStep.UrlFields = f3.GetUrlStep().UrlFields;
+                urlStep.UrlFields = editor.GetUrlStep().UrlFields;
 
                 grid[row, 2].Value = urlStep.UrlFields.Count.ToString() + " field(s)";
 
