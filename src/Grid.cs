@@ -13,7 +13,7 @@ namespace QualaTra.ValmeDex
 
         private List<UrlStep> _urlSteps;
         private string _urlDate;
-        private MissingDownloadManager _missingDwownloadManager;
+        private MissingDownloadManager _missingDownloadManager;
         private IGridAddUrl _iGridAddUrl;
         #endregion
 
