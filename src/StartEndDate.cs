@@ -13,7 +13,7 @@ namespace QualaTra.ValmeDex
 		private System.Windows.Forms.DateTimePicker endDate;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.CheckBox isToday;
-		private System.Windows.Forms.Label dayS;
+		private System.Windows.Forms.Label totalDays;
 		private System.Windows.Forms.CheckBox useLastSymbol;
 		private System.Windows.Forms.Label label3;
 		private ToolTip toolTipSED;
@@ -78,7 +78,7 @@ namespace QualaTra.ValmeDex
 			if( this.item.Settings.UseLastSymbolDate )
 			{
 				this.endDate.Enabled = false;
-				this.dayS.Text = string.Empty;
+				this.totalDays.Text = string.Empty;
 			}
 			else
 			{
@@ -110,7 +110,7 @@ namespace QualaTra.ValmeDex
 		private void CalculateDays()
 		{
 			int iDays = Math.Max( this.startDate.Value.Subtract( this.endDate.Value ).Days, 0 );
-			this.dayS.Text = "Total number of days to download: " + iDays.ToString();
+			this.totalDays.Text = "Total number of days to download: " + iDays.ToString();
 		}
 
 		#region Component Designer generated code
@@ -143,7 +143,7 @@ namespace QualaTra.ValmeDex
 			this.endDate = new System.Windows.Forms.DateTimePicker();
 			this.label2 = new System.Windows.Forms.Label();
 			this.isToday = new System.Windows.Forms.CheckBox();
-			this.dayS = new System.Windows.Forms.Label();
+			this.totalDays = new System.Windows.Forms.Label();
 			this.useLastSymbol = new System.Windows.Forms.CheckBox();
 			this.label3 = new System.Windows.Forms.Label();
 			this.toolTipSED = new System.Windows.Forms.ToolTip(this.components);
@@ -212,15 +212,15 @@ namespace QualaTra.ValmeDex
 			this.isToday.UseVisualStyleBackColor = true;
 			this.isToday.CheckedChanged += new System.EventHandler( this.isToday_CheckedChanged );
 			// 
-			// dayS
+			// totalDays
 			// 
-			this.dayS.AutoSize = true;
-			this.dayS.ForeColor = System.Drawing.Color.DarkGreen;
-			this.dayS.Location = new System.Drawing.Point( 9, 73 );
-			this.dayS.Name = "dayS";
-			this.dayS.Size = new System.Drawing.Size( 84, 13 );
-			this.dayS.TabIndex = 7;
-			this.dayS.Text = "Total number of days to download: ";
+			this.totalDays.AutoSize = true;
+			this.totalDays.ForeColor = System.Drawing.Color.DarkGreen;
+			this.totalDays.Location = new System.Drawing.Point( 9, 73 );
+			this.totalDays.Name = "totalDays";
+			this.totalDays.Size = new System.Drawing.Size( 84, 13 );
+			this.totalDays.TabIndex = 7;
+			this.totalDays.Text = "Total number of days to download: ";
 			// 
 			// useLastSymbol
 			// 
@@ -258,7 +258,7 @@ namespace QualaTra.ValmeDex
 			this.BackColor = System.Drawing.Color.WhiteSmoke;
 			this.Controls.Add( this.label3 );
 			this.Controls.Add( this.useLastSymbol );
-			this.Controls.Add( this.dayS );
+			this.Controls.Add( this.totalDays );
 			this.Controls.Add( this.isToday );
 			this.Controls.Add( this.endDate );
 			this.Controls.Add( this.label2 );
