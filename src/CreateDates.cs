@@ -16,7 +16,7 @@ namespace QualaTra.ValmeDex
 
       // Starts from default settings so Settings and the preview never meet a null object before a
       // caller assigns one.
-      m_akceptedSetting = new CreateDatesSettings();
+      m_acceptedSetting = new CreateDatesSettings();
     }
 
     //! Zdarzenie wyzwalane, gdy ustawienia dat zostaną zmienione.
@@ -27,11 +27,11 @@ namespace QualaTra.ValmeDex
     {
       get
       {
-        return m_akceptedSetting;
+        return m_acceptedSetting;
       }
       set
       {
-        m_akceptedSetting = value;
+        m_acceptedSetting = value;
 
         // Assigning settings both refreshes the controls and recomputes the preview, which raises
         // DatesChanged.
@@ -44,19 +44,19 @@ namespace QualaTra.ValmeDex
     {
       // Setting the control values may fire their change handlers; only the radio handlers react,
       // and they only toggle visibility.
-      m_dateStart.Value = m_akceptedSetting.StartDate;
-      m_dateEndDate.Value = m_akceptedSetting.EndDate;
-      m_numDaysFromEndDate.Value = m_akceptedSetting.EndDateOffset;
-      m_numOffset.Value = m_akceptedSetting.StartDateOffset;
+      m_dateStart.Value = m_acceptedSetting.StartDate;
+      m_dateEndDate.Value = m_acceptedSetting.EndDate;
+      m_numDaysFromEndDate.Value = m_acceptedSetting.EndDateOffset;
+      m_numOffset.Value = m_acceptedSetting.StartDateOffset;
       // SelectedItem matches only one of the combo's exact strings; any other Interval leaves no
       // item selected.
-      m_cboInterval.SelectedItem = m_akceptedSetting.Interval;
-      m_textFormat.Text = m_akceptedSetting.Format;
-      m_checkSkipWeekend.Checked = m_akceptedSetting.SkipWeekend;
+      m_cboInterval.SelectedItem = m_acceptedSetting.Interval;
+      m_textFormat.Text = m_acceptedSetting.Format;
+      m_checkSkipWeekend.Checked = m_acceptedSetting.SkipWeekend;
 
       // Checking the radio fires its handler, which shows or hides the matching inputs; a value
       // outside the cases leaves the radios as they were.
-      switch(m_akceptedSetting.StartDateType)
+      switch(m_acceptedSetting.StartDateType)
       {
       case StartDateType.Custom: m_radioUseDate.Checked = true;
         break;
@@ -66,7 +66,7 @@ namespace QualaTra.ValmeDex
         break;
       }
 
-      switch(m_akceptedSetting.EndDateType)
+      switch(m_acceptedSetting.EndDateType)
       {
       case EndDateType.Custom: m_radioEndDate.Checked = true;
         break;
@@ -89,7 +89,7 @@ namespace QualaTra.ValmeDex
     }
 
     //! Zdarzenie wyzwalane przy zaznaczeniu daty początkowej liczonej od daty końcowej.
-    void OnRadioSelectedRange_CheckedChanged(object sender, EventArgs e)
+    void OnRadioEndDateMinus_CheckedChanged(object sender, EventArgs e)
     {
       m_dateStart.Visible = false;
 
@@ -98,7 +98,7 @@ namespace QualaTra.ValmeDex
     }
 
     //! Zdarzenie wyzwalane przy zaznaczeniu daty początkowej ustalanej automatycznie.
-    void OnRadioUseAllDates_CheckedChanged(object sender, EventArgs e)
+    void OnRadioAutoDate_CheckedChanged(object sender, EventArgs e)
     {
       m_dateStart.Visible = false;
       m_labelOffsetUnit.Visible = false;
@@ -126,27 +126,27 @@ namespace QualaTra.ValmeDex
     {
       // Every field is copied, including those the chosen date types ignore, so switching the type
       // back restores them.
-      m_akceptedSetting.StartDate = m_dateStart.Value;
-      m_akceptedSetting.EndDate = m_dateEndDate.Value;
-      m_akceptedSetting.EndDateOffset = OffsetDates.Days(m_numDaysFromEndDate);
-      m_akceptedSetting.StartDateOffset = OffsetDates.Days(m_numOffset);
+      m_acceptedSetting.StartDate = m_dateStart.Value;
+      m_acceptedSetting.EndDate = m_dateEndDate.Value;
+      m_acceptedSetting.EndDateOffset = OffsetDates.Days(m_numDaysFromEndDate);
+      m_acceptedSetting.StartDateOffset = OffsetDates.Days(m_numOffset);
       // With nothing selected this is null, and CalculateDates then yields no dates.
-      m_akceptedSetting.Interval = (string)m_cboInterval.SelectedItem;
-      m_akceptedSetting.SkipWeekend = m_checkSkipWeekend.Checked;
-      m_akceptedSetting.Format = m_textFormat.Text;
+      m_acceptedSetting.Interval = (string)m_cboInterval.SelectedItem;
+      m_acceptedSetting.SkipWeekend = m_checkSkipWeekend.Checked;
+      m_acceptedSetting.Format = m_textFormat.Text;
 
       // With no start radio checked, the previous start type stays in force.
       if(m_radioUseDate.Checked)
-        m_akceptedSetting.StartDateType = StartDateType.Custom;
+        m_acceptedSetting.StartDateType = StartDateType.Custom;
       else if(m_radioAutoDate.Checked)
-        m_akceptedSetting.StartDateType = StartDateType.LastDownloadedDate;
+        m_acceptedSetting.StartDateType = StartDateType.LastDownloadedDate;
       else if(m_radioEndDateMinus.Checked)
-        m_akceptedSetting.StartDateType = StartDateType.EndDateMinus;
+        m_acceptedSetting.StartDateType = StartDateType.EndDateMinus;
 
       if(m_radioEndDate.Checked)
-        m_akceptedSetting.EndDateType = EndDateType.Custom;
+        m_acceptedSetting.EndDateType = EndDateType.Custom;
       else if(m_radioEndDateTodayMinus.Checked)
-        m_akceptedSetting.EndDateType = EndDateType.TodayMinus;
+        m_acceptedSetting.EndDateType = EndDateType.TodayMinus;
 
       ApplySettings();
     }
@@ -155,7 +155,7 @@ namespace QualaTra.ValmeDex
     private void ApplySettings()
     {
       // Rebuilds the preview list before notifying listeners, so handlers see the new dates.
-      m_textPreview.Lines = m_akceptedSetting.CalculateDates().ToArray();
+      m_textPreview.Lines = m_acceptedSetting.CalculateDates().ToArray();
       m_labelNumDates.Text = "Dat (" + m_textPreview.Lines.Length + "):";
 
       if(DatesChanged != null)
@@ -365,7 +365,7 @@ namespace QualaTra.ValmeDex
       this.m_radioEndDateMinus.TabStop = true;
       this.m_radioEndDateMinus.Text = "Minus dni (*)";
       this.m_radioEndDateMinus.UseVisualStyleBackColor = true;
-      this.m_radioEndDateMinus.CheckedChanged += new System.EventHandler(this.OnRadioSelectedRange_CheckedChanged);
+      this.m_radioEndDateMinus.CheckedChanged += new System.EventHandler(this.OnRadioEndDateMinus_CheckedChanged);
       // 
       // m_radioUseDate
       // 
@@ -389,7 +389,7 @@ namespace QualaTra.ValmeDex
       this.m_radioAutoDate.TabStop = true;
       this.m_radioAutoDate.Text = "Wybrano ostatni profil";
       this.m_radioAutoDate.UseVisualStyleBackColor = true;
-      this.m_radioAutoDate.CheckedChanged += new System.EventHandler(this.OnRadioUseAllDates_CheckedChanged);
+      this.m_radioAutoDate.CheckedChanged += new System.EventHandler(this.OnRadioAutoDate_CheckedChanged);
       // 
       // m_grpEnd
       // 
@@ -476,7 +476,7 @@ namespace QualaTra.ValmeDex
     #endregion
 
     //! Bieżące ustawienia.
-    CreateDatesSettings m_akceptedSetting;
+    CreateDatesSettings m_acceptedSetting;
 
     TextBox m_textFormat;
     TextBox m_textPreview;
