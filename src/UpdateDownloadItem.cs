@@ -15,7 +15,7 @@ namespace QualaTra.ValmeDex
 		/// Set only by the Cancel button. Any other way of closing, including the window's own
 		/// close box, goes through the save path in OnClosing.
 		/// </summary>
-		bool CancelByXButton;
+		bool CancelClicked;
 		ButtonController parametersController;
 		SrcCell.Controllers.CustomEvents moveUpController;
 		SrcCell.Controllers.CustomEvents deleteController;
@@ -49,7 +49,7 @@ namespace QualaTra.ValmeDex
 		 public UpdateDownloadItem(DownloadItem item)
 		{
 		InitializeComponent();
-		CancelByXButton = false;
+		CancelClicked = false;
 		DownloadItemController = new UpdateDownloadItemController(this, item);
 		textBox1.Text = item.Description;
 		editableView = new SrcCell.Views.Cell();
@@ -83,7 +83,7 @@ namespace QualaTra.ValmeDex
 		set{ DownloadItemController = value; }
 		}
 
-		void SymbolFieldEditEnded(object e, EventArgs o)
+		void SymbolFieldEditEnded(object sender, EventArgs e)
 		{
 		// Row 0 is the fixed header row, so any active row below 1 has no UrlStep behind it.
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
@@ -93,7 +93,7 @@ namespace QualaTra.ValmeDex
 		((UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).SymbolField = grdUrls[grdUrls.Selection.ActivePosition.Row, 6].DisplayText;
 		}
 
-		void ContentSettingsExecuted(object e, EventArgs o)
+		void ContentSettingsExecuted(object sender, EventArgs e)
 		{
 		// Only reached through the Selection button that Init or ContentTypeEditEnded puts in
 		// column 4 when the content type is not None.
@@ -116,7 +116,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void UrlSettingsExecuted(object e, EventArgs o)
+		void UrlSettingsExecuted(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -133,7 +133,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void ContentTypeEditEnded(object e, EventArgs o)
+		void ContentTypeEditEnded(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -141,12 +141,12 @@ namespace QualaTra.ValmeDex
 		UrlStep urlStep = (UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag;
 		// Enum.Parse throws if the cell text is not an exact ContentType name. The column 3 combo
 		// is filled from Enum.GetNames, so its values match those names.
-		ContentType ct1 = (ContentType)Enum.Parse(typeof(ContentType),  (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 3].Value);
+		ContentType contentType = (ContentType)Enum.Parse(typeof(ContentType),  (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 3].Value);
 		// Picking the same type again leaves the existing Settings untouched. Only a real change
 		// resets them.
-		if (urlStep.ContentType != ct1)
+		if (urlStep.ContentType != contentType)
 		{
-		urlStep.ContentType = ct1;
+		urlStep.ContentType = contentType;
 		if (urlStep.ContentType == ContentType.Nothing)
 		{
 		// With no content type, the Settings are dropped and column 4 becomes an empty cell, so
@@ -171,21 +171,21 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void UrlEditEnded(object e, EventArgs o)
+		void UrlEditEnded(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		((UrlStep)this.grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).Url = (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 1].Value;
 		}
 		
-		void SelectClick(object e, EventArgs o)
+		void SelectClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		((UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).IsSelected = (Boolean)grdUrls[grdUrls.Selection.ActivePosition.Row, 0].Value;
 		}
 		
-		void DeleteClick(object e, EventArgs o)
+		void DeleteClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -203,7 +203,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void MoveUpClick(object e, EventArgs o)
+		void MoveUpClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -223,7 +223,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void CopyClick(object e, EventArgs o)
+		void CopyClick(object sender, EventArgs e)
 		{
 		int currRow = grdUrls.Selection.ActivePosition.Row;
 		// The checks are ordered so the confirmation box only appears for a data row that actually
@@ -251,7 +251,7 @@ namespace QualaTra.ValmeDex
 		// The base handler runs first. Setting e.Cancel further down can still keep the dialog
 		// open.
 		base.OnClosing(e);
-		if(!CancelByXButton)
+		if(!CancelClicked)
 		{
 		DownloadItemController.Item.Description = textBox1.Text;
 		// An item that already has a name is updated in place. An unnamed item has to go through
@@ -270,7 +270,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void btnDetectionTest_Click(object e, EventArgs o)
+		void btnDetectionTest_Click(object sender, EventArgs e)
 		{
 		Detection f = new Detection(this, DownloadItemController.Item);
 		// Opened without a modal loop and not disposed here, so it can stay open next to this
@@ -404,13 +404,13 @@ namespace QualaTra.ValmeDex
 		grdUrls.Columns.StretchToFit();
 		}
 
-		void toolStripSignalAddUrl_Click(object e, EventArgs o)
+		void toolStripSignalAddUrl_Click(object sender, EventArgs e)
 		{
-		UrlStep nUrlStep = new UrlStep(string.Empty);
+		UrlStep newUrlStep = new UrlStep(string.Empty);
 		// The step is appended to the list before the row is appended to the grid, which keeps
 		// both in the same order.
-		DownloadItemController.Item.UrlSteps.Add(nUrlStep);
-		GridAddUrl(nUrlStep);
+		DownloadItemController.Item.UrlSteps.Add(newUrlStep);
+		GridAddUrl(newUrlStep);
 		}
 
 		/// <summary>
@@ -473,33 +473,33 @@ namespace QualaTra.ValmeDex
 		grdUrls[i, 9].AddController(deleteController);
 		}
 
-		void btnShow_Click(object e, EventArgs o)
+		void btnShow_Click(object sender, EventArgs e)
 		{
 		DetectionTest f = new DetectionTest(DownloadItemController.Item);
 		f.Show();
 		}
 
-		void ShowDownloadWorker(object e, EventArgs o)
+		void ShowDownloadWorker(object sender, EventArgs e)
 		{
 		DownloadWorkerForm f = new DownloadWorkerForm(DownloadItemController.Item);
 		f.Show();
 		}
 
-		void btnOK_Click(object e, EventArgs o)
+		void btnOK_Click(object sender, EventArgs e)
 		{
 		// Setting DialogResult closes the modal dialog, and OnClosing then saves the item.
 		DialogResult = DialogResult.OK;
 		}
 		
-		void btnCancel_Click(object e, EventArgs o)
+		void btnCancel_Click(object sender, EventArgs e)
 		{
 		// Must be set before DialogResult, because assigning DialogResult starts the close and
 		// OnClosing reads this flag.
-		CancelByXButton = true;
+		CancelClicked = true;
 		DialogResult = DialogResult.Cancel;
 		}
 
-		void btnExcelSettings_Click(object e, EventArgs o)
+		void btnExcelSettings_Click(object sender, EventArgs e)
 		{
 		DownloadSettings frm = new DownloadSettings(DownloadItemController.Item);
 		try
@@ -508,7 +508,7 @@ namespace QualaTra.ValmeDex
 		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
 		}
 		}
-		void btnOffsets_Click(object e, EventArgs o)
+		void btnOffsets_Click(object sender, EventArgs e)
 		{
 		// Receives only the item's Settings object, not the whole item.
 		OffsetDates frm = new OffsetDates(DownloadItemController.Item.Settings);
@@ -518,7 +518,7 @@ namespace QualaTra.ValmeDex
 		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
 		}
 		}
-		void btnDownloaderHelp_Click(object e, EventArgs o)
+		void btnDownloaderHelp_Click(object sender, EventArgs e)
 		{
 			DownloaderHelp dlg = new DownloaderHelp();
 			try
