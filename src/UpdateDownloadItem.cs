@@ -43,7 +43,7 @@ namespace QualaTra.ValmeDex
 		Panel panel1;
 		GroupBox groupBox1;
 		TextBox textBox1;
-		Button btnExcelSettings;
+		Button btnDownloadSettings;
 		Button btnOffsets;
 		Button btnDownloaderHelp;
 		 public UpdateDownloadItem(DownloadItem item)
@@ -499,7 +499,7 @@ namespace QualaTra.ValmeDex
 		DialogResult = DialogResult.Cancel;
 		}
 
-		void btnExcelSettings_Click(object sender, EventArgs e)
+		void btnDownloadSettings_Click(object sender, EventArgs e)
 		{
 		DownloadSettings frm = new DownloadSettings(DownloadItemController.Item);
 		try
@@ -557,7 +557,7 @@ namespace QualaTra.ValmeDex
 		this.panel1 = new System.Windows.Forms.Panel();
 		this.btnDownloaderHelp = new System.Windows.Forms.Button();
 		this.btnOffsets = new System.Windows.Forms.Button();
-		this.btnExcelSettings = new System.Windows.Forms.Button();
+		this.btnDownloadSettings = new System.Windows.Forms.Button();
 		this.groupBox1 = new System.Windows.Forms.GroupBox();
 		this.textBox1 = new System.Windows.Forms.TextBox();
 		this.panel700.SuspendLayout();
@@ -697,7 +697,7 @@ namespace QualaTra.ValmeDex
 		// 
 		this.panel1.Controls.Add(this.btnDownloaderHelp);
 		this.panel1.Controls.Add(this.btnOffsets);
-		this.panel1.Controls.Add(this.btnExcelSettings);
+		this.panel1.Controls.Add(this.btnDownloadSettings);
 		this.panel1.Controls.Add(this.btnOK);
 		this.panel1.Controls.Add(this.btnShow);
 		this.panel1.Controls.Add(this.btnCancel);
@@ -731,15 +731,15 @@ namespace QualaTra.ValmeDex
 		this.btnOffsets.UseVisualStyleBackColor = true;
 		this.btnOffsets.Click += new System.EventHandler(this.btnOffsets_Click);
 		// 
-		// btnExcelSettings
+		// btnDownloadSettings
 		// 
-		this.btnExcelSettings.Location = new System.Drawing.Point(199, 0);
-		this.btnExcelSettings.Name = "btnExcelSettings";
-		this.btnExcelSettings.Size = new System.Drawing.Size(116, 23);
-		this.btnExcelSettings.TabIndex = 7;
-		this.btnExcelSettings.Text = StringTable.DownloadSettings;
-		this.btnExcelSettings.UseVisualStyleBackColor = true;
-		this.btnExcelSettings.Click += new System.EventHandler(this.btnExcelSettings_Click);
+		this.btnDownloadSettings.Location = new System.Drawing.Point(199, 0);
+		this.btnDownloadSettings.Name = "btnDownloadSettings";
+		this.btnDownloadSettings.Size = new System.Drawing.Size(116, 23);
+		this.btnDownloadSettings.TabIndex = 7;
+		this.btnDownloadSettings.Text = StringTable.DownloadSettings;
+		this.btnDownloadSettings.UseVisualStyleBackColor = true;
+		this.btnDownloadSettings.Click += new System.EventHandler(this.btnDownloadSettings_Click);
 		// 
 		// groupBox1
 		// 
