@@ -110,7 +110,7 @@ namespace QualaTra.ValmeDex
 		}
 		finally
 		{
-			if (null != settings) { ((IDisposable)settings).Dispose(); }
+			if (null != settings) { settings.Dispose(); }
 		}
 		}
 		}
@@ -128,7 +128,7 @@ namespace QualaTra.ValmeDex
 		}
 		finally
 		{
-			if (null != settings) { ((IDisposable)settings).Dispose(); }
+			if (null != settings) { settings.Dispose(); }
 		}
 		}
 		}
@@ -235,7 +235,7 @@ namespace QualaTra.ValmeDex
 		// The copy is inserted at list index currRow - 1, just before the original, and at grid
 		// row currRow. The original then shifts down one row. For example, copying grid row 3 puts
 		// the copy at list index 2 and grid row 3, and the original moves to row 4.
-		UrlStep newUrlStep = (UrlStep)General.GetClone((UrlStep)grdUrls[currRow, 2].Tag);
+		UrlStep newUrlStep = (UrlStep)General.GetClone(grdUrls[currRow, 2].Tag);
 		DownloadItemController.Item.UrlSteps.Insert(currRow - 1, newUrlStep);
 		GridAddUrl(newUrlStep, currRow);
 		}
@@ -505,7 +505,7 @@ namespace QualaTra.ValmeDex
 		try
 		{
 		frm.ShowDialog();
-		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
+		}finally{if(null != frm){ frm.Dispose(); }
 		}
 		}
 		void btnOffsets_Click(object sender, EventArgs e)
@@ -515,7 +515,7 @@ namespace QualaTra.ValmeDex
 		try
 		{
 		frm.ShowDialog();
-		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
+		}finally{if(null != frm){ frm.Dispose(); }
 		}
 		}
 		void btnDownloaderHelp_Click(object sender, EventArgs e)
@@ -527,7 +527,7 @@ namespace QualaTra.ValmeDex
 			}
 			finally
 			{
-				if (null != dlg) { ((IDisposable)dlg).Dispose(); }
+				if (null != dlg) { dlg.Dispose(); }
 			}
 		}
 
