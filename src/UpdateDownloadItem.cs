@@ -96,7 +96,7 @@ namespace QualaTra.ValmeDex
 		void ContentSettingsExecuted(object sender, EventArgs e)
 		{
 		// Only reached through the Selection button that Init or ContentTypeEditEnded puts in
-		// column 4 when the content type is not None.
+		// column 4 when the content type is not Nothing.
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		{
@@ -158,7 +158,7 @@ namespace QualaTra.ValmeDex
 		}
 		else
 		{
-		// Any change to a type other than None starts from new AsciiSettings, so settings made
+		// Any change to a type other than Nothing starts from new AsciiSettings, so settings made
 		// earlier for another type are lost.
 		urlStep.Settings = new AsciiSettings();
 
