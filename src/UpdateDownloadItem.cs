@@ -15,7 +15,7 @@ namespace QualaTra.ValmeDex
 		/// Set only by the Cancel button. Any other way of closing, including the window's own
 		/// close box, goes through the save path in OnClosing.
 		/// </summary>
-		bool CancelByXButton;
+		bool CancelClicked;
 		ButtonController parametersController;
 		SrcCell.Controllers.CustomEvents moveUpController;
 		SrcCell.Controllers.CustomEvents deleteController;
@@ -43,13 +43,13 @@ namespace QualaTra.ValmeDex
 		Panel panel1;
 		GroupBox groupBox1;
 		TextBox textBox1;
-		Button btnExcelSettings;
+		Button btnDownloadSettings;
 		Button btnOffsets;
 		Button btnDownloaderHelp;
 		 public UpdateDownloadItem(DownloadItem item)
 		{
 		InitializeComponent();
-		CancelByXButton = false;
+		CancelClicked = false;
 		DownloadItemController = new UpdateDownloadItemController(this, item);
 		textBox1.Text = item.Description;
 		editableView = new SrcCell.Views.Cell();
@@ -83,7 +83,7 @@ namespace QualaTra.ValmeDex
 		set{ DownloadItemController = value; }
 		}
 
-		void SymbolFieldEditEnded(object e, EventArgs o)
+		void SymbolFieldEditEnded(object sender, EventArgs e)
 		{
 		// Row 0 is the fixed header row, so any active row below 1 has no UrlStep behind it.
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
@@ -93,10 +93,10 @@ namespace QualaTra.ValmeDex
 		((UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).SymbolField = grdUrls[grdUrls.Selection.ActivePosition.Row, 6].DisplayText;
 		}
 
-		void ContentSettingsExecuted(object e, EventArgs o)
+		void ContentSettingsExecuted(object sender, EventArgs e)
 		{
 		// Only reached through the Selection button that Init or ContentTypeEditEnded puts in
-		// column 4 when the content type is not None.
+		// column 4 when the content type is not Nothing.
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		{
@@ -110,13 +110,13 @@ namespace QualaTra.ValmeDex
 		}
 		finally
 		{
-			if (null != settings) { ((IDisposable)settings).Dispose(); }
+			if (null != settings) { settings.Dispose(); }
 		}
 		}
 		}
 		}
 		
-		void UrlSettingsExecuted(object e, EventArgs o)
+		void UrlSettingsExecuted(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -128,12 +128,12 @@ namespace QualaTra.ValmeDex
 		}
 		finally
 		{
-			if (null != settings) { ((IDisposable)settings).Dispose(); }
+			if (null != settings) { settings.Dispose(); }
 		}
 		}
 		}
 		
-		void ContentTypeEditEnded(object e, EventArgs o)
+		void ContentTypeEditEnded(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -141,12 +141,12 @@ namespace QualaTra.ValmeDex
 		UrlStep urlStep = (UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag;
 		// Enum.Parse throws if the cell text is not an exact ContentType name. The column 3 combo
 		// is filled from Enum.GetNames, so its values match those names.
-		ContentType ct1 = (ContentType)Enum.Parse(typeof(ContentType),  (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 3].Value);
+		ContentType contentType = (ContentType)Enum.Parse(typeof(ContentType),  (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 3].Value);
 		// Picking the same type again leaves the existing Settings untouched. Only a real change
 		// resets them.
-		if (urlStep.ContentType != ct1)
+		if (urlStep.ContentType != contentType)
 		{
-		urlStep.ContentType = ct1;
+		urlStep.ContentType = contentType;
 		if (urlStep.ContentType == ContentType.Nothing)
 		{
 		// With no content type, the Settings are dropped and column 4 becomes an empty cell, so
@@ -158,7 +158,7 @@ namespace QualaTra.ValmeDex
 		}
 		else
 		{
-		// Any change to a type other than None starts from new AsciiSettings, so settings made
+		// Any change to a type other than Nothing starts from new AsciiSettings, so settings made
 		// earlier for another type are lost.
 		urlStep.Settings = new AsciiSettings();
 
@@ -171,21 +171,21 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void UrlEditEnded(object e, EventArgs o)
+		void UrlEditEnded(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		((UrlStep)this.grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).Url = (String)grdUrls[grdUrls.Selection.ActivePosition.Row, 1].Value;
 		}
 		
-		void SelectClick(object e, EventArgs o)
+		void SelectClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
 		((UrlStep)grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag).IsSelected = (Boolean)grdUrls[grdUrls.Selection.ActivePosition.Row, 0].Value;
 		}
 		
-		void DeleteClick(object e, EventArgs o)
+		void DeleteClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -203,7 +203,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void MoveUpClick(object e, EventArgs o)
+		void MoveUpClick(object sender, EventArgs e)
 		{
 		if (grdUrls.Selection.ActivePosition.Row < 1) return;
 		if (grdUrls[grdUrls.Selection.ActivePosition.Row, 2].Tag is UrlStep)
@@ -223,7 +223,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void CopyClick(object e, EventArgs o)
+		void CopyClick(object sender, EventArgs e)
 		{
 		int currRow = grdUrls.Selection.ActivePosition.Row;
 		// The checks are ordered so the confirmation box only appears for a data row that actually
@@ -235,7 +235,7 @@ namespace QualaTra.ValmeDex
 		// The copy is inserted at list index currRow - 1, just before the original, and at grid
 		// row currRow. The original then shifts down one row. For example, copying grid row 3 puts
 		// the copy at list index 2 and grid row 3, and the original moves to row 4.
-		UrlStep newUrlStep = (UrlStep)General.GetClone((UrlStep)grdUrls[currRow, 2].Tag);
+		UrlStep newUrlStep = (UrlStep)General.GetClone(grdUrls[currRow, 2].Tag);
 		DownloadItemController.Item.UrlSteps.Insert(currRow - 1, newUrlStep);
 		GridAddUrl(newUrlStep, currRow);
 		}
@@ -251,7 +251,7 @@ namespace QualaTra.ValmeDex
 		// The base handler runs first. Setting e.Cancel further down can still keep the dialog
 		// open.
 		base.OnClosing(e);
-		if(!CancelByXButton)
+		if(!CancelClicked)
 		{
 		DownloadItemController.Item.Description = textBox1.Text;
 		// An item that already has a name is updated in place. An unnamed item has to go through
@@ -270,7 +270,7 @@ namespace QualaTra.ValmeDex
 		}
 		}
 		
-		void btnDetectionTest_Click(object e, EventArgs o)
+		void btnDetectionTest_Click(object sender, EventArgs e)
 		{
 		Detection f = new Detection(this, DownloadItemController.Item);
 		// Opened without a modal loop and not disposed here, so it can stay open next to this
@@ -404,13 +404,13 @@ namespace QualaTra.ValmeDex
 		grdUrls.Columns.StretchToFit();
 		}
 
-		void toolStripSignalAddUrl_Click(object e, EventArgs o)
+		void toolStripSignalAddUrl_Click(object sender, EventArgs e)
 		{
-		UrlStep nUrlStep = new UrlStep(string.Empty);
+		UrlStep newUrlStep = new UrlStep(string.Empty);
 		// The step is appended to the list before the row is appended to the grid, which keeps
 		// both in the same order.
-		DownloadItemController.Item.UrlSteps.Add(nUrlStep);
-		GridAddUrl(nUrlStep);
+		DownloadItemController.Item.UrlSteps.Add(newUrlStep);
+		GridAddUrl(newUrlStep);
 		}
 
 		/// <summary>
@@ -473,52 +473,52 @@ namespace QualaTra.ValmeDex
 		grdUrls[i, 9].AddController(deleteController);
 		}
 
-		void btnShow_Click(object e, EventArgs o)
+		void btnShow_Click(object sender, EventArgs e)
 		{
 		DetectionTest f = new DetectionTest(DownloadItemController.Item);
 		f.Show();
 		}
 
-		void ShowDownloadWorker(object e, EventArgs o)
+		void ShowDownloadWorker(object sender, EventArgs e)
 		{
 		DownloadWorkerForm f = new DownloadWorkerForm(DownloadItemController.Item);
 		f.Show();
 		}
 
-		void btnOK_Click(object e, EventArgs o)
+		void btnOK_Click(object sender, EventArgs e)
 		{
 		// Setting DialogResult closes the modal dialog, and OnClosing then saves the item.
 		DialogResult = DialogResult.OK;
 		}
 		
-		void btnCancel_Click(object e, EventArgs o)
+		void btnCancel_Click(object sender, EventArgs e)
 		{
 		// Must be set before DialogResult, because assigning DialogResult starts the close and
 		// OnClosing reads this flag.
-		CancelByXButton = true;
+		CancelClicked = true;
 		DialogResult = DialogResult.Cancel;
 		}
 
-		void btnExcelSettings_Click(object e, EventArgs o)
+		void btnDownloadSettings_Click(object sender, EventArgs e)
 		{
 		DownloadSettings frm = new DownloadSettings(DownloadItemController.Item);
 		try
 		{
 		frm.ShowDialog();
-		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
+		}finally{if(null != frm){ frm.Dispose(); }
 		}
 		}
-		void btnOffsets_Click(object e, EventArgs o)
+		void btnOffsets_Click(object sender, EventArgs e)
 		{
 		// Receives only the item's Settings object, not the whole item.
 		OffsetDates frm = new OffsetDates(DownloadItemController.Item.Settings);
 		try
 		{
 		frm.ShowDialog();
-		}finally{if(null != frm){ ((IDisposable)frm).Dispose(); }
+		}finally{if(null != frm){ frm.Dispose(); }
 		}
 		}
-		void btnDownloaderHelp_Click(object e, EventArgs o)
+		void btnDownloaderHelp_Click(object sender, EventArgs e)
 		{
 			DownloaderHelp dlg = new DownloaderHelp();
 			try
@@ -527,7 +527,7 @@ namespace QualaTra.ValmeDex
 			}
 			finally
 			{
-				if (null != dlg) { ((IDisposable)dlg).Dispose(); }
+				if (null != dlg) { dlg.Dispose(); }
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace QualaTra.ValmeDex
 		this.panel1 = new System.Windows.Forms.Panel();
 		this.btnDownloaderHelp = new System.Windows.Forms.Button();
 		this.btnOffsets = new System.Windows.Forms.Button();
-		this.btnExcelSettings = new System.Windows.Forms.Button();
+		this.btnDownloadSettings = new System.Windows.Forms.Button();
 		this.groupBox1 = new System.Windows.Forms.GroupBox();
 		this.textBox1 = new System.Windows.Forms.TextBox();
 		this.panel700.SuspendLayout();
@@ -697,7 +697,7 @@ namespace QualaTra.ValmeDex
 		// 
 		this.panel1.Controls.Add(this.btnDownloaderHelp);
 		this.panel1.Controls.Add(this.btnOffsets);
-		this.panel1.Controls.Add(this.btnExcelSettings);
+		this.panel1.Controls.Add(this.btnDownloadSettings);
 		this.panel1.Controls.Add(this.btnOK);
 		this.panel1.Controls.Add(this.btnShow);
 		this.panel1.Controls.Add(this.btnCancel);
@@ -731,15 +731,15 @@ namespace QualaTra.ValmeDex
 		this.btnOffsets.UseVisualStyleBackColor = true;
 		this.btnOffsets.Click += new System.EventHandler(this.btnOffsets_Click);
 		// 
-		// btnExcelSettings
+		// btnDownloadSettings
 		// 
-		this.btnExcelSettings.Location = new System.Drawing.Point(199, 0);
-		this.btnExcelSettings.Name = "btnExcelSettings";
-		this.btnExcelSettings.Size = new System.Drawing.Size(116, 23);
-		this.btnExcelSettings.TabIndex = 7;
-		this.btnExcelSettings.Text = StringTable.DownloadSettings;
-		this.btnExcelSettings.UseVisualStyleBackColor = true;
-		this.btnExcelSettings.Click += new System.EventHandler(this.btnExcelSettings_Click);
+		this.btnDownloadSettings.Location = new System.Drawing.Point(199, 0);
+		this.btnDownloadSettings.Name = "btnDownloadSettings";
+		this.btnDownloadSettings.Size = new System.Drawing.Size(116, 23);
+		this.btnDownloadSettings.TabIndex = 7;
+		this.btnDownloadSettings.Text = StringTable.DownloadSettings;
+		this.btnDownloadSettings.UseVisualStyleBackColor = true;
+		this.btnDownloadSettings.Click += new System.EventHandler(this.btnDownloadSettings_Click);
 		// 
 		// groupBox1
 		// 
