@@ -31,8 +31,8 @@ namespace QualaTra.ValmeDex
 		IContainer components;
 		Button btnDetectionTest;
 		SourceGrid.Grid grdUrls;
-		TableLayoutPanel panel700;
-		HeaderToolStrip toolStrip700;
+		TableLayoutPanel panelUrls;
+		HeaderToolStrip toolStripUrls;
 		ToolStripLabel toolStripLabel2;
 		ToolStripSeparator toolStripSeparator1;
 		ToolStripButton toolStripSignalAddUrl;
@@ -545,8 +545,8 @@ namespace QualaTra.ValmeDex
 		ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UpdateDownloadItem));
 		this.btnDetectionTest = new System.Windows.Forms.Button();
 		this.grdUrls = new SourceGrid.Grid();
-		this.panel700 = new System.Windows.Forms.TableLayoutPanel();
-		this.toolStrip700 = new HeaderToolStrip();
+		this.panelUrls = new System.Windows.Forms.TableLayoutPanel();
+		this.toolStripUrls = new HeaderToolStrip();
 		this.toolStripLabel2 = new System.Windows.Forms.ToolStripLabel();
 		this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 		this.toolStripSignalAddUrl = new System.Windows.Forms.ToolStripButton();
@@ -560,8 +560,8 @@ namespace QualaTra.ValmeDex
 		this.btnDownloadSettings = new System.Windows.Forms.Button();
 		this.groupBox1 = new System.Windows.Forms.GroupBox();
 		this.textBox1 = new System.Windows.Forms.TextBox();
-		this.panel700.SuspendLayout();
-		this.toolStrip700.SuspendLayout();
+		this.panelUrls.SuspendLayout();
+		this.toolStripUrls.SuspendLayout();
 		this.tableLayoutPanel1.SuspendLayout();
 		this.panel1.SuspendLayout();
 		this.groupBox1.SuspendLayout();
@@ -590,33 +590,33 @@ namespace QualaTra.ValmeDex
 		this.grdUrls.TabStop = true;
 		this.grdUrls.ToolTipText = string.Empty;
 		// 
-		// panel700
+		// panelUrls
 		// 
-		this.panel700.ColumnCount = 1;
-		this.panel700.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-		this.panel700.Controls.Add(this.grdUrls, 0, 1);
-		this.panel700.Controls.Add(this.toolStrip700, 0, 0);
-		this.panel700.Dock = System.Windows.Forms.DockStyle.Fill;
-		this.panel700.Location = new System.Drawing.Point(3, 3);
-		this.panel700.Name = "panel700";
-		this.panel700.RowCount = 2;
-		this.panel700.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 23F));
-		this.panel700.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
-		this.panel700.Size = new System.Drawing.Size(993, 220);
-		this.panel700.TabIndex = 3;
+		this.panelUrls.ColumnCount = 1;
+		this.panelUrls.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+		this.panelUrls.Controls.Add(this.grdUrls, 0, 1);
+		this.panelUrls.Controls.Add(this.toolStripUrls, 0, 0);
+		this.panelUrls.Dock = System.Windows.Forms.DockStyle.Fill;
+		this.panelUrls.Location = new System.Drawing.Point(3, 3);
+		this.panelUrls.Name = "panelUrls";
+		this.panelUrls.RowCount = 2;
+		this.panelUrls.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 23F));
+		this.panelUrls.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+		this.panelUrls.Size = new System.Drawing.Size(993, 220);
+		this.panelUrls.TabIndex = 3;
 		// 
-		// toolStrip700
+		// toolStripUrls
 		// 
-		this.toolStrip700.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
-		this.toolStrip700.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+		this.toolStripUrls.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+		this.toolStripUrls.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 		this.toolStripLabel2,
 		this.toolStripSeparator1,
 		this.toolStripSignalAddUrl});
-		this.toolStrip700.Location = new System.Drawing.Point(0, 0);
-		this.toolStrip700.Name = "toolStrip700";
-		this.toolStrip700.Size = new System.Drawing.Size(993, 23);
-		this.toolStrip700.TabIndex = 3;
-		this.toolStrip700.Text = "toolStrip700";
+		this.toolStripUrls.Location = new System.Drawing.Point(0, 0);
+		this.toolStripUrls.Name = "toolStripUrls";
+		this.toolStripUrls.Size = new System.Drawing.Size(993, 23);
+		this.toolStripUrls.TabIndex = 3;
+		this.toolStripUrls.Text = "toolStripUrls";
 		// 
 		// toolStripLabel2
 		// 
@@ -680,7 +680,7 @@ namespace QualaTra.ValmeDex
 		// 
 		this.tableLayoutPanel1.ColumnCount = 1;
 		this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-		this.tableLayoutPanel1.Controls.Add(this.panel700, 0, 0);
+		this.tableLayoutPanel1.Controls.Add(this.panelUrls, 0, 0);
 		this.tableLayoutPanel1.Controls.Add(this.panel1, 0, 2);
 		this.tableLayoutPanel1.Controls.Add(this.groupBox1, 0, 1);
 		this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -774,10 +774,10 @@ namespace QualaTra.ValmeDex
 		this.MinimumSize = new System.Drawing.Size(881, 390);
 		this.Name = "UpdateDownloadItem";
 		this.Text = StringTable.UpdateDownloadItem;
-		this.panel700.ResumeLayout(false);
-		this.panel700.PerformLayout();
-		this.toolStrip700.ResumeLayout(false);
-		this.toolStrip700.PerformLayout();
+		this.panelUrls.ResumeLayout(false);
+		this.panelUrls.PerformLayout();
+		this.toolStripUrls.ResumeLayout(false);
+		this.toolStripUrls.PerformLayout();
 		this.tableLayoutPanel1.ResumeLayout(false);
 		this.panel1.ResumeLayout(false);
 		this.groupBox1.ResumeLayout(false);
