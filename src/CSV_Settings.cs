@@ -465,7 +465,7 @@ public class CSV_Settings : Form
       }
     }
 
-    private ErrowBrowsingResponse OnErrorBrowsingPage(UrlStep step, string message, string url, object state, bool lastTry)
+    private ErrorBrowsingResponse OnErrorBrowsingPage(UrlStep step, string message, string url, object state, bool lastTry)
     {
       try
       {
@@ -473,7 +473,7 @@ public class CSV_Settings : Form
         {
           this.worker._StopDownload();
           this.labelStatus.Text = "Error while fetching : " + url;
-          return ErrowBrowsingResponse.Stop;
+          return ErrorBrowsingResponse.Stop;
         }
         if (!this.InvokeRequired)
         {
@@ -482,29 +482,29 @@ public class CSV_Settings : Form
           if (this.retryCount < this.maxRetries)
           {
             ++this.retryCount;
-            return ErrowBrowsingResponse.Retry;
+            return ErrorBrowsingResponse.Retry;
           }
           this.labelStatus.Text = "Error while fetching : " + url;
-          return ErrowBrowsingResponse.Stop;
+          return ErrorBrowsingResponse.Stop;
         }
         // When called off the UI thread, the handler calls itself again through Invoke so the
         // retry counter and label are only touched on the UI thread. The returned response comes
         // back through Invoke.
-        return (ErrowBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, message, url, state, lastTry);
+        return (ErrorBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, message, url, state, lastTry);
       }
       catch (ObjectDisposedException ex)
       {
-        return ErrowBrowsingResponse.Stop;
+        return ErrorBrowsingResponse.Stop;
       }
       catch (WebException ex)
       {
         this.labelStatus.Text = ex.Message;
-        return ErrowBrowsingResponse.Stop;
+        return ErrorBrowsingResponse.Stop;
       }
       catch (Exception ex)
       {
         General.WriteException(LogLevel.Programming, ex);
-        return ErrowBrowsingResponse.Stop;
+        return ErrorBrowsingResponse.Stop;
       }
     }
 

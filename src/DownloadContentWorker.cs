@@ -887,13 +887,13 @@ namespace QualaTra.ValmeDex
                     // The handler's answer decides the result: Continue counts as success, Retry
                     // recurses with isRetry set, and Stop or any other answer fails. Each retry
                     // adds a stack frame.
-                    ErrowBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
+                    ErrorBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
                     {
-                        if (r == ErrowBrowsingResponse.Continue)
+                        if (r == ErrorBrowsingResponse.Continue)
                             return true;
-                        if (r == ErrowBrowsingResponse.Stop)
+                        if (r == ErrorBrowsingResponse.Stop)
                             return false;
-                        if (r == ErrowBrowsingResponse.Retry)
+                        if (r == ErrorBrowsingResponse.Retry)
                             return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                         return false;
                     }
@@ -902,12 +902,12 @@ namespace QualaTra.ValmeDex
                 {
                     General.WriteLine(LogType.Always, LogLevel.Error, c.ToString());
 
-                    ErrowBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
-                    if (r1 == ErrowBrowsingResponse.Continue)
+                    ErrorBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
+                    if (r1 == ErrorBrowsingResponse.Continue)
                         return true;
-                    if (r1 == ErrowBrowsingResponse.Stop)
+                    if (r1 == ErrorBrowsingResponse.Stop)
                         return false;
-                    if (r1 == ErrowBrowsingResponse.Retry)
+                    if (r1 == ErrorBrowsingResponse.Retry)
                         return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                     return false;
                 }

@@ -122,7 +122,7 @@ namespace QualaTra.ValmeDex
         /// keeps the order. Example: on [A, C], searching B gives -2 and B is inserted at 1. Every
         /// error asks the worker to continue, so one bad symbol never ends the run.
         /// </summary>
-        private ErrowBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
+        private ErrorBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
         {
             if (tag is string)
             {
@@ -132,7 +132,7 @@ namespace QualaTra.ValmeDex
                     this.m_errorUrls.Insert(~id, symbol);
             }
 
-            return ErrowBrowsingResponse.Continue;
+            return ErrorBrowsingResponse.Continue;
         }
 
         private void oScript_BrowsingPageStarted(UrlStep urlStep, string downUrl, string completeUrl, string symbol, DateTime currentDate, double percentage, string additionalError, bool allRetryHaveFailed, object tag)

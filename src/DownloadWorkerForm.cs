@@ -223,14 +223,14 @@ namespace QualaTra.ValmeDex
         /// counter is never reset; the next error after that stops the run. Any exception also
         /// returns Stop.
         /// </summary>
-        private ErrowBrowsingResponse DownloadWorkerForm_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
+        private ErrorBrowsingResponse DownloadWorkerForm_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
         {
             try
             {
                 if (this.IsDisposed == true)
                 {
                     this.m_DownloadWorker._StopDownload();
-                    return ErrowBrowsingResponse.Stop;
+                    return ErrorBrowsingResponse.Stop;
                 }
                 else
                 {
@@ -239,30 +239,30 @@ namespace QualaTra.ValmeDex
                         if (this.m_nNumberOfTries < m_numberOfTriesAllowed)
                         {
                             this.m_nNumberOfTries++;
-                            return ErrowBrowsingResponse.Retry;
+                            return ErrorBrowsingResponse.Retry;
                         }
                         else
                         {
                             this.oScript_Stopped();
 
-                            return ErrowBrowsingResponse.Stop;
+                            return ErrorBrowsingResponse.Stop;
                         }
                     }
                     else
                     {
                         // Invoke blocks until the UI thread decides, so the worker waits for this
                         // answer.
-                        return (ErrowBrowsingResponse)this.Invoke(new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage), new object[] { urlStep, url, content, tag, allRetryHaveFailed });
+                        return (ErrorBrowsingResponse)this.Invoke(new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage), new object[] { urlStep, url, content, tag, allRetryHaveFailed });
                     }
                 }
             }
             catch (ObjectDisposedException)
             {
-                return ErrowBrowsingResponse.Stop;
+                return ErrorBrowsingResponse.Stop;
             }
             catch (Exception)
             {
-                return ErrowBrowsingResponse.Stop;
+                return ErrorBrowsingResponse.Stop;
             }
         }
 

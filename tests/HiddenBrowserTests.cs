@@ -68,7 +68,7 @@ namespace ValmeDex.Tests
                 DownloadContentWorker worker = new DownloadContentWorker();
                 worker.BrowsingPageInfo += (step, message, tag) => { lock (messages) messages.Add(step.SymbolField + ": " + message); };
                 worker.BrowsingPageComplete += (step, content, url, ticker, date, progress, message, isLast, tag) => { lock (contents) contents[ticker] = content; };
-                worker.ErrorBrowsingPage += (step, message, url, tag, retry) => ErrowBrowsingResponse.Continue;
+                worker.ErrorBrowsingPage += (step, message, url, tag, retry) => ErrorBrowsingResponse.Continue;
                 worker.SendEnd += () => done = true;
                 worker.Stopped += () => done = true;
                 worker.Init(item, null);

@@ -3,7 +3,7 @@ namespace QualaTra.ValmeDex
 	/// <summary>
 	/// Retry repeats the failed page; Stop ends the whole run.
 	/// </summary>
-	public enum ErrowBrowsingResponse
+	public enum ErrorBrowsingResponse
 	{
 		Continue,
 		Stop,
