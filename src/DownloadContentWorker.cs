@@ -218,10 +218,10 @@ namespace QualaTra.ValmeDex
         /// <param name="message"></param>
         /// <param name="completeUrl"></param>
         /// <param name="tag"></param>
-        public void CallBrowsingError(UrlStep urlStep, string message, string completeUrl, object tag, bool uncheck)
+        public void CallBrowsingError(UrlStep urlStep, string message, string completeUrl, object tag, bool tryAgain)
         {
             if (ErrorBrowsingPage != null)
-                ErrorBrowsingPage(urlStep, message, completeUrl, tag, uncheck);
+                ErrorBrowsingPage(urlStep, message, completeUrl, tag, tryAgain);
         }
         #endregion
 

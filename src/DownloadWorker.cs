@@ -122,7 +122,7 @@ namespace QualaTra.ValmeDex
         /// keeps the order. Example: on [A, C], searching B gives -2 and B is inserted at 1. Every
         /// error asks the worker to continue, so one bad symbol never ends the run.
         /// </summary>
-        private ErrorBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
+        private ErrorBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string message, string completeUrl, object tag, bool tryAgain)
         {
             if (tag is string)
             {

@@ -223,7 +223,7 @@ namespace QualaTra.ValmeDex
         /// counter is never reset; the next error after that stops the run. Any exception also
         /// returns Stop.
         /// </summary>
-        private ErrorBrowsingResponse DownloadWorkerForm_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
+        private ErrorBrowsingResponse DownloadWorkerForm_ErrorBrowsingPage(UrlStep urlStep, string message, string completeUrl, object tag, bool tryAgain)
         {
             try
             {
@@ -252,7 +252,7 @@ namespace QualaTra.ValmeDex
                     {
                         // Invoke blocks until the UI thread decides, so the worker waits for this
                         // answer.
-                        return (ErrorBrowsingResponse)this.Invoke(new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage), new object[] { urlStep, url, content, tag, allRetryHaveFailed });
+                        return (ErrorBrowsingResponse)this.Invoke(new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage), new object[] { urlStep, message, completeUrl, tag, tryAgain });
                     }
                 }
             }
