@@ -59,8 +59,8 @@ namespace QualaTra.ValmeDex
             this.m_DownloadWorkerForm = new DownloadContentWorker();
             
             this.m_DownloadWorkerForm.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
-            this.m_DownloadWorkerForm.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageComplete(url, string.Empty);
-            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageStarted);
+            this.m_DownloadWorkerForm.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageStarted(url, string.Empty);
+            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageComplete);
             this.m_DownloadWorkerForm.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
             this.m_DownloadWorkerForm.SendEnd               += new SendEnd              (Result_SendEnd);
             this.m_DownloadWorkerForm.SendError             += (url, error) => oScript_SendError(null, url, false, null);
@@ -112,7 +112,7 @@ namespace QualaTra.ValmeDex
                 this.m_Completed(false);
         }
 
-        private void oScript_BrowsingPageComplete(string url, string content)
+        private void oScript_BrowsingPageStarted(string url, string content)
         {
         }
 
@@ -135,17 +135,17 @@ namespace QualaTra.ValmeDex
             return ErrorBrowsingResponse.Continue;
         }
 
-        private void oScript_BrowsingPageStarted(UrlStep urlStep, string downUrl, string completeUrl, string symbol, DateTime currentDate, double percentage, string additionalError, bool allRetryHaveFailed, object tag)
+        private void oScript_BrowsingPageComplete(UrlStep urlStep, string content, string completeUrl, string symbol, DateTime currentDate, double percentage, string progressMessage, bool isLastURL, object tag)
         {
             // View transformations
-            if (string.IsNullOrEmpty(additionalError))
+            if (string.IsNullOrEmpty(progressMessage))
                 this.m_View.UpdateStatus(null, "Downloading " + symbol, percentage, false);
             else
-                this.m_View.UpdateStatus(null, "Downloading " + symbol + " Waiting " + additionalError + " second/s...", percentage, false);
+                this.m_View.UpdateStatus(null, "Downloading " + symbol + " Waiting " + progressMessage + " second/s...", percentage, false);
 
             
             // Code to manipulate and export the data
-            ParseContent(urlStep, downUrl, this.m_DownloadItem, this.m_DownloadNotification, completeUrl, symbol, currentDate);
+            ParseContent(urlStep, content, this.m_DownloadItem, this.m_DownloadNotification, completeUrl, symbol, currentDate);
         }
 
         private void oScript_SendError(UrlStep urlStep, string downUrl, bool allRetryHaveFailed, object tag)

@@ -58,11 +58,11 @@ namespace QualaTra.ValmeDex
 
             this.m_DownloadWorker = new DownloadContentWorker();
             
-            this.m_DownloadWorker.BrowsingPageStarted += new BrowsingPageStarted(DownloadWorkerForm_SendError);
-            this.m_DownloadWorker.BrowsingPageComplete += new BrowsingPageComplete(DownloadWorkerForm_SendPageInfo);
+            this.m_DownloadWorker.BrowsingPageStarted += new BrowsingPageStarted(DownloadWorkerForm_BrowsingPageStarted);
+            this.m_DownloadWorker.BrowsingPageComplete += new BrowsingPageComplete(DownloadWorkerForm_BrowsingPageComplete);
             this.m_DownloadWorker.ErrorBrowsingPage += new ErrorBrowsingPage(DownloadWorkerForm_ErrorBrowsingPage);
             this.m_DownloadWorker.Stopped += new Stopped(DownloadWorkerForm_Stopped);
-            this.m_DownloadWorker.SendError += new SendError(DownloadWorkerForm_BrowsingPageStarted);
+            this.m_DownloadWorker.SendError += new SendError(DownloadWorkerForm_SendError);
             this.m_DownloadWorker.SendEnd += new SendEnd(DownloadWorkerForm_SendEnd);
             
             this.m_DownloadWorker.Init(this.m_DownloadItem, null);
@@ -92,14 +92,14 @@ namespace QualaTra.ValmeDex
             }
         }
 
-        private void DownloadWorkerForm_BrowsingPageStarted(string e, string content)
+        private void DownloadWorkerForm_SendError(string url, string error)
         {
             // Raised on a download thread: the controls are set on the UI thread.
             if (this.InvokeRequired == true)
             {
                 try
                 {
-                    this.Invoke(new SendError(DownloadWorkerForm_BrowsingPageStarted), new object[] { e, content });
+                    this.Invoke(new SendError(DownloadWorkerForm_SendError), new object[] { url, error });
                 }
                 catch (InvalidOperationException)
                 {
@@ -142,7 +142,7 @@ namespace QualaTra.ValmeDex
             }
         }
 
-        private void DownloadWorkerForm_SendError(UrlStep urlStep, string url, bool allRetryHaveFailed, object tag)
+        private void DownloadWorkerForm_BrowsingPageStarted(UrlStep urlStep, string url, bool isRetry, object tag)
         {
             if (this.IsDisposed)
             {
@@ -156,14 +156,14 @@ namespace QualaTra.ValmeDex
                     {
                         this.Invoke(new MethodInvoker(delegate
                         {
-                            // The retry prefix is shown only after all retries have failed; it
+                            // The retry prefix is shown only when this start is a retry; it
                             // uses the form-wide try counter, not a count for this URL.
-                            this.label1.Text = (allRetryHaveFailed == true ? Ids.Retry + " " + this.m_nNumberOfTries.ToString() + ": 0 " : string.Empty) + Ids.DownloadingNext + " " + url + Environment.NewLine + DownloadWorkerForm_WriteNotifications(urlStep);
+                            this.label1.Text = (isRetry == true ? Ids.Retry + " " + this.m_nNumberOfTries.ToString() + ": 0 " : string.Empty) + Ids.DownloadingNext + " " + url + Environment.NewLine + DownloadWorkerForm_WriteNotifications(urlStep);
                         }));
                     }
                     else
                     {
-                        this.label1.Text = (allRetryHaveFailed == true ? Ids.Retry + " " + this.m_nNumberOfTries.ToString() + ": 0 " : string.Empty) + Ids.DownloadingNext + " " + url + Environment.NewLine + DownloadWorkerForm_WriteNotifications(urlStep);
+                        this.label1.Text = (isRetry == true ? Ids.Retry + " " + this.m_nNumberOfTries.ToString() + ": 0 " : string.Empty) + Ids.DownloadingNext + " " + url + Environment.NewLine + DownloadWorkerForm_WriteNotifications(urlStep);
                     }
                 }
                 catch (InvalidOperationException)
@@ -195,7 +195,7 @@ namespace QualaTra.ValmeDex
         /// Only passes the call to the UI thread through Invoke; once it is on the UI thread it
         /// does nothing.
         /// </summary>
-        private void DownloadWorkerForm_SendPageInfo(UrlStep urlStep, string downUrl, string completeUrl, string symbol, DateTime currentDate, double percentage, string additionalError, bool allRetryHaveFailed, object tag)
+        private void DownloadWorkerForm_BrowsingPageComplete(UrlStep urlStep, string content, string completeUrl, string symbol, DateTime currentDate, double percentage, string progressMessage, bool isLastURL, object tag)
         {
             if (this.IsDisposed)
             {
@@ -207,7 +207,7 @@ namespace QualaTra.ValmeDex
                 {
                     if (this.InvokeRequired == true)
                     {
-                        this.Invoke(new BrowsingPageComplete(DownloadWorkerForm_SendPageInfo), new object[] { urlStep, downUrl, completeUrl, symbol, currentDate, percentage, additionalError, allRetryHaveFailed, tag });
+                        this.Invoke(new BrowsingPageComplete(DownloadWorkerForm_BrowsingPageComplete), new object[] { urlStep, content, completeUrl, symbol, currentDate, percentage, progressMessage, isLastURL, tag });
                     }
                 }
                 catch (InvalidOperationException)
@@ -271,7 +271,7 @@ namespace QualaTra.ValmeDex
             this.label1.Text = "Error occurred...";
         }
 
-        private void m_Request_Click(object sender, EventArgs e)
+        private void m_Finish_Click(object sender, EventArgs e)
         {
             // The button first reads Apply; the first click turns it into OK without closing, and
             // a click on OK closes the form.
@@ -348,7 +348,7 @@ namespace QualaTra.ValmeDex
             this.m_Finish.TabIndex = 3;
             this.m_Finish.Text = Ids.Apply;
             this.m_Finish.UseVisualStyleBackColor = true;
-            this.m_Finish.Click += new System.EventHandler(this.m_Request_Click);
+            this.m_Finish.Click += new System.EventHandler(this.m_Finish_Click);
             // 
             // DownloadWorkerForm
             // 
