@@ -17,9 +17,9 @@ namespace QualaTra.ValmeDex
         private DownloadWorkerCompleted m_Completed 		    = null;
         private IDownloadView           m_View                  = null;
         private DownloadItem            m_DownloadItem          = null;
-        private DownloadContentWorker         m_DownloadWorkerForm    = null;
+        private DownloadContentWorker   m_ContentWorker         = null;
         private NotificationClass       m_DownloadNotification = new NotificationClass();
-        private List<string>            m_errorUrls             = new List<string>();
+        private List<string>            m_errorSymbols          = new List<string>();
 	
 		public DownloadWorker()
 		{
@@ -34,7 +34,7 @@ namespace QualaTra.ValmeDex
 
         public List<string> ErrorSymbols
         {
-            get { return this.m_errorUrls; }
+            get { return this.m_errorSymbols; }
         }
 
         /// <summary>
@@ -56,21 +56,21 @@ namespace QualaTra.ValmeDex
             // Need to set download execution date(s) to now
             item.LastDownloadExecutionDate = DateTime.Now;
 
-            this.m_DownloadWorkerForm = new DownloadContentWorker();
+            this.m_ContentWorker = new DownloadContentWorker();
             
-            this.m_DownloadWorkerForm.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
-            this.m_DownloadWorkerForm.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageStarted(url, string.Empty);
-            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageComplete);
-            this.m_DownloadWorkerForm.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
-            this.m_DownloadWorkerForm.SendEnd               += new SendEnd              (Result_SendEnd);
-            this.m_DownloadWorkerForm.SendError             += (url, error) => oScript_SendError(null, url, false, null);
-            this.m_DownloadWorkerForm.Stopped               += new Stopped              (Result_SendStopped);
+            this.m_ContentWorker.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
+            this.m_ContentWorker.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageStarted(url, string.Empty);
+            this.m_ContentWorker.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageComplete);
+            this.m_ContentWorker.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
+            this.m_ContentWorker.SendEnd               += new SendEnd              (Result_SendEnd);
+            this.m_ContentWorker.SendError             += (url, error) => oScript_SendError(null, url, false, null);
+            this.m_ContentWorker.Stopped               += new Stopped              (Result_SendStopped);
             
-            this.m_DownloadWorkerForm.Init(item, null);
+            this.m_ContentWorker.Init(item, null);
 
             // At least one thread is always used, even when the setting is zero or negative.
-            this.m_DownloadWorkerForm.MaximumDownloadThread = Math.Max(1, item.Settings.DefaultNbThreads);
-            this.m_DownloadWorkerForm.Start(filesToDL);
+            this.m_ContentWorker.MaximumDownloadThread = Math.Max(1, item.Settings.DefaultNbThreads);
+            this.m_ContentWorker.Start(filesToDL);
 
             // The status is reset only after Start returns, so a status sent during Start can be
             // replaced by this one.
@@ -84,8 +84,8 @@ namespace QualaTra.ValmeDex
 
 		public void Stop()
 		{
-            if (this.m_DownloadWorkerForm != null)
-                this.m_DownloadWorkerForm._StopDownload();
+            if (this.m_ContentWorker != null)
+                this.m_ContentWorker._StopDownload();
 		}
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace QualaTra.ValmeDex
             if (tag is string)
             {
                 string symbol = (string)tag;
-                int id = this.m_errorUrls.BinarySearch(symbol);
+                int id = this.m_errorSymbols.BinarySearch(symbol);
                 if (id < 0)
-                    this.m_errorUrls.Insert(~id, symbol);
+                    this.m_errorSymbols.Insert(~id, symbol);
             }
 
             return ErrorBrowsingResponse.Continue;
