@@ -219,47 +219,47 @@ namespace QualaTra.ValmeDex
                 content_settings.RemoveOldData = item.Settings.Remove;
                 ParserClass parser = new ParserClass(content_settings);
 
-                List<FileParserDetails> fpds = new List<FileParserDetails>();
-                fpds.Add(new FileParserDetails(symbol, currentDate, completeUrl, content.Split('\n')));
-                PrimaryParserReport parserReport = parser.PreParse(fpds, long.MaxValue);
+                List<FileParserDetails> fileDetails = new List<FileParserDetails>();
+                fileDetails.Add(new FileParserDetails(symbol, currentDate, completeUrl, content.Split('\n')));
+                PrimaryParserReport parserReport = parser.PreParse(fileDetails, long.MaxValue);
                 return parserReport;
             }
             return null;
         }
 
         /// <summary>
-        /// Links the item to each table named by the host lists. Table names are trimmed and
+        /// Links the item to each table named by FieldsControl.GetFields. Table names are trimmed and
         /// upper-cased before comparing. Only actions other than the three database-conflict modes
         /// count: the CSV filter action sets addCsvExcelFilter, and any other action marks the
         /// table for export.
         /// </summary>
         public static void AssociateDownloader(DownloadItem item)
         {
-            bool setCsvFilter;
-            DatabaseHeader network;
+            bool hasCsvFile;
+            DatabaseHeader databaseHeader;
 
             bool hasIntradayFilesToExport;
             string tableName;
             bool addCsvExcelFilter;
-            bool hosts;
+            bool hasTimeFrame;
 
-            Dictionary<string, List<string>> lists = FieldsControl.GetFields(item, out hosts);
-            setCsvFilter = item.HasCsvFile();
+            Dictionary<string, List<string>> lists = FieldsControl.GetFields(item, out hasTimeFrame);
+            hasCsvFile = item.HasCsvFile();
 
-            foreach (string connectedSymbol in lists.Keys)
+            foreach (string databaseName in lists.Keys)
             {
-                tableName = connectedSymbol.Trim().ToUpperInvariant();
-                List<string> actions = lists[connectedSymbol];
+                tableName = databaseName.Trim().ToUpperInvariant();
+                List<string> actions = lists[databaseName];
 
                 hasIntradayFilesToExport = false;
                 addCsvExcelFilter = false;
-                foreach (string re in actions)
+                foreach (string action in actions)
                 {
-                    if (string.Compare(re.Trim(), "Remove old data and import data in database", StringComparison.InvariantCultureIgnoreCase) != 0 &&
-                        string.Compare(re.Trim(), "Replace conflict in database using new data", StringComparison.InvariantCultureIgnoreCase) != 0 &&
-                        string.Compare(re.Trim(), "Skip conflict in database", StringComparison.InvariantCultureIgnoreCase) != 0)
+                    if (string.Compare(action.Trim(), "Remove old data and import data in database", StringComparison.InvariantCultureIgnoreCase) != 0 &&
+                        string.Compare(action.Trim(), "Replace conflict in database using new data", StringComparison.InvariantCultureIgnoreCase) != 0 &&
+                        string.Compare(action.Trim(), "Skip conflict in database", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
-                        if (string.Compare(re.Trim(), "Add CSV " + QualaTra.Language.Ids.ExcelConverterTitle + " Filter", StringComparison.InvariantCultureIgnoreCase) == 0)
+                        if (string.Compare(action.Trim(), "Add CSV " + QualaTra.Language.Ids.ExcelConverterTitle + " Filter", StringComparison.InvariantCultureIgnoreCase) == 0)
                             addCsvExcelFilter = true;
                         else
                             hasIntradayFilesToExport = true;
@@ -273,11 +273,10 @@ namespace QualaTra.ValmeDex
                     // item takes priority over the CSV filter action in every branch.
                     if (tableName == QualaTra.Language.Ids.DownloadQuotes.ToUpperInvariant())
                     {
-                        DownloadItem azDownloadItem = item;
                         bool hasDates = false;
-                        foreach (UrlStep us in azDownloadItem.UrlSteps)
+                        foreach (UrlStep step in item.UrlSteps)
                         {
-                            if (azDownloadItem.Settings.ForceDisplayStartAndEndDatesControl || us.IsContainingStartDate || us.IsContainingEndDate)
+                            if (item.Settings.ForceDisplayStartAndEndDatesControl || step.IsContainingStartDate || step.IsContainingEndDate)
                             {
                                 hasDates = true;
                                 break;
@@ -285,9 +284,9 @@ namespace QualaTra.ValmeDex
                         }
                         if (hasDates)
                         {
-                            if (hosts)
+                            if (hasTimeFrame)
                             {
-                                if (setCsvFilter)
+                                if (hasCsvFile)
                                 {
                                     DataFile.SetData(DataFile.AZDINEXF, item.Directory, true);
                                 }
@@ -296,7 +295,7 @@ namespace QualaTra.ValmeDex
                                     DataFile.SetData(DataFile.AZDICAF, item.Directory, true);
                                 }
                             }
-                            else if (setCsvFilter)
+                            else if (hasCsvFile)
                             {
                                 DataFile.SetData(DataFile.AZDINODA, item.Directory, true);
                             }
@@ -308,18 +307,18 @@ namespace QualaTra.ValmeDex
                     }
                     else
                     {
-                        network = TableDatabase.GetDatabaseHeader(tableName);
-                        if (network != null)
+                        databaseHeader = TableDatabase.GetDatabaseHeader(tableName);
+                        if (databaseHeader != null)
                         {
-                            if (setCsvFilter)
+                            if (hasCsvFile)
                             {
                                 // The link is set by symbol when the item has a CSV file, and as
                                 // the plain association when only the filter action is set.
-                                network.AssociatedDownloadItemBySymbol = item.Directory;
+                                databaseHeader.AssociatedDownloadItemBySymbol = item.Directory;
                             }
                             else if (addCsvExcelFilter)
                             {
-                                network.AssociatedDownloadItem = item.Directory;
+                                databaseHeader.AssociatedDownloadItem = item.Directory;
                             }
                         }
                     }
