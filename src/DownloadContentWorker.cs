@@ -254,11 +254,11 @@ namespace QualaTra.ValmeDex
         /// Valeur2 and recurses with index advanced, so by the time the loop passes the last field
         /// every field holds a chosen value.
         /// </summary>
-        private static void GetItems(ref List<LineItemDownload> list, DownloadItem item, UrlStep item1, string tickerName, int index, ref int executeFromNumber)
+        private static void GetItems(ref List<LineItemDownload> list, DownloadItem item, UrlStep urlStep, string tickerName, int index, ref int executeFromNumber)
         {
             // Steps marked ExecuteURLOnce skip the expansion and produce a single line built from
             // the first element of each field.
-            if (!(item1.ExecuteURLOnce))
+            if (!(urlStep.ExecuteURLOnce))
             {
                 // Stops adding lines once the list passes 100000 entries. Other branches of the
                 // recursion still return normally, so the result is cut short rather than failing.
@@ -266,79 +266,79 @@ namespace QualaTra.ValmeDex
                     return;
 
                 //For Example : META
-                if (item1.ContentType == ContentType.METASTOCK)
+                if (urlStep.ContentType == ContentType.METASTOCK)
                 {
                     executeFromNumber++;
                     return;
                 }
 
-                for (int i = index; i < item1.UrlFields.Count; i++)
+                for (int i = index; i < urlStep.UrlFields.Count; i++)
                 {
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Symbol)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Symbol)
                     {
                         // index is advanced before the recursion so the nested call resumes at the
                         // next field, not at this one.
                         index++;
-                        foreach (string n in item1.UrlFields[i].GetElements(item1))
+                        foreach (string symbol in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            string s = n;
+                            string s = symbol;
                             // When the ticker is known, the URL gets the name variant chosen by
                             // SymbolField. A null or blank name falls back to the raw symbol.
-                            TickerStruct par = TickerManagement.GetTicker(n);
-                            if (par != null && par.Name != null)
+                            TickerStruct ticker = TickerManagement.GetTicker(symbol);
+                            if (ticker != null && ticker.Name != null)
                             {
-                                if (item1.SymbolField == "_TICKERANDNAME_")
-                                    s = par.Name1;
-                                else if (item1.SymbolField == "_TICKERANDNAME2_")
-                                    s = par.Name2;
-                                else if (item1.SymbolField == "_TICKERANDNAME3_")
-                                    s = par.Name3;
+                                if (urlStep.SymbolField == "_TICKERANDNAME_")
+                                    s = ticker.Name1;
+                                else if (urlStep.SymbolField == "_TICKERANDNAME2_")
+                                    s = ticker.Name2;
+                                else if (urlStep.SymbolField == "_TICKERANDNAME3_")
+                                    s = ticker.Name3;
                                 else
-                                    s = par.Name;
+                                    s = ticker.Name;
                                 s = s ?? string.Empty;
                                 if (s.Trim() == string.Empty)
-                                    s = n;
+                                    s = symbol;
                             }
                             else
-                                s = n;
+                                s = symbol;
                             // Valeur2 is shared state on the step's field. It is overwritten per
                             // element and read back when the leaf line snapshots allFields, so the
                             // order of recursion matters.
-                            item1.UrlFields[i].Valeur2 = s;
-                            // The raw symbol n, not the display name s, is passed on as the ticker
+                            urlStep.UrlFields[i].Valeur2 = s;
+                            // The raw symbol, not the display name s, is passed on as the ticker
                             // name of the resulting lines.
-                            GetItems(ref list, item, item1, n, index, ref executeFromNumber);
+                            GetItems(ref list, item, urlStep, symbol, index, ref executeFromNumber);
 
                         }
                         // Returning after the foreach makes the recursive calls the only path that
                         // reaches the leaf, so a field is never bound twice.
                         return;
                     }
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Date)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Date)
                     {
                         index++;
-                        CreateDatesSettings dateSettings = (CreateDatesSettings)item1.UrlFields[i].Data;
-                        foreach (string s in item1.UrlFields[i].GetElements(item1))
+                        CreateDatesSettings dateSettings = (CreateDatesSettings)urlStep.UrlFields[i].Data;
+                        foreach (string s in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            item1.UrlFields[i].Valeur2 = s;
-                            GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                            urlStep.UrlFields[i].Valeur2 = s;
+                            GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                         }
                         return;
                     }
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Custom)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Custom)
                     {
                         index++;
-                        foreach (string content in item1.UrlFields[i].GetElements(item1))
+                        foreach (string content in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            item1.UrlFields[i].Valeur2 = content;
-                            GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                            urlStep.UrlFields[i].Valeur2 = content;
+                            GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                         }
                         return;
                     }
 
                     // User Field
                     index++;
-                    GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                    GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                     return;
                 }
                 // Leaf of the recursion: every field now holds a value. The snapshot copies them,
@@ -346,30 +346,30 @@ namespace QualaTra.ValmeDex
                 executeFromNumber++;
                 // Get all Fields
                 List<String> allFields = new List<String>();
-                foreach (UrlParamInfo field in item1.UrlFields)
+                foreach (UrlParamInfo field in urlStep.UrlFields)
                     allFields.Add(field.Valeur2);
-                LineItemDownload ite = new LineItemDownload(item1, tickerName, allFields, item1.GetDefaultDate());
-                list.Add(ite);
+                LineItemDownload lineItem = new LineItemDownload(urlStep, tickerName, allFields, urlStep.GetDefaultDate());
+                list.Add(lineItem);
             }
             else
             {
                 // Le 22/02/2013 ---------------------------
-                if (item1.ContentType != ContentType.METASTOCK)
+                if (urlStep.ContentType != ContentType.METASTOCK)
                 {
                     List<String> allFields = new List<String>();
                     List<string> liste;
-                    foreach (UrlParamInfo field in item1.UrlFields)
+                    foreach (UrlParamInfo field in urlStep.UrlFields)
                     {
                         // An empty element list falls back to the field's static Valeur, keeping
                         // allFields aligned one-to-one with UrlFields.
-                        liste = field.GetElements(item1);
+                        liste = field.GetElements(urlStep);
                         if (liste.Count > 0)
                             allFields.Add(liste[0]);
                         else
                             allFields.Add(field.Valeur);
                     }
-                    LineItemDownload ite = new LineItemDownload(item1, tickerName, allFields, item1.GetDefaultDate());
-                    list.Add(ite);
+                    LineItemDownload lineItem = new LineItemDownload(urlStep, tickerName, allFields, urlStep.GetDefaultDate());
+                    list.Add(lineItem);
                 }
                 // Le 22/02/2013 ---------------------------
             }
