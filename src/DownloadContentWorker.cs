@@ -595,9 +595,9 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    // Despite its name, hasError stays true on success. Progress advances only
+                    // allSucceeded turns false when a path fails. Progress advances only
                     // when every path succeeded.
-                    bool hasError = true;
+                    bool allSucceeded = true;
                     DateTime tickerDate = GetContent_GetLastDateOfTicker(li.TickerName);
 
                     li.URLPaths.Clear();
@@ -618,7 +618,7 @@ namespace QualaTra.ValmeDex
                         {
                             URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, li.URLPath, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                             if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, false, true, false))
-                                hasError = false;
+                                allSucceeded = false;
                         }
                         else
                         {
@@ -627,16 +627,16 @@ namespace QualaTra.ValmeDex
                             // wording in GetContent and the isLastURL value passed to
                             // BrowsingPageComplete.
                             bool isProgress = li.URLPaths.Count > 1;
-                            foreach (URLPath urlPath1 in li.URLPaths)
+                            foreach (URLPath scriptPath in li.URLPaths)
                             {
-                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, urlPath1, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
+                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, scriptPath, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                                 urlPath = li.UrlStep.PrepareURLPath(urlPath);
                                 if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, isProgress, (i == li.URLPaths.Count - 1), false))
-                                    hasError = false;
+                                    allSucceeded = false;
                                 i++;
                             }
                         }
-                        if (hasError)
+                        if (allSucceeded)
                             lock (_lk) { _compteur++; }
                     }
                 }
@@ -698,19 +698,19 @@ namespace QualaTra.ValmeDex
                         // Intraday database
                         if (string.Compare(storageType, "Intraday Database", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
-                            IntradayDatabaseStorage.IntradayReadSettings r1 = new IntradayDatabaseStorage.IntradayReadSettings(1, true, false);
-                            QuoteStructIntraday s = IntradayDatabaseStorage.ReadIntradayData(tickerName, 18000, DateTime.MinValue, DateTime.MaxValue, r1);
+                            IntradayDatabaseStorage.IntradayReadSettings readSettings = new IntradayDatabaseStorage.IntradayReadSettings(1, true, false);
+                            QuoteStructIntraday quotes = IntradayDatabaseStorage.ReadIntradayData(tickerName, 18000, DateTime.MinValue, DateTime.MaxValue, readSettings);
                             // The intraday and tick branches return the stored date directly, and
                             // an empty result falls through to EndDate.
-                            if (s != null && s.date.Length > 0)
-                                return s.date[s.date.Length - 1];
+                            if (quotes != null && quotes.date.Length > 0)
+                                return quotes.date[quotes.date.Length - 1];
                         }
                         else if (string.Compare(storageType, "Tick Database", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
-                            List<TickData> list1 = TickDatabaseStorage.ReadTickData(tickerName, DateTime.MinValue, DateTime.MaxValue,
+                            List<TickData> ticks = TickDatabaseStorage.ReadTickData(tickerName, DateTime.MinValue, DateTime.MaxValue,
                                 false, true, 0, 1).List;
-                            if (list1 != null && list1.Count > 0)
-                                return list1[list1.Count - 1].Date;
+                            if (ticks != null && ticks.Count > 0)
+                                return ticks[ticks.Count - 1].Date;
                         }
                         else
                         {
@@ -720,9 +720,9 @@ namespace QualaTra.ValmeDex
                             if (tickerData != null)
                             {
                                 tickerData.ImportHistoricalData();
-                                DateTime[] d1 = tickerData.GetTVectorDate();
-                                if (d1.Length > 0)
-                                    tickerDate = d1[d1.Length - 1];
+                                DateTime[] dates = tickerData.GetTVectorDate();
+                                if (dates.Length > 0)
+                                    tickerDate = dates[dates.Length - 1];
                             }
                         }
                     }
@@ -811,11 +811,11 @@ namespace QualaTra.ValmeDex
                         if (_isToClose)
                             return false;
 
-                        string s1 = urlPathStep.Paths[i].URL;
+                        string url = urlPathStep.Paths[i].URL;
                         // Only the containers of the last URL survive the loop; earlier URLs are
                         // requested for their side effects, such as cookies, and as referers.
                         lstContainer.Clear();
-                        CallBrowsingPageStarted(urlStep, s1, isRetry, tag);
+                        CallBrowsingPageStarted(urlStep, url, isRetry, tag);
 
                         string refererUrl = refererURL;
                         // Referer precedence: the per-URL referer, then the caller's referer, then
@@ -826,9 +826,9 @@ namespace QualaTra.ValmeDex
                         if (!string.IsNullOrEmpty(urlPathStep.Paths[i].RefererURL))
                             refererUrl = urlPathStep.Paths[i].RefererURL;
 
-                        prevUrl = s1;
+                        prevUrl = url;
 
-                        lstContainer.AddRange(GetContent(s1, urlPathStep.Paths[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Paths[i].ProgressMessage, tag));
+                        lstContainer.AddRange(GetContent(url, urlPathStep.Paths[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Paths[i].ProgressMessage, tag));
                     }
                 }
 
@@ -837,9 +837,9 @@ namespace QualaTra.ValmeDex
                 {
                     // Only the very last container of the last path is flagged as last, so
                     // listeners finalise exactly once per line.
-                    bool tmpIsLastURL = bIsLastURL && j == lstContainer.Count - 1;
+                    bool isLastURL = bIsLastURL && j == lstContainer.Count - 1;
                     CallBrowsingPageComplete(urlStep, container.Content, container.URLFileName, currentTicker, currentDate,
-                        ((_compteur / _count) * 100), container.ProgressMessage, tmpIsLastURL, tag);
+                        ((_compteur / _count) * 100), container.ProgressMessage, isLastURL, tag);
 
                     j++;
                 }
@@ -887,13 +887,13 @@ namespace QualaTra.ValmeDex
                     // The handler's answer decides the result: Continue counts as success, Retry
                     // recurses with isRetry set, and Stop or any other answer fails. Each retry
                     // adds a stack frame.
-                    ErrorBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
+                    ErrorBrowsingResponse answer = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
                     {
-                        if (r == ErrorBrowsingResponse.Continue)
+                        if (answer == ErrorBrowsingResponse.Continue)
                             return true;
-                        if (r == ErrorBrowsingResponse.Stop)
+                        if (answer == ErrorBrowsingResponse.Stop)
                             return false;
-                        if (r == ErrorBrowsingResponse.Retry)
+                        if (answer == ErrorBrowsingResponse.Retry)
                             return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                         return false;
                     }
@@ -902,12 +902,12 @@ namespace QualaTra.ValmeDex
                 {
                     General.WriteLine(LogType.Always, LogLevel.Error, c.ToString());
 
-                    ErrorBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
-                    if (r1 == ErrorBrowsingResponse.Continue)
+                    ErrorBrowsingResponse answer = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
+                    if (answer == ErrorBrowsingResponse.Continue)
                         return true;
-                    if (r1 == ErrorBrowsingResponse.Stop)
+                    if (answer == ErrorBrowsingResponse.Stop)
                         return false;
-                    if (r1 == ErrorBrowsingResponse.Retry)
+                    if (answer == ErrorBrowsingResponse.Retry)
                         return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                     return false;
                 }
