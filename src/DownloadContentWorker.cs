@@ -73,7 +73,7 @@ namespace QualaTra.ValmeDex
         int _count = 0;
         UrlStep _urlStepToLookFor = null;
         TimeSpan _startTime = new TimeSpan();
-        TimeSpan _refreshData = new TimeSpan();
+        TimeSpan _lastNotificationUpdate = new TimeSpan();
         bool _isPaused = false;
 
         bool _isToClose = false;
@@ -132,8 +132,8 @@ namespace QualaTra.ValmeDex
         /// </summary>
         public TimeSpan LastNotificationUpdate
         {
-            get { return _refreshData; }
-            set { _refreshData = value; }
+            get { return _lastNotificationUpdate; }
+            set { _lastNotificationUpdate = value; }
         }
 
 
@@ -164,7 +164,7 @@ namespace QualaTra.ValmeDex
 
 
             _startTime = DateTime.Now.TimeOfDay;
-            _refreshData = _startTime;
+            _lastNotificationUpdate = _startTime;
         }
 
         #region CallEvents
@@ -919,7 +919,7 @@ namespace QualaTra.ValmeDex
         /// framework types, so it affects every later HttpWebRequest. Returns true only when the
         /// internal field was found and set.
         /// </summary>
-        internal static bool UnlockwithoutSchemeRegistry()
+        internal static bool UnlockUnsafeHeaderParsing()
         {
             Assembly httpRuntime = Assembly.GetAssembly(typeof(System.Net.Configuration.SettingsSection));
             if (httpRuntime != null)
@@ -932,10 +932,10 @@ namespace QualaTra.ValmeDex
                         null, null, new object[] { });
                     if (configContainer != null)
                     {
-                        FieldInfo disableUnsafeHeaderParsing = configContainerType.GetField("useUnsafeHeaderParsing", BindingFlags.NonPublic | BindingFlags.Instance);
-                        if (disableUnsafeHeaderParsing != null)
+                        FieldInfo useUnsafeHeaderParsing = configContainerType.GetField("useUnsafeHeaderParsing", BindingFlags.NonPublic | BindingFlags.Instance);
+                        if (useUnsafeHeaderParsing != null)
                         {
-                            disableUnsafeHeaderParsing.SetValue(configContainer, true);
+                            useUnsafeHeaderParsing.SetValue(configContainer, true);
                             return true;
                         }
                     }
@@ -1234,7 +1234,7 @@ namespace QualaTra.ValmeDex
                     }
                     else
                     {
-                        EncodingRegistryFixer(urlPath);
+                        UriParserFixer(urlPath);
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(urlPath);
 
                         req.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 6.1; Trident/4.0; .NET CLR 1.1.4322; EvlaRia; QualaTrar; http://www.veltelin.com)";
@@ -1429,7 +1429,7 @@ namespace QualaTra.ValmeDex
         /// Ex: http://finance.yahoo.com/d/quotes.csv?s={TICKERLIST}&f=sl1d1t1c1ohgv&e=.csv&a=34
         /// </summary>
         /// <param name="url"></param>
-        void EncodingRegistryFixer(string url)
+        void UriParserFixer(string url)
         {
             if (url != null)
             {

@@ -110,7 +110,7 @@ namespace QualaTra.ValmeDex
 
                 MainScriptVariables.AddMainScriptType(Tr._(0x6c688a1b), Tr._(0x6c68416f), typeof(QSDownloader), false);
                 MainScriptVariables.AddReferencedType(typeof(QSDownloader), false);
-                DownloadContentWorker.UnlockwithoutSchemeRegistry();
+                DownloadContentWorker.UnlockUnsafeHeaderParsing();
                 downaderMenu = new DownloaderMenu(host);
                 downaderMenu.Init();
             }
