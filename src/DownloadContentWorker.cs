@@ -1227,10 +1227,9 @@ namespace QualaTra.ValmeDex
                         req.UseBinary = false;
                         if (_item.Proxies != null && _item.Proxy != "No Proxy")
                         {
-                            WebProxy proxy = new WebProxy(_item.Proxy);
-                            req.Proxy = proxy;
+                            req.Proxy = new WebProxy(_item.Proxy);
                         }
-                        response = (WebResponse)req.GetResponse();
+                        response = req.GetResponse();
                     }
                     else
                     {
@@ -1317,10 +1316,9 @@ namespace QualaTra.ValmeDex
 
                         if (_item.Proxies != null && _item.Proxy != "No Proxy")
                         {
-                            WebProxy proxy = new WebProxy(_item.Proxy);
-                            req.Proxy = proxy;
+                            req.Proxy = new WebProxy(_item.Proxy);
                         }
-                        response = (WebResponse)req.GetResponse();
+                        response = req.GetResponse();
                         HttpWebResponse httpResponse = (HttpWebResponse)response;
 
                         // Every response cookie is forced to path / so that it is sent on all
@@ -1557,9 +1555,7 @@ namespace QualaTra.ValmeDex
             if (step.ContentType == ContentType.ZIP)
             {
                 // Read ZIP file
-                Stream stmMessage = strm;
-
-                byte[] buffer = ReadFullStream(stmMessage);
+                byte[] buffer = ReadFullStream(strm);
                 try
                 {
                     // With a single entry, the container keeps the download's name instead of the
