@@ -970,13 +970,13 @@ namespace QualaTra.ValmeDex
                         {
                             MetaStockRow row = table[i];
                             string line = tickerCode
-                                + separator + row.Day.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Open.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.High.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Low.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Close.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(new System.Globalization.CultureInfo(0x0000007F));
+                                + separator + row.Day.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Open.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.High.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Low.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Close.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(System.Globalization.CultureInfo.InvariantCulture);
                             sb.AppendLine(line);
                         }
 
@@ -999,13 +999,13 @@ namespace QualaTra.ValmeDex
                         {
                             MetaStockRow row = table[i];
                             string line = tickerCode
-                                + separator + row.Day.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Open.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.High.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Low.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Close.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(new System.Globalization.CultureInfo(0x0000007F));
+                                + separator + row.Day.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Open.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.High.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Low.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Close.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(System.Globalization.CultureInfo.InvariantCulture);
                             sb.AppendLine(line);
                         }
 
