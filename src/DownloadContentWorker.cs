@@ -1028,7 +1028,7 @@ namespace QualaTra.ValmeDex
         /// Flattens RSS items into one line each: date, title, description, category and link, then
         /// any other fields in element order. No newline follows the last line.
         /// </summary>
-        public static string GetContentFromRss1(Stream stream, UrlStep urlStep)
+        public static string GetContentFromRss(Stream stream, UrlStep urlStep)
         {
             List<Dictionary<string, string>> list = ReadRssItems(stream);
 
@@ -1096,9 +1096,9 @@ namespace QualaTra.ValmeDex
         /// </summary>
         public static List<Dictionary<string, string>> ReadRssItems(Stream stream)
         {
-            Dictionary<string, string> m = null;
+            Dictionary<string, string> item = null;
             Dictionary<string, int> fieldsNumber = new Dictionary<string, int>();
-            List<Dictionary<string, string>> d = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
 
             using (XmlReader reader = XmlReader.Create(stream))
             {
@@ -1109,12 +1109,12 @@ namespace QualaTra.ValmeDex
                         string fullName = reader.Name.Trim().ToLowerInvariant();
                         if (fullName == "item")
                         {
-                            if (m != null)
-                                d.Add(m);
-                            m = new Dictionary<string, string>();
+                            if (item != null)
+                                items.Add(item);
+                            item = new Dictionary<string, string>();
                             fieldsNumber = new Dictionary<string, int>();
                         }
-                        else if (m != null)
+                        else if (item != null)
                         {
                             // Advances to the child text node. An element with no text yields the
                             // next node's value, which may be empty; an empty element such as
@@ -1129,9 +1129,9 @@ namespace QualaTra.ValmeDex
                                 fullName = fullName + "." + fieldsNumber[(fullName)];
                             }
 
-                            if (!m.ContainsKey(fullName))
+                            if (!item.ContainsKey(fullName))
                             {
-                                m.Add(fullName, reader.Value);
+                                item.Add(fullName, reader.Value);
                                 fieldsNumber.Add(fullName, 0);
                             }
                         }
@@ -1139,11 +1139,11 @@ namespace QualaTra.ValmeDex
                 }
                 // The last item is added only when it has fields, while earlier items are added
                 // even if empty.
-                if (m != null && m.Count > 0)
-                    d.Add(m);
+                if (item != null && item.Count > 0)
+                    items.Add(item);
             }
 
-            return d;
+            return items;
         }
 
         /// <summary>
@@ -1338,23 +1338,23 @@ namespace QualaTra.ValmeDex
                                     // Cookies already known by name get their value updated in place.
                                     // New names are collected first and added after the loop, so the
                                     // collection is not changed while it is enumerated.
-                                    List<Cookie> l = new List<Cookie>();
-                                    foreach (Cookie cookie1 in httpResponse.Cookies)
+                                    List<Cookie> newCookies = new List<Cookie>();
+                                    foreach (Cookie responseCookie in httpResponse.Cookies)
                                     {
                                         bool isBreak = false;
-                                        foreach (Cookie cookie2 in _cookies)
+                                        foreach (Cookie knownCookie in _cookies)
                                         {
-                                            if (cookie2.Name == cookie1.Name)
+                                            if (knownCookie.Name == responseCookie.Name)
                                             {
-                                                cookie2.Value = cookie1.Value;
+                                                knownCookie.Value = responseCookie.Value;
                                                 isBreak = true;
                                                 break;
                                             }
                                         }
                                         if (!isBreak)
-                                            l.Add(cookie1);
+                                            newCookies.Add(responseCookie);
                                     }
-                                    foreach (Cookie cookie in l)
+                                    foreach (Cookie cookie in newCookies)
                                         _cookies.Add(cookie);
 
                                 }
@@ -1370,7 +1370,7 @@ namespace QualaTra.ValmeDex
                 {
                     try
                     {
-                        string s = GetContentFromRss1(response == null ? strm : response.GetResponseStream(), urlStep);
+                        string s = GetContentFromRss(response == null ? strm : response.GetResponseStream(), urlStep);
                         lstContainer.Add(new GetContentContainer(s, urlPath, currentTicker));
                         return lstContainer;
                     }
@@ -1566,12 +1566,12 @@ namespace QualaTra.ValmeDex
                         {
                             if (!zipfileentry.IsDirectory)
                             {
-                                string content1 = string.Empty;
-                                byte[] buffer1 = ReadFullStream(zipfileentry.OpenReader());
-                                content1 += Encoding.Default.GetString(buffer1);
-                                content1 += Environment.NewLine;
+                                string entryContent = string.Empty;
+                                byte[] entryBuffer = ReadFullStream(zipfileentry.OpenReader());
+                                entryContent += Encoding.Default.GetString(entryBuffer);
+                                entryContent += Environment.NewLine;
 
-                                lstContainer.Add(new GetContentContainer(content1, zipfile.Count == 1 ? fileName : zipfileentry.FileName, refererURL));
+                                lstContainer.Add(new GetContentContainer(entryContent, zipfile.Count == 1 ? fileName : zipfileentry.FileName, refererURL));
                             }
                         }
                         if (lstContainer.Count > 0)
@@ -1619,11 +1619,11 @@ namespace QualaTra.ValmeDex
                 byte[] buffer = ReadFullStream(strm);
                 File.WriteAllBytes(file, buffer);
 
-                List<KeyValuePair<string, string>> l = ApplicationConversion.ConvertExcelToCSV(file, folder);
+                List<KeyValuePair<string, string>> csvFiles = ApplicationConversion.ConvertExcelToCSV(file, folder);
 
                 // When conversion yields nothing, the raw bytes are returned as text. SendError is
                 // raised only if the temporary file has vanished.
-                if (l == null || l.Count == 0)
+                if (csvFiles == null || csvFiles.Count == 0)
                 {
                     if (File.Exists(file))
                         content = File.ReadAllText(file);
@@ -1638,7 +1638,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    foreach (KeyValuePair<string, string> pair in l)
+                    foreach (KeyValuePair<string, string> pair in csvFiles)
                         lstContainer.Add(new GetContentContainer(pair.Value, fileName + ":" + pair.Key, refererURL));
                     try
                     {
@@ -1707,8 +1707,8 @@ namespace QualaTra.ValmeDex
                                     // Headers.Add, which can throw and is then logged.
                                     break;
                                 case "cookie":
-                                    string[] l = val.Split(';');
-                                    foreach (string cook in l)
+                                    string[] cookies = val.Split(';');
+                                    foreach (string cook in cookies)
                                     {
                                         // The last = splits name from value, so a value containing
                                         // = keeps only its final part.
