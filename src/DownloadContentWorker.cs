@@ -73,7 +73,7 @@ namespace QualaTra.ValmeDex
         int _count = 0;
         UrlStep _urlStepToLookFor = null;
         TimeSpan _startTime = new TimeSpan();
-        TimeSpan _refreshData = new TimeSpan();
+        TimeSpan _lastNotificationUpdate = new TimeSpan();
         bool _isPaused = false;
 
         bool _isToClose = false;
@@ -132,8 +132,8 @@ namespace QualaTra.ValmeDex
         /// </summary>
         public TimeSpan LastNotificationUpdate
         {
-            get { return _refreshData; }
-            set { _refreshData = value; }
+            get { return _lastNotificationUpdate; }
+            set { _lastNotificationUpdate = value; }
         }
 
 
@@ -164,7 +164,7 @@ namespace QualaTra.ValmeDex
 
 
             _startTime = DateTime.Now.TimeOfDay;
-            _refreshData = _startTime;
+            _lastNotificationUpdate = _startTime;
         }
 
         #region CallEvents
@@ -218,10 +218,10 @@ namespace QualaTra.ValmeDex
         /// <param name="message"></param>
         /// <param name="completeUrl"></param>
         /// <param name="tag"></param>
-        public void CallBrowsingError(UrlStep urlStep, string message, string completeUrl, object tag, bool uncheck)
+        public void CallBrowsingError(UrlStep urlStep, string message, string completeUrl, object tag, bool tryAgain)
         {
             if (ErrorBrowsingPage != null)
-                ErrorBrowsingPage(urlStep, message, completeUrl, tag, uncheck);
+                ErrorBrowsingPage(urlStep, message, completeUrl, tag, tryAgain);
         }
         #endregion
 
@@ -254,11 +254,11 @@ namespace QualaTra.ValmeDex
         /// Valeur2 and recurses with index advanced, so by the time the loop passes the last field
         /// every field holds a chosen value.
         /// </summary>
-        private static void GetItems(ref List<LineItemDownload> list, DownloadItem item, UrlStep item1, string tickerName, int index, ref int executeFromNumber)
+        private static void GetItems(ref List<LineItemDownload> list, DownloadItem item, UrlStep urlStep, string tickerName, int index, ref int executeFromNumber)
         {
             // Steps marked ExecuteURLOnce skip the expansion and produce a single line built from
             // the first element of each field.
-            if (!(item1.ExecuteURLOnce))
+            if (!(urlStep.ExecuteURLOnce))
             {
                 // Stops adding lines once the list passes 100000 entries. Other branches of the
                 // recursion still return normally, so the result is cut short rather than failing.
@@ -266,79 +266,79 @@ namespace QualaTra.ValmeDex
                     return;
 
                 //For Example : META
-                if (item1.ContentType == ContentType.METASTOCK)
+                if (urlStep.ContentType == ContentType.METASTOCK)
                 {
                     executeFromNumber++;
                     return;
                 }
 
-                for (int i = index; i < item1.UrlFields.Count; i++)
+                for (int i = index; i < urlStep.UrlFields.Count; i++)
                 {
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Symbol)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Symbol)
                     {
                         // index is advanced before the recursion so the nested call resumes at the
                         // next field, not at this one.
                         index++;
-                        foreach (string n in item1.UrlFields[i].GetElements(item1))
+                        foreach (string symbol in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            string s = n;
+                            string s = symbol;
                             // When the ticker is known, the URL gets the name variant chosen by
                             // SymbolField. A null or blank name falls back to the raw symbol.
-                            TickerStruct par = TickerManagement.GetTicker(n);
-                            if (par != null && par.Name != null)
+                            TickerStruct ticker = TickerManagement.GetTicker(symbol);
+                            if (ticker != null && ticker.Name != null)
                             {
-                                if (item1.SymbolField == "_TICKERANDNAME_")
-                                    s = par.Name1;
-                                else if (item1.SymbolField == "_TICKERANDNAME2_")
-                                    s = par.Name2;
-                                else if (item1.SymbolField == "_TICKERANDNAME3_")
-                                    s = par.Name3;
+                                if (urlStep.SymbolField == "_TICKERANDNAME_")
+                                    s = ticker.Name1;
+                                else if (urlStep.SymbolField == "_TICKERANDNAME2_")
+                                    s = ticker.Name2;
+                                else if (urlStep.SymbolField == "_TICKERANDNAME3_")
+                                    s = ticker.Name3;
                                 else
-                                    s = par.Name;
+                                    s = ticker.Name;
                                 s = s ?? string.Empty;
                                 if (s.Trim() == string.Empty)
-                                    s = n;
+                                    s = symbol;
                             }
                             else
-                                s = n;
+                                s = symbol;
                             // Valeur2 is shared state on the step's field. It is overwritten per
                             // element and read back when the leaf line snapshots allFields, so the
                             // order of recursion matters.
-                            item1.UrlFields[i].Valeur2 = s;
-                            // The raw symbol n, not the display name s, is passed on as the ticker
+                            urlStep.UrlFields[i].Valeur2 = s;
+                            // The raw symbol, not the display name s, is passed on as the ticker
                             // name of the resulting lines.
-                            GetItems(ref list, item, item1, n, index, ref executeFromNumber);
+                            GetItems(ref list, item, urlStep, symbol, index, ref executeFromNumber);
 
                         }
                         // Returning after the foreach makes the recursive calls the only path that
                         // reaches the leaf, so a field is never bound twice.
                         return;
                     }
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Date)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Date)
                     {
                         index++;
-                        CreateDatesSettings dateSettings = (CreateDatesSettings)item1.UrlFields[i].Data;
-                        foreach (string s in item1.UrlFields[i].GetElements(item1))
+                        CreateDatesSettings dateSettings = (CreateDatesSettings)urlStep.UrlFields[i].Data;
+                        foreach (string s in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            item1.UrlFields[i].Valeur2 = s;
-                            GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                            urlStep.UrlFields[i].Valeur2 = s;
+                            GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                         }
                         return;
                     }
-                    if (item1.UrlFields[i].Type == UrlParamInfoType.Custom)
+                    if (urlStep.UrlFields[i].Type == UrlParamInfoType.Custom)
                     {
                         index++;
-                        foreach (string content in item1.UrlFields[i].GetElements(item1))
+                        foreach (string content in urlStep.UrlFields[i].GetElements(urlStep))
                         {
-                            item1.UrlFields[i].Valeur2 = content;
-                            GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                            urlStep.UrlFields[i].Valeur2 = content;
+                            GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                         }
                         return;
                     }
 
                     // User Field
                     index++;
-                    GetItems(ref list, item, item1, tickerName, index, ref executeFromNumber);
+                    GetItems(ref list, item, urlStep, tickerName, index, ref executeFromNumber);
                     return;
                 }
                 // Leaf of the recursion: every field now holds a value. The snapshot copies them,
@@ -346,30 +346,30 @@ namespace QualaTra.ValmeDex
                 executeFromNumber++;
                 // Get all Fields
                 List<String> allFields = new List<String>();
-                foreach (UrlParamInfo field in item1.UrlFields)
+                foreach (UrlParamInfo field in urlStep.UrlFields)
                     allFields.Add(field.Valeur2);
-                LineItemDownload ite = new LineItemDownload(item1, tickerName, allFields, item1.GetDefaultDate());
-                list.Add(ite);
+                LineItemDownload lineItem = new LineItemDownload(urlStep, tickerName, allFields, urlStep.GetDefaultDate());
+                list.Add(lineItem);
             }
             else
             {
                 // Le 22/02/2013 ---------------------------
-                if (item1.ContentType != ContentType.METASTOCK)
+                if (urlStep.ContentType != ContentType.METASTOCK)
                 {
                     List<String> allFields = new List<String>();
                     List<string> liste;
-                    foreach (UrlParamInfo field in item1.UrlFields)
+                    foreach (UrlParamInfo field in urlStep.UrlFields)
                     {
                         // An empty element list falls back to the field's static Valeur, keeping
                         // allFields aligned one-to-one with UrlFields.
-                        liste = field.GetElements(item1);
+                        liste = field.GetElements(urlStep);
                         if (liste.Count > 0)
                             allFields.Add(liste[0]);
                         else
                             allFields.Add(field.Valeur);
                     }
-                    LineItemDownload ite = new LineItemDownload(item1, tickerName, allFields, item1.GetDefaultDate());
-                    list.Add(ite);
+                    LineItemDownload lineItem = new LineItemDownload(urlStep, tickerName, allFields, urlStep.GetDefaultDate());
+                    list.Add(lineItem);
                 }
                 // Le 22/02/2013 ---------------------------
             }
@@ -595,9 +595,9 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    // Despite its name, hasError stays true on success. Progress advances only
+                    // allSucceeded turns false when a path fails. Progress advances only
                     // when every path succeeded.
-                    bool hasError = true;
+                    bool allSucceeded = true;
                     DateTime tickerDate = GetContent_GetLastDateOfTicker(li.TickerName);
 
                     li.URLPaths.Clear();
@@ -618,7 +618,7 @@ namespace QualaTra.ValmeDex
                         {
                             URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, li.URLPath, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                             if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, false, true, false))
-                                hasError = false;
+                                allSucceeded = false;
                         }
                         else
                         {
@@ -627,16 +627,16 @@ namespace QualaTra.ValmeDex
                             // wording in GetContent and the isLastURL value passed to
                             // BrowsingPageComplete.
                             bool isProgress = li.URLPaths.Count > 1;
-                            foreach (URLPath urlPath1 in li.URLPaths)
+                            foreach (URLPath scriptPath in li.URLPaths)
                             {
-                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, urlPath1, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
+                                URLPath urlPath = li.UrlStep.GetCompleteUrl(_item.Settings, scriptPath, _item.Settings.StartDate, tickerDate, li.ParamInfoCopy);
                                 urlPath = li.UrlStep.PrepareURLPath(urlPath);
                                 if (!GetContent(li.UrlStep, li.RefererURL, li.Tag, urlPath, li.TickerName, li.DefaultDate, isProgress, (i == li.URLPaths.Count - 1), false))
-                                    hasError = false;
+                                    allSucceeded = false;
                                 i++;
                             }
                         }
-                        if (hasError)
+                        if (allSucceeded)
                             lock (_lk) { _compteur++; }
                     }
                 }
@@ -698,19 +698,19 @@ namespace QualaTra.ValmeDex
                         // Intraday database
                         if (string.Compare(storageType, "Intraday Database", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
-                            IntradayDatabaseStorage.IntradayReadSettings r1 = new IntradayDatabaseStorage.IntradayReadSettings(1, true, false);
-                            QuoteStructIntraday s = IntradayDatabaseStorage.ReadIntradayData(tickerName, 18000, DateTime.MinValue, DateTime.MaxValue, r1);
+                            IntradayDatabaseStorage.IntradayReadSettings readSettings = new IntradayDatabaseStorage.IntradayReadSettings(1, true, false);
+                            QuoteStructIntraday quotes = IntradayDatabaseStorage.ReadIntradayData(tickerName, 18000, DateTime.MinValue, DateTime.MaxValue, readSettings);
                             // The intraday and tick branches return the stored date directly, and
                             // an empty result falls through to EndDate.
-                            if (s != null && s.date.Length > 0)
-                                return s.date[s.date.Length - 1];
+                            if (quotes != null && quotes.date.Length > 0)
+                                return quotes.date[quotes.date.Length - 1];
                         }
                         else if (string.Compare(storageType, "Tick Database", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
-                            List<TickData> list1 = TickDatabaseStorage.ReadTickData(tickerName, DateTime.MinValue, DateTime.MaxValue,
+                            List<TickData> ticks = TickDatabaseStorage.ReadTickData(tickerName, DateTime.MinValue, DateTime.MaxValue,
                                 false, true, 0, 1).List;
-                            if (list1 != null && list1.Count > 0)
-                                return list1[list1.Count - 1].Date;
+                            if (ticks != null && ticks.Count > 0)
+                                return ticks[ticks.Count - 1].Date;
                         }
                         else
                         {
@@ -720,9 +720,9 @@ namespace QualaTra.ValmeDex
                             if (tickerData != null)
                             {
                                 tickerData.ImportHistoricalData();
-                                DateTime[] d1 = tickerData.GetTVectorDate();
-                                if (d1.Length > 0)
-                                    tickerDate = d1[d1.Length - 1];
+                                DateTime[] dates = tickerData.GetTVectorDate();
+                                if (dates.Length > 0)
+                                    tickerDate = dates[dates.Length - 1];
                             }
                         }
                     }
@@ -811,11 +811,11 @@ namespace QualaTra.ValmeDex
                         if (_isToClose)
                             return false;
 
-                        string s1 = urlPathStep.Paths[i].URL;
+                        string url = urlPathStep.Paths[i].URL;
                         // Only the containers of the last URL survive the loop; earlier URLs are
                         // requested for their side effects, such as cookies, and as referers.
                         lstContainer.Clear();
-                        CallBrowsingPageStarted(urlStep, s1, isRetry, tag);
+                        CallBrowsingPageStarted(urlStep, url, isRetry, tag);
 
                         string refererUrl = refererURL;
                         // Referer precedence: the per-URL referer, then the caller's referer, then
@@ -826,9 +826,9 @@ namespace QualaTra.ValmeDex
                         if (!string.IsNullOrEmpty(urlPathStep.Paths[i].RefererURL))
                             refererUrl = urlPathStep.Paths[i].RefererURL;
 
-                        prevUrl = s1;
+                        prevUrl = url;
 
-                        lstContainer.AddRange(GetContent(s1, urlPathStep.Paths[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Paths[i].ProgressMessage, tag));
+                        lstContainer.AddRange(GetContent(url, urlPathStep.Paths[i].CustomPostFields, refererUrl, urlStep, urlPathStep.Paths[i].ProgressMessage, tag));
                     }
                 }
 
@@ -837,9 +837,9 @@ namespace QualaTra.ValmeDex
                 {
                     // Only the very last container of the last path is flagged as last, so
                     // listeners finalise exactly once per line.
-                    bool tmpIsLastURL = bIsLastURL && j == lstContainer.Count - 1;
+                    bool isLastURL = bIsLastURL && j == lstContainer.Count - 1;
                     CallBrowsingPageComplete(urlStep, container.Content, container.URLFileName, currentTicker, currentDate,
-                        ((_compteur / _count) * 100), container.ProgressMessage, tmpIsLastURL, tag);
+                        ((_compteur / _count) * 100), container.ProgressMessage, isLastURL, tag);
 
                     j++;
                 }
@@ -887,13 +887,13 @@ namespace QualaTra.ValmeDex
                     // The handler's answer decides the result: Continue counts as success, Retry
                     // recurses with isRetry set, and Stop or any other answer fails. Each retry
                     // adds a stack frame.
-                    ErrowBrowsingResponse r = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
+                    ErrorBrowsingResponse answer = ErrorBrowsingPage(urlStep, error, urlPathStep.Paths[0].URL, tag, tryAgain);
                     {
-                        if (r == ErrowBrowsingResponse.Continue)
+                        if (answer == ErrorBrowsingResponse.Continue)
                             return true;
-                        if (r == ErrowBrowsingResponse.Stop)
+                        if (answer == ErrorBrowsingResponse.Stop)
                             return false;
-                        if (r == ErrowBrowsingResponse.Retry)
+                        if (answer == ErrorBrowsingResponse.Retry)
                             return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                         return false;
                     }
@@ -902,12 +902,12 @@ namespace QualaTra.ValmeDex
                 {
                     General.WriteLine(LogType.Always, LogLevel.Error, c.ToString());
 
-                    ErrowBrowsingResponse r1 = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
-                    if (r1 == ErrowBrowsingResponse.Continue)
+                    ErrorBrowsingResponse answer = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
+                    if (answer == ErrorBrowsingResponse.Continue)
                         return true;
-                    if (r1 == ErrowBrowsingResponse.Stop)
+                    if (answer == ErrorBrowsingResponse.Stop)
                         return false;
-                    if (r1 == ErrowBrowsingResponse.Retry)
+                    if (answer == ErrorBrowsingResponse.Retry)
                         return GetContent(urlStep, refererURL, tag, urlPathStep, currentTicker, currentDate, isProgress, bIsLastURL, true);
                     return false;
                 }
@@ -919,7 +919,7 @@ namespace QualaTra.ValmeDex
         /// framework types, so it affects every later HttpWebRequest. Returns true only when the
         /// internal field was found and set.
         /// </summary>
-        internal static bool UnlockwithoutSchemeRegistry()
+        internal static bool UnlockUnsafeHeaderParsing()
         {
             Assembly httpRuntime = Assembly.GetAssembly(typeof(System.Net.Configuration.SettingsSection));
             if (httpRuntime != null)
@@ -932,10 +932,10 @@ namespace QualaTra.ValmeDex
                         null, null, new object[] { });
                     if (configContainer != null)
                     {
-                        FieldInfo disableUnsafeHeaderParsing = configContainerType.GetField("useUnsafeHeaderParsing", BindingFlags.NonPublic | BindingFlags.Instance);
-                        if (disableUnsafeHeaderParsing != null)
+                        FieldInfo useUnsafeHeaderParsing = configContainerType.GetField("useUnsafeHeaderParsing", BindingFlags.NonPublic | BindingFlags.Instance);
+                        if (useUnsafeHeaderParsing != null)
                         {
-                            disableUnsafeHeaderParsing.SetValue(configContainer, true);
+                            useUnsafeHeaderParsing.SetValue(configContainer, true);
                             return true;
                         }
                     }
@@ -970,13 +970,13 @@ namespace QualaTra.ValmeDex
                         {
                             MetaStockRow row = table[i];
                             string line = tickerCode
-                                + separator + row.Day.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Open.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.High.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Low.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Close.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(new System.Globalization.CultureInfo(0x0000007F));
+                                + separator + row.Day.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Open.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.High.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Low.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Close.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(System.Globalization.CultureInfo.InvariantCulture);
                             sb.AppendLine(line);
                         }
 
@@ -999,13 +999,13 @@ namespace QualaTra.ValmeDex
                         {
                             MetaStockRow row = table[i];
                             string line = tickerCode
-                                + separator + row.Day.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Open.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.High.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Low.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + row.Close.ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(new System.Globalization.CultureInfo(0x0000007F))
-                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(new System.Globalization.CultureInfo(0x0000007F));
+                                + separator + row.Day.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Open.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.High.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Low.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + row.Close.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.Volume) ? 0 : row.Volume).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                + separator + (double.IsNaN(row.OpenInterest) ? 0 : row.OpenInterest).ToString(System.Globalization.CultureInfo.InvariantCulture);
                             sb.AppendLine(line);
                         }
 
@@ -1028,7 +1028,7 @@ namespace QualaTra.ValmeDex
         /// Flattens RSS items into one line each: date, title, description, category and link, then
         /// any other fields in element order. No newline follows the last line.
         /// </summary>
-        public static string GetContentFromRss1(Stream stream, UrlStep urlStep)
+        public static string GetContentFromRss(Stream stream, UrlStep urlStep)
         {
             List<Dictionary<string, string>> list = ReadRssItems(stream);
 
@@ -1096,9 +1096,9 @@ namespace QualaTra.ValmeDex
         /// </summary>
         public static List<Dictionary<string, string>> ReadRssItems(Stream stream)
         {
-            Dictionary<string, string> m = null;
+            Dictionary<string, string> item = null;
             Dictionary<string, int> fieldsNumber = new Dictionary<string, int>();
-            List<Dictionary<string, string>> d = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
 
             using (XmlReader reader = XmlReader.Create(stream))
             {
@@ -1109,12 +1109,12 @@ namespace QualaTra.ValmeDex
                         string fullName = reader.Name.Trim().ToLowerInvariant();
                         if (fullName == "item")
                         {
-                            if (m != null)
-                                d.Add(m);
-                            m = new Dictionary<string, string>();
+                            if (item != null)
+                                items.Add(item);
+                            item = new Dictionary<string, string>();
                             fieldsNumber = new Dictionary<string, int>();
                         }
-                        else if (m != null)
+                        else if (item != null)
                         {
                             // Advances to the child text node. An element with no text yields the
                             // next node's value, which may be empty; an empty element such as
@@ -1129,9 +1129,9 @@ namespace QualaTra.ValmeDex
                                 fullName = fullName + "." + fieldsNumber[(fullName)];
                             }
 
-                            if (!m.ContainsKey(fullName))
+                            if (!item.ContainsKey(fullName))
                             {
-                                m.Add(fullName, reader.Value);
+                                item.Add(fullName, reader.Value);
                                 fieldsNumber.Add(fullName, 0);
                             }
                         }
@@ -1139,11 +1139,11 @@ namespace QualaTra.ValmeDex
                 }
                 // The last item is added only when it has fields, while earlier items are added
                 // even if empty.
-                if (m != null && m.Count > 0)
-                    d.Add(m);
+                if (item != null && item.Count > 0)
+                    items.Add(item);
             }
 
-            return d;
+            return items;
         }
 
         /// <summary>
@@ -1227,14 +1227,13 @@ namespace QualaTra.ValmeDex
                         req.UseBinary = false;
                         if (_item.Proxies != null && _item.Proxy != "No Proxy")
                         {
-                            WebProxy proxy = new WebProxy(_item.Proxy);
-                            req.Proxy = proxy;
+                            req.Proxy = new WebProxy(_item.Proxy);
                         }
-                        response = (WebResponse)req.GetResponse();
+                        response = req.GetResponse();
                     }
                     else
                     {
-                        EncodingRegistryFixer(urlPath);
+                        UriParserFixer(urlPath);
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(urlPath);
 
                         req.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 6.1; Trident/4.0; .NET CLR 1.1.4322; EvlaRia; QualaTrar; http://www.veltelin.com)";
@@ -1317,10 +1316,9 @@ namespace QualaTra.ValmeDex
 
                         if (_item.Proxies != null && _item.Proxy != "No Proxy")
                         {
-                            WebProxy proxy = new WebProxy(_item.Proxy);
-                            req.Proxy = proxy;
+                            req.Proxy = new WebProxy(_item.Proxy);
                         }
-                        response = (WebResponse)req.GetResponse();
+                        response = req.GetResponse();
                         HttpWebResponse httpResponse = (HttpWebResponse)response;
 
                         // Every response cookie is forced to path / so that it is sent on all
@@ -1340,23 +1338,23 @@ namespace QualaTra.ValmeDex
                                     // Cookies already known by name get their value updated in place.
                                     // New names are collected first and added after the loop, so the
                                     // collection is not changed while it is enumerated.
-                                    List<Cookie> l = new List<Cookie>();
-                                    foreach (Cookie cookie1 in httpResponse.Cookies)
+                                    List<Cookie> newCookies = new List<Cookie>();
+                                    foreach (Cookie responseCookie in httpResponse.Cookies)
                                     {
                                         bool isBreak = false;
-                                        foreach (Cookie cookie2 in _cookies)
+                                        foreach (Cookie knownCookie in _cookies)
                                         {
-                                            if (cookie2.Name == cookie1.Name)
+                                            if (knownCookie.Name == responseCookie.Name)
                                             {
-                                                cookie2.Value = cookie1.Value;
+                                                knownCookie.Value = responseCookie.Value;
                                                 isBreak = true;
                                                 break;
                                             }
                                         }
                                         if (!isBreak)
-                                            l.Add(cookie1);
+                                            newCookies.Add(responseCookie);
                                     }
-                                    foreach (Cookie cookie in l)
+                                    foreach (Cookie cookie in newCookies)
                                         _cookies.Add(cookie);
 
                                 }
@@ -1372,7 +1370,7 @@ namespace QualaTra.ValmeDex
                 {
                     try
                     {
-                        string s = GetContentFromRss1(response == null ? strm : response.GetResponseStream(), urlStep);
+                        string s = GetContentFromRss(response == null ? strm : response.GetResponseStream(), urlStep);
                         lstContainer.Add(new GetContentContainer(s, urlPath, currentTicker));
                         return lstContainer;
                     }
@@ -1429,7 +1427,7 @@ namespace QualaTra.ValmeDex
         /// Ex: http://finance.yahoo.com/d/quotes.csv?s={TICKERLIST}&f=sl1d1t1c1ohgv&e=.csv&a=34
         /// </summary>
         /// <param name="url"></param>
-        void EncodingRegistryFixer(string url)
+        void UriParserFixer(string url)
         {
             if (url != null)
             {
@@ -1557,9 +1555,7 @@ namespace QualaTra.ValmeDex
             if (step.ContentType == ContentType.ZIP)
             {
                 // Read ZIP file
-                Stream stmMessage = strm;
-
-                byte[] buffer = ReadFullStream(stmMessage);
+                byte[] buffer = ReadFullStream(strm);
                 try
                 {
                     // With a single entry, the container keeps the download's name instead of the
@@ -1570,12 +1566,12 @@ namespace QualaTra.ValmeDex
                         {
                             if (!zipfileentry.IsDirectory)
                             {
-                                string content1 = string.Empty;
-                                byte[] buffer1 = ReadFullStream(zipfileentry.OpenReader());
-                                content1 += Encoding.Default.GetString(buffer1);
-                                content1 += Environment.NewLine;
+                                string entryContent = string.Empty;
+                                byte[] entryBuffer = ReadFullStream(zipfileentry.OpenReader());
+                                entryContent += Encoding.Default.GetString(entryBuffer);
+                                entryContent += Environment.NewLine;
 
-                                lstContainer.Add(new GetContentContainer(content1, zipfile.Count == 1 ? fileName : zipfileentry.FileName, refererURL));
+                                lstContainer.Add(new GetContentContainer(entryContent, zipfile.Count == 1 ? fileName : zipfileentry.FileName, refererURL));
                             }
                         }
                         if (lstContainer.Count > 0)
@@ -1623,11 +1619,11 @@ namespace QualaTra.ValmeDex
                 byte[] buffer = ReadFullStream(strm);
                 File.WriteAllBytes(file, buffer);
 
-                List<KeyValuePair<string, string>> l = ApplicationConversion.ConvertExcelToCSV(file, folder);
+                List<KeyValuePair<string, string>> csvFiles = ApplicationConversion.ConvertExcelToCSV(file, folder);
 
                 // When conversion yields nothing, the raw bytes are returned as text. SendError is
                 // raised only if the temporary file has vanished.
-                if (l == null || l.Count == 0)
+                if (csvFiles == null || csvFiles.Count == 0)
                 {
                     if (File.Exists(file))
                         content = File.ReadAllText(file);
@@ -1642,7 +1638,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    foreach (KeyValuePair<string, string> pair in l)
+                    foreach (KeyValuePair<string, string> pair in csvFiles)
                         lstContainer.Add(new GetContentContainer(pair.Value, fileName + ":" + pair.Key, refererURL));
                     try
                     {
@@ -1711,8 +1707,8 @@ namespace QualaTra.ValmeDex
                                     // Headers.Add, which can throw and is then logged.
                                     break;
                                 case "cookie":
-                                    string[] l = val.Split(';');
-                                    foreach (string cook in l)
+                                    string[] cookies = val.Split(';');
+                                    foreach (string cook in cookies)
                                     {
                                         // The last = splits name from value, so a value containing
                                         // = keeps only its final part.

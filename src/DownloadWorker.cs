@@ -17,9 +17,9 @@ namespace QualaTra.ValmeDex
         private DownloadWorkerCompleted m_Completed 		    = null;
         private IDownloadView           m_View                  = null;
         private DownloadItem            m_DownloadItem          = null;
-        private DownloadContentWorker         m_DownloadWorkerForm    = null;
+        private DownloadContentWorker   m_ContentWorker         = null;
         private NotificationClass       m_DownloadNotification = new NotificationClass();
-        private List<string>            m_errorUrls             = new List<string>();
+        private List<string>            m_errorSymbols          = new List<string>();
 	
 		public DownloadWorker()
 		{
@@ -34,7 +34,7 @@ namespace QualaTra.ValmeDex
 
         public List<string> ErrorSymbols
         {
-            get { return this.m_errorUrls; }
+            get { return this.m_errorSymbols; }
         }
 
         /// <summary>
@@ -56,21 +56,21 @@ namespace QualaTra.ValmeDex
             // Need to set download execution date(s) to now
             item.LastDownloadExecutionDate = DateTime.Now;
 
-            this.m_DownloadWorkerForm = new DownloadContentWorker();
+            this.m_ContentWorker = new DownloadContentWorker();
             
-            this.m_DownloadWorkerForm.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
-            this.m_DownloadWorkerForm.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageComplete(url, string.Empty);
-            this.m_DownloadWorkerForm.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageStarted);
-            this.m_DownloadWorkerForm.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
-            this.m_DownloadWorkerForm.SendEnd               += new SendEnd              (Result_SendEnd);
-            this.m_DownloadWorkerForm.SendError             += (url, error) => oScript_SendError(null, url, false, null);
-            this.m_DownloadWorkerForm.Stopped               += new Stopped              (Result_SendStopped);
+            this.m_ContentWorker.BrowsingPageInfo      += (urlStep, message, tag) => oScript_BrowsingPageInfo();
+            this.m_ContentWorker.BrowsingPageStarted   += (urlStep, url, isRetry, tag) => oScript_BrowsingPageStarted(url, string.Empty);
+            this.m_ContentWorker.BrowsingPageComplete  += new BrowsingPageComplete(oScript_BrowsingPageComplete);
+            this.m_ContentWorker.ErrorBrowsingPage     += new ErrorBrowsingPage    (oScript_ErrorBrowsingPage);
+            this.m_ContentWorker.SendEnd               += new SendEnd              (Result_SendEnd);
+            this.m_ContentWorker.SendError             += (url, error) => oScript_SendError(null, url, false, null);
+            this.m_ContentWorker.Stopped               += new Stopped              (Result_SendStopped);
             
-            this.m_DownloadWorkerForm.Init(item, null);
+            this.m_ContentWorker.Init(item, null);
 
             // At least one thread is always used, even when the setting is zero or negative.
-            this.m_DownloadWorkerForm.MaximumDownloadThread = Math.Max(1, item.Settings.DefaultNbThreads);
-            this.m_DownloadWorkerForm.Start(filesToDL);
+            this.m_ContentWorker.MaximumDownloadThread = Math.Max(1, item.Settings.DefaultNbThreads);
+            this.m_ContentWorker.Start(filesToDL);
 
             // The status is reset only after Start returns, so a status sent during Start can be
             // replaced by this one.
@@ -84,8 +84,8 @@ namespace QualaTra.ValmeDex
 
 		public void Stop()
 		{
-            if (this.m_DownloadWorkerForm != null)
-                this.m_DownloadWorkerForm._StopDownload();
+            if (this.m_ContentWorker != null)
+                this.m_ContentWorker._StopDownload();
 		}
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace QualaTra.ValmeDex
                 this.m_Completed(false);
         }
 
-        private void oScript_BrowsingPageComplete(string url, string content)
+        private void oScript_BrowsingPageStarted(string url, string content)
         {
         }
 
@@ -122,30 +122,30 @@ namespace QualaTra.ValmeDex
         /// keeps the order. Example: on [A, C], searching B gives -2 and B is inserted at 1. Every
         /// error asks the worker to continue, so one bad symbol never ends the run.
         /// </summary>
-        private ErrowBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string url, string content, object tag, bool allRetryHaveFailed)
+        private ErrorBrowsingResponse oScript_ErrorBrowsingPage(UrlStep urlStep, string message, string completeUrl, object tag, bool tryAgain)
         {
             if (tag is string)
             {
                 string symbol = (string)tag;
-                int id = this.m_errorUrls.BinarySearch(symbol);
+                int id = this.m_errorSymbols.BinarySearch(symbol);
                 if (id < 0)
-                    this.m_errorUrls.Insert(~id, symbol);
+                    this.m_errorSymbols.Insert(~id, symbol);
             }
 
-            return ErrowBrowsingResponse.Continue;
+            return ErrorBrowsingResponse.Continue;
         }
 
-        private void oScript_BrowsingPageStarted(UrlStep urlStep, string downUrl, string completeUrl, string symbol, DateTime currentDate, double percentage, string additionalError, bool allRetryHaveFailed, object tag)
+        private void oScript_BrowsingPageComplete(UrlStep urlStep, string content, string completeUrl, string symbol, DateTime currentDate, double percentage, string progressMessage, bool isLastURL, object tag)
         {
             // View transformations
-            if (string.IsNullOrEmpty(additionalError))
+            if (string.IsNullOrEmpty(progressMessage))
                 this.m_View.UpdateStatus(null, "Downloading " + symbol, percentage, false);
             else
-                this.m_View.UpdateStatus(null, "Downloading " + symbol + " Waiting " + additionalError + " second/s...", percentage, false);
+                this.m_View.UpdateStatus(null, "Downloading " + symbol + " Waiting " + progressMessage + " second/s...", percentage, false);
 
             
             // Code to manipulate and export the data
-            ParseContent(urlStep, downUrl, this.m_DownloadItem, this.m_DownloadNotification, completeUrl, symbol, currentDate);
+            ParseContent(urlStep, content, this.m_DownloadItem, this.m_DownloadNotification, completeUrl, symbol, currentDate);
         }
 
         private void oScript_SendError(UrlStep urlStep, string downUrl, bool allRetryHaveFailed, object tag)
@@ -219,47 +219,47 @@ namespace QualaTra.ValmeDex
                 content_settings.RemoveOldData = item.Settings.Remove;
                 ParserClass parser = new ParserClass(content_settings);
 
-                List<FileParserDetails> fpds = new List<FileParserDetails>();
-                fpds.Add(new FileParserDetails(symbol, currentDate, completeUrl, content.Split('\n')));
-                PrimaryParserReport parserReport = parser.PreParse(fpds, long.MaxValue);
+                List<FileParserDetails> fileDetails = new List<FileParserDetails>();
+                fileDetails.Add(new FileParserDetails(symbol, currentDate, completeUrl, content.Split('\n')));
+                PrimaryParserReport parserReport = parser.PreParse(fileDetails, long.MaxValue);
                 return parserReport;
             }
             return null;
         }
 
         /// <summary>
-        /// Links the item to each table named by the host lists. Table names are trimmed and
+        /// Links the item to each table named by FieldsControl.GetFields. Table names are trimmed and
         /// upper-cased before comparing. Only actions other than the three database-conflict modes
         /// count: the CSV filter action sets addCsvExcelFilter, and any other action marks the
         /// table for export.
         /// </summary>
         public static void AssociateDownloader(DownloadItem item)
         {
-            bool setCsvFilter;
-            DatabaseHeader network;
+            bool hasCsvFile;
+            DatabaseHeader databaseHeader;
 
             bool hasIntradayFilesToExport;
             string tableName;
             bool addCsvExcelFilter;
-            bool hosts;
+            bool hasTimeFrame;
 
-            Dictionary<string, List<string>> lists = FieldsControl.GetFields(item, out hosts);
-            setCsvFilter = item.HasCsvFile();
+            Dictionary<string, List<string>> lists = FieldsControl.GetFields(item, out hasTimeFrame);
+            hasCsvFile = item.HasCsvFile();
 
-            foreach (string connectedSymbol in lists.Keys)
+            foreach (string databaseName in lists.Keys)
             {
-                tableName = connectedSymbol.Trim().ToUpperInvariant();
-                List<string> actions = lists[connectedSymbol];
+                tableName = databaseName.Trim().ToUpperInvariant();
+                List<string> actions = lists[databaseName];
 
                 hasIntradayFilesToExport = false;
                 addCsvExcelFilter = false;
-                foreach (string re in actions)
+                foreach (string action in actions)
                 {
-                    if (string.Compare(re.Trim(), "Remove old data and import data in database", StringComparison.InvariantCultureIgnoreCase) != 0 &&
-                        string.Compare(re.Trim(), "Replace conflict in database using new data", StringComparison.InvariantCultureIgnoreCase) != 0 &&
-                        string.Compare(re.Trim(), "Skip conflict in database", StringComparison.InvariantCultureIgnoreCase) != 0)
+                    if (string.Compare(action.Trim(), "Remove old data and import data in database", StringComparison.InvariantCultureIgnoreCase) != 0 &&
+                        string.Compare(action.Trim(), "Replace conflict in database using new data", StringComparison.InvariantCultureIgnoreCase) != 0 &&
+                        string.Compare(action.Trim(), "Skip conflict in database", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
-                        if (string.Compare(re.Trim(), "Add CSV " + QualaTra.Language.Ids.ExcelConverterTitle + " Filter", StringComparison.InvariantCultureIgnoreCase) == 0)
+                        if (string.Compare(action.Trim(), "Add CSV " + QualaTra.Language.Ids.ExcelConverterTitle + " Filter", StringComparison.InvariantCultureIgnoreCase) == 0)
                             addCsvExcelFilter = true;
                         else
                             hasIntradayFilesToExport = true;
@@ -273,11 +273,10 @@ namespace QualaTra.ValmeDex
                     // item takes priority over the CSV filter action in every branch.
                     if (tableName == QualaTra.Language.Ids.DownloadQuotes.ToUpperInvariant())
                     {
-                        DownloadItem azDownloadItem = item;
                         bool hasDates = false;
-                        foreach (UrlStep us in azDownloadItem.UrlSteps)
+                        foreach (UrlStep step in item.UrlSteps)
                         {
-                            if (azDownloadItem.Settings.ForceDisplayStartAndEndDatesControl || us.IsContainingStartDate || us.IsContainingEndDate)
+                            if (item.Settings.ForceDisplayStartAndEndDatesControl || step.IsContainingStartDate || step.IsContainingEndDate)
                             {
                                 hasDates = true;
                                 break;
@@ -285,9 +284,9 @@ namespace QualaTra.ValmeDex
                         }
                         if (hasDates)
                         {
-                            if (hosts)
+                            if (hasTimeFrame)
                             {
-                                if (setCsvFilter)
+                                if (hasCsvFile)
                                 {
                                     DataFile.SetData(DataFile.AZDINEXF, item.Directory, true);
                                 }
@@ -296,7 +295,7 @@ namespace QualaTra.ValmeDex
                                     DataFile.SetData(DataFile.AZDICAF, item.Directory, true);
                                 }
                             }
-                            else if (setCsvFilter)
+                            else if (hasCsvFile)
                             {
                                 DataFile.SetData(DataFile.AZDINODA, item.Directory, true);
                             }
@@ -308,18 +307,18 @@ namespace QualaTra.ValmeDex
                     }
                     else
                     {
-                        network = TableDatabase.GetDatabaseHeader(tableName);
-                        if (network != null)
+                        databaseHeader = TableDatabase.GetDatabaseHeader(tableName);
+                        if (databaseHeader != null)
                         {
-                            if (setCsvFilter)
+                            if (hasCsvFile)
                             {
                                 // The link is set by symbol when the item has a CSV file, and as
                                 // the plain association when only the filter action is set.
-                                network.AssociatedDownloadItemBySymbol = item.Directory;
+                                databaseHeader.AssociatedDownloadItemBySymbol = item.Directory;
                             }
                             else if (addCsvExcelFilter)
                             {
-                                network.AssociatedDownloadItem = item.Directory;
+                                databaseHeader.AssociatedDownloadItem = item.Directory;
                             }
                         }
                     }
