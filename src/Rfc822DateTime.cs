@@ -10,28 +10,28 @@ namespace QualaTra.ValmeDex
         {
             // Position of the last space; the text after it is taken as the zone mark, so a date
             // with no space gives -1 and the whole string becomes the mark.
-            int sub = date.LastIndexOf(' ');
-            DateTime earliest;
+            int lastSpace = date.LastIndexOf(' ');
+            DateTime result;
 
             try
             {
                 // First tries the framework parser on the whole string; any parse failure falls
                 // through to the manual zone handling below.
-                earliest = Convert.ToDateTime(date);
+                result = Convert.ToDateTime(date);
                 // Only the exact suffixes "GMT" and "CDT" after the last space get converted here;
                 // any other text the parser accepts is returned as parsed, in local time.
-                if (date.Substring(sub + 1) == "GMT")
+                if (date.Substring(lastSpace + 1) == "GMT")
                 {
-                    earliest = earliest.ToUniversalTime();
+                    result = result.ToUniversalTime();
                 }
-                else if (date.Substring(sub + 1) == "CDT")
+                else if (date.Substring(lastSpace + 1) == "CDT")
                 {
-                    earliest = earliest.ToUniversalTime();
+                    result = result.ToUniversalTime();
                 }
 
                 // Returning here skips the offset table, so a string the parser accepts never
                 // reaches it.
-                return (earliest);
+                return (result);
             }
             catch(Exception)
             {
@@ -40,155 +40,155 @@ namespace QualaTra.ValmeDex
 
             // Parses only the part before the last space, so the zone mark is dropped and read
             // below.
-            earliest = Convert.ToDateTime(date.Substring(0, sub));
+            result = Convert.ToDateTime(date.Substring(0, lastSpace));
 
             // Numeric offsets read as sign, two hour digits, two minute digits right after the
             // space; e.g. "+0130" subtracts 1 h then 30 min.
-            if (date[sub + 1] == '+')
+            if (date[lastSpace + 1] == '+')
             {
-                int hours = Convert.ToInt32(date.Substring(sub + 2, 2));
-                earliest = earliest.AddHours(-hours);
-                int minutes = Convert.ToInt32(date.Substring(sub + 4, 2));
-                earliest = earliest.AddMinutes(-minutes);
+                int hours = Convert.ToInt32(date.Substring(lastSpace + 2, 2));
+                result = result.AddHours(-hours);
+                int minutes = Convert.ToInt32(date.Substring(lastSpace + 4, 2));
+                result = result.AddMinutes(-minutes);
             }
-            else if (date[sub + 1] == '-')
+            else if (date[lastSpace + 1] == '-')
             {
-                int hours = Convert.ToInt32(date.Substring(sub + 2, 2));
-                earliest = earliest.AddHours(hours);
-                int minutes = Convert.ToInt32(date.Substring(sub + 4, 2));
-                earliest = earliest.AddMinutes(minutes);
+                int hours = Convert.ToInt32(date.Substring(lastSpace + 2, 2));
+                result = result.AddHours(hours);
+                int minutes = Convert.ToInt32(date.Substring(lastSpace + 4, 2));
+                result = result.AddMinutes(minutes);
             }
-            else if (date.Substring(sub + 1) == "GMT")
+            else if (date.Substring(lastSpace + 1) == "GMT")
             {
-                earliest = earliest.AddHours(0);
+                result = result.AddHours(0);
             }
-            else if (date.Substring(sub + 1) == "BST")
+            else if (date.Substring(lastSpace + 1) == "BST")
             {
-                earliest = earliest.AddHours(-1);
+                result = result.AddHours(-1);
             }
-            else if (date.Substring(sub + 1) == "MSD")
+            else if (date.Substring(lastSpace + 1) == "MSD")
             {
-                earliest = earliest.AddHours(-4);
+                result = result.AddHours(-4);
             }
-            else if (date.Substring(sub + 1) == "MSK")
+            else if (date.Substring(lastSpace + 1) == "MSK")
             {
-                earliest = earliest.AddHours(-3);
+                result = result.AddHours(-3);
             }
-            else if (date.Substring(sub + 1) == "EST")
+            else if (date.Substring(lastSpace + 1) == "EST")
             {
-                earliest = earliest.AddHours(5);
+                result = result.AddHours(5);
             }
-            else if (date.Substring(sub + 1) == "EDT")
+            else if (date.Substring(lastSpace + 1) == "EDT")
             {
-                earliest = earliest.AddHours(4);
+                result = result.AddHours(4);
             }
-            else if (date.Substring(sub + 1) == "CST")
+            else if (date.Substring(lastSpace + 1) == "CST")
             {
-                earliest = earliest.AddHours(6);
+                result = result.AddHours(6);
             }
-            else if (date.Substring(sub + 1) == "CDT")
+            else if (date.Substring(lastSpace + 1) == "CDT")
             {
-                earliest = earliest.AddHours(5);
+                result = result.AddHours(5);
             }
-            else if (date.Substring(sub + 1) == "MST")
+            else if (date.Substring(lastSpace + 1) == "MST")
             {
-                earliest = earliest.AddHours(7);
+                result = result.AddHours(7);
             }
-            else if (date.Substring(sub + 1) == "MDT")
+            else if (date.Substring(lastSpace + 1) == "MDT")
             {
-                earliest = earliest.AddHours(6);
+                result = result.AddHours(6);
             }
-            else if (date.Substring(sub + 1) == "PST")
+            else if (date.Substring(lastSpace + 1) == "PST")
             {
-                earliest = earliest.AddHours(8);
+                result = result.AddHours(8);
             }
-            else if (date.Substring(sub + 1) == "PDT")
+            else if (date.Substring(lastSpace + 1) == "PDT")
             {
-                earliest = earliest.AddHours(7);
+                result = result.AddHours(7);
             }
-            else if (date.Substring(sub + 1) == "GMT")
+            else if (date.Substring(lastSpace + 1) == "GMT")
             {
-                earliest = earliest.AddHours(-1);
+                result = result.AddHours(-1);
             }
-            else if (date.Substring(sub + 1) == "BST")
+            else if (date.Substring(lastSpace + 1) == "BST")
             {
-                earliest = earliest.AddHours(-2);
+                result = result.AddHours(-2);
             }
-            else if (date.Substring(sub + 1) == "MSD")
+            else if (date.Substring(lastSpace + 1) == "MSD")
             {
-                earliest = earliest.AddHours(-3);
+                result = result.AddHours(-3);
             }
-            else if (date.Substring(sub + 1) == "MSK")
+            else if (date.Substring(lastSpace + 1) == "MSK")
             {
-                earliest = earliest.AddHours(-4);
+                result = result.AddHours(-4);
             }
-            else if (date.Substring(sub + 1) == "EST")
+            else if (date.Substring(lastSpace + 1) == "EST")
             {
-                earliest = earliest.AddHours(-5);
+                result = result.AddHours(-5);
             }
-            else if (date.Substring(sub + 1) == "EDT")
+            else if (date.Substring(lastSpace + 1) == "EDT")
             {
-                earliest = earliest.AddHours(-6);
+                result = result.AddHours(-6);
             }
-            else if (date.Substring(sub + 1) == "CST")
+            else if (date.Substring(lastSpace + 1) == "CST")
             {
-                earliest = earliest.AddHours(-7);
+                result = result.AddHours(-7);
             }
-            else if (date.Substring(sub + 1) == "CDT")
+            else if (date.Substring(lastSpace + 1) == "CDT")
             {
-                earliest = earliest.AddHours(-8);
+                result = result.AddHours(-8);
             }
-            else if (date.Substring(sub + 1) == "MST")
+            else if (date.Substring(lastSpace + 1) == "MST")
             {
-                earliest = earliest.AddHours(-9);
+                result = result.AddHours(-9);
             }
-            else if (date.Substring(sub + 1) == "MDT")
+            else if (date.Substring(lastSpace + 1) == "MDT")
             {
-                earliest = earliest.AddHours(-10);
+                result = result.AddHours(-10);
             }
-            else if (date.Substring(sub + 1) == "PST")
+            else if (date.Substring(lastSpace + 1) == "PST")
             {
-                earliest = earliest.AddHours(-11);
+                result = result.AddHours(-11);
             }
-            else if (date.Substring(sub + 1) == "PDT")
+            else if (date.Substring(lastSpace + 1) == "PDT")
             {
-                earliest = earliest.AddHours(-12);
+                result = result.AddHours(-12);
             }
-            else if (date.Substring(sub + 1) == "EDT")
+            else if (date.Substring(lastSpace + 1) == "EDT")
             {
-                earliest = earliest.AddHours(5);
+                result = result.AddHours(5);
             }
-            else if (date.Substring(sub + 1) == "EST")
+            else if (date.Substring(lastSpace + 1) == "EST")
             {
-                earliest = earliest.AddHours(4);
+                result = result.AddHours(4);
             }
-            else if (date.Substring(sub + 1) == "CDT")
+            else if (date.Substring(lastSpace + 1) == "CDT")
             {
-                earliest = earliest.AddHours(6);
+                result = result.AddHours(6);
             }
-            else if (date.Substring(sub + 1) == "CST")
+            else if (date.Substring(lastSpace + 1) == "CST")
             {
-                earliest = earliest.AddHours(5);
+                result = result.AddHours(5);
             }
-            else if (date.Substring(sub + 1) == "MDT")
+            else if (date.Substring(lastSpace + 1) == "MDT")
             {
-                earliest = earliest.AddHours(7);
+                result = result.AddHours(7);
             }
-            else if (date.Substring(sub + 1) == "MST")
+            else if (date.Substring(lastSpace + 1) == "MST")
             {
-                earliest = earliest.AddHours(6);
+                result = result.AddHours(6);
             }
-            else if (date.Substring(sub + 1) == "PDT")
+            else if (date.Substring(lastSpace + 1) == "PDT")
             {
-                earliest = earliest.AddHours(8);
+                result = result.AddHours(8);
             }
-            else if (date.Substring(sub + 1) == "PST")
+            else if (date.Substring(lastSpace + 1) == "PST")
             {
-                earliest = earliest.AddHours(7);
+                result = result.AddHours(7);
             }
 
             // A mark that is neither signed nor listed leaves the parsed time unchanged.
-            return (earliest);
+            return (result);
         }
     }
 }
