@@ -853,20 +853,20 @@ namespace QualaTra.ValmeDex
                 }
                 return true;
             }
-            catch (Exception c)
+            catch (Exception ex)
             {
                 // Only network and I/O errors get tailored messages and retry hints; anything else
                 // is logged and reported as "Unknown Error".
-                if (c is WebException || c is IOException)
+                if (ex is WebException || ex is IOException)
                 {
                     // Decide if we retry
                     bool tryAgain = false;
-                    string error = c is WebException ? ((WebException)c).Status.ToString() : c.Message;
+                    string error = ex is WebException ? ((WebException)ex).Status.ToString() : ex.Message;
                     if (_firstURL)
-                        General.WriteLine(LogType.Always, LogLevel.Error, "WEBEXCEPTION| " + c.Message);
+                        General.WriteLine(LogType.Always, LogLevel.Error, "WEBEXCEPTION| " + ex.Message);
                     // For an HTTP protocol error, a retry is suggested only on the last URL of a
                     // multi-path line.
-                    if (c is WebException && ((WebException)c).Status == WebExceptionStatus.ProtocolError)
+                    if (ex is WebException && ((WebException)ex).Status == WebExceptionStatus.ProtocolError)
                     {
                         if (!isProgress)
                             error = "You might need to connect";
@@ -900,7 +900,7 @@ namespace QualaTra.ValmeDex
                 }
                 else
                 {
-                    General.WriteLine(LogType.Always, LogLevel.Error, c.ToString());
+                    General.WriteLine(LogType.Always, LogLevel.Error, ex.ToString());
 
                     ErrorBrowsingResponse answer = ErrorBrowsingPage(urlStep, "Unknown Error", urlPathStep.Paths[0].URL, tag, false);
                     if (answer == ErrorBrowsingResponse.Continue)
@@ -1295,12 +1295,12 @@ namespace QualaTra.ValmeDex
                             // passwords are URL-encoded, while a plain field's value (as recorded,
                             // already encoded) goes as it stands. A blank field name sends the value
                             // alone.
-                            foreach (UrlParamInfo urlp in list)
+                            foreach (UrlParamInfo field in list)
                             {
-                                if (urlp.Field.Trim().Length == 0)
-                                    value = value + urlp.Valeur2 + "&";
+                                if (field.Field.Trim().Length == 0)
+                                    value = value + field.Valeur2 + "&";
                                 else
-                                    value = value + urlp.Field + "=" + (urlp.Type == UrlParamInfoType.Nothing ? urlp.Valeur2 : System.Web.HttpUtility.UrlEncode(urlp.Valeur2, enco)) + "&";
+                                    value = value + field.Field + "=" + (field.Type == UrlParamInfoType.Nothing ? field.Valeur2 : System.Web.HttpUtility.UrlEncode(field.Valeur2, enco)) + "&";
                             }
                             // Drops the trailing separator left by the loop; for example, a=1&b=2&
                             // becomes a=1&b=2.
@@ -1545,11 +1545,11 @@ namespace QualaTra.ValmeDex
         {
             string content = string.Empty;
             // Check if the file is an excel file
-            bool IsExcelFile = false;
+            bool isExcelFile = false;
             if (step.ContentType == ContentType.EXCEL)
-                IsExcelFile = true;
+                isExcelFile = true;
             else if (step.ContentType == ContentType.CSV_EXCEL && (contentType.StartsWith("application/vnd.ms-excel") || contentType.Contains("application/octet-stream")))
-                IsExcelFile = true;
+                isExcelFile = true;
 
             // ZIP file
             if (step.ContentType == ContentType.ZIP)
@@ -1605,7 +1605,7 @@ namespace QualaTra.ValmeDex
                     }
                 }
             }
-            else if (IsExcelFile)
+            else if (isExcelFile)
             {
                 // CONVERT EXCEL to CSV
                 if (!Directory.Exists(TickerManagement.GetAppPath() + "Temp//"))
