@@ -465,7 +465,7 @@ public class CSV_Settings : Form
       }
     }
 
-    private ErrorBrowsingResponse OnErrorBrowsingPage(UrlStep step, string message, string url, object state, bool lastTry)
+    private ErrorBrowsingResponse OnErrorBrowsingPage(UrlStep step, string message, string url, object state, bool tryAgain)
     {
       try
       {
@@ -490,7 +490,7 @@ public class CSV_Settings : Form
         // When called off the UI thread, the handler calls itself again through Invoke so the
         // retry counter and label are only touched on the UI thread. The returned response comes
         // back through Invoke.
-        return (ErrorBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, message, url, state, lastTry);
+        return (ErrorBrowsingResponse) this.Invoke(new ErrorBrowsingPage(this.OnErrorBrowsingPage), step, message, url, state, tryAgain);
       }
       catch (ObjectDisposedException ex)
       {
