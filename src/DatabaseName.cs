@@ -178,10 +178,6 @@ namespace QualaTra.ValmeDex
     // kontrolki
 
     Label label1;
-    /// <summary>
-    /// The button named Cancel is labelled Anuluj and wired to cancel; the one named OK is the OK
-    /// button.
-    /// </summary>
     TextBox _txtName;
     Button _butCancel;
     Button _butOK;
